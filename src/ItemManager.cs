@@ -1,0 +1,469 @@
+using UnityEngine;
+using System.IO;
+using LitJson;
+using System;
+using System.Text;
+using System.Collections.Generic; 
+using System.Linq;
+
+public class ItemManager : Singleton<ItemManager>
+{
+	string gauntletFileName = "/gauntletData";
+	string stoneFileName = "/stoneData";
+	string userFileName = "/userData";
+	string charFileName = "/charData";
+
+	byte[] Skey = new byte[8];
+
+	protected ItemManager()
+	{
+
+	}
+	public override void Initialization()
+	{
+		base.Initialization();
+
+		Skey = System.Text.Encoding.ASCII.GetBytes("CHANGEME");
+
+		if (MainFrame.Instance.isSinglePlay)
+		{
+			LoadUserData();
+			LoadGauntletData();
+			CreateGauntlet(false);
+			LoadStoneData();
+
+			LoadCharData();
+		}
+	}
+
+	public override void Finalization()
+	{
+		base.Finalization();
+	}
+
+	public string Encrypt(string data)
+	{
+
+		System.Text.Encoding encoding = System.Text.Encoding.UTF8;
+		byte[] clearBytes = encoding.GetBytes(data);
+
+		return System.Convert.ToBase64String(clearBytes);
+	}
+	
+	public string Decrypt(string data)
+	{
+		System.Text.Encoding encoding = System.Text.Encoding.UTF8;
+		byte[] cipherbytes = System.Convert.FromBase64String(data);
+		
+		return encoding.GetString(cipherbytes);
+	}
+
+	//가더릿 생성
+	public void CreateGauntlet(bool reset = false)
+	{
+		if(!reset && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet != null)
+			return;
+		GTable tbl = Singleton<GTableMng>.Instance.GetTable<THGauntletListTable>();
+		int tableID = tbl.Index2Key<int>(0);
+
+		CreateGauntlet(tableID);
+	}
+
+	public void LoadUserData()
+	{
+		if (!File.Exists(Application.persistentDataPath + userFileName + ".txt"))
+		{
+			NetworkCommon.UserInfo defaultInfo = new NetworkCommon.UserInfo();
+			defaultInfo.name = "user";
+			defaultInfo.nId = 1;
+			defaultInfo.gold = 2000;
+			defaultInfo.lastClearMap = 100;
+			defaultInfo.actorTableID =1;
+			defaultInfo.tutorialClear=false;
+			
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().SetUserInfo(defaultInfo);
+
+			return;
+		}
+
+		StreamReader readStr = new StreamReader(Application.persistentDataPath + userFileName + ".txt", System.Text.Encoding.UTF8);
+		if (readStr == null)
+			return;
+		string receiveInfo = Decrypt(readStr.ReadToEnd());
+		readStr.Close();
+		JsonData itemData2 = JsonMapper.ToObject(receiveInfo);
+
+		NetworkCommon.UserInfo userInfo = new NetworkCommon.UserInfo();
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "name") && itemData2["UserInfo"][0]["name"] != null)
+		{
+			userInfo.name = itemData2["UserInfo"][0]["name"].ToString();
+		}
+		else
+		{
+			userInfo.name = "singleTEST";
+		}
+		
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "nId"))
+		{
+			userInfo.nId = Int64.Parse(itemData2["UserInfo"][0]["nId"].ToString());
+		}
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "gold"))
+		{
+			userInfo.gold = Int32.Parse(itemData2["UserInfo"][0]["gold"].ToString());
+		}
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "lastClearMap"))
+		{
+			userInfo.lastClearMap = Int32.Parse(itemData2["UserInfo"][0]["lastClearMap"].ToString());
+		}
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "tutorialClear"))
+		{
+			userInfo.tutorialClear = System.Boolean.Parse(itemData2["UserInfo"][0]["tutorialClear"].ToString());
+		}
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "actorTableID"))
+		{
+			userInfo.actorTableID = Int32.Parse(itemData2["UserInfo"][0]["actorTableID"].ToString());
+		}
+		else
+		{
+			userInfo.actorTableID = 1;
+		}
+
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().SetUserInfo(userInfo);
+	}
+
+	public void SaveUserData()
+	{
+		if(!MainFrame.Instance.isSinglePlay)
+			return;
+
+		JsonData jsonData = JsonManager.instance.MakeJsonNodeUserInfo(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo);
+		FileStream fileStream = new FileStream(Application.persistentDataPath + userFileName + ".txt", FileMode.Create, FileAccess.Write);
+		StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
+		writer.WriteLine(Encrypt(jsonData.ToJson()));
+		writer.Close();
+	}
+
+
+	public void SaveEquipGauntletData()
+	{
+		if(!MainFrame.Instance.isSinglePlay)
+			return;
+
+		if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet == null)
+			return;
+
+		JsonData jsonData = JsonManager.instance.MakeJsonNodeEquipGauntlet(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet);
+		FileStream fileStream = new FileStream(Application.persistentDataPath + gauntletFileName + ".txt", FileMode.Create, FileAccess.Write);
+		StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
+		writer.WriteLine(Encrypt(jsonData.ToJson()));
+		writer.Close();
+
+	}
+
+
+	public void LoadGauntletData()
+	{
+		if (!File.Exists(Application.persistentDataPath + gauntletFileName + ".txt"))
+			return;
+
+		StreamReader readStr = new StreamReader(Application.persistentDataPath + gauntletFileName + ".txt", System.Text.Encoding.UTF8);
+		if (readStr == null)
+			return;
+		string receiveInfo = Decrypt(readStr.ReadToEnd());
+		readStr.Close();
+		JsonData itemData2 = JsonMapper.ToObject(receiveInfo);
+
+		NetworkCommon.GauntletInfo gauntletInfo = new NetworkCommon.GauntletInfo();
+
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "uniqueID"))
+		{
+			gauntletInfo.uniqueID = Int64.Parse(itemData2["Gauntlet"][0]["uniqueID"].ToString());
+		}
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "tableID"))
+		{
+			gauntletInfo.tableID = Int32.Parse(itemData2["Gauntlet"][0]["tableID"].ToString());
+		}
+		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "equipCharacter"))
+		{
+			gauntletInfo.equipCharacter = Int64.Parse(itemData2["Gauntlet"][0]["equipCharacter"].ToString());
+		}
+		
+		
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = loadGauntletInfo(gauntletInfo);
+	}
+
+	#region Gauntlet -  Create
+	
+	public Gauntlet loadGauntletInfo(NetworkCommon.GauntletInfo gauntletInfo)
+	{
+		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(gauntletInfo.tableID);
+		Gauntlet loadedGauntlet = new Gauntlet(table, gauntletInfo);
+		return loadedGauntlet;
+	}
+
+
+
+	public void CreateGauntlet(int tableID)
+	{
+		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(tableID);
+
+		NetworkCommon.GauntletInfo gauntletInfo = new NetworkCommon.GauntletInfo();
+		gauntletInfo.uniqueID = UnityEngine.Random.Range(1, 499999);
+		gauntletInfo.tableID = tableID;
+		
+		Gauntlet createGauntlet = new Gauntlet(table, gauntletInfo);
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = createGauntlet;
+
+		SaveEquipGauntletData();
+	}
+
+	#endregion
+	#region Gauntlet - upgrade
+
+	public void UpgreadeGauntlet(int tableID)
+	{
+		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(tableID);
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.UpgradeGauntlet(table, tableID);
+
+		SaveEquipGauntletData();
+	}
+
+	#endregion
+
+	#region Stone - 돌 저장, 씬 로드 시 저장된 돌 데이터 로드
+	public void SaveStoneData()
+	{
+		if(!MainFrame.Instance.isSinglePlay)
+			return;
+
+		if (Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneCount() < 1)
+			return;
+
+		JsonData jsonData = JsonManager.instance.MakeJsonNodeStone();
+		FileStream fileStream = new FileStream(Application.persistentDataPath + stoneFileName + ".txt", FileMode.Create, FileAccess.Write);
+		StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
+		writer.WriteLine(Encrypt(jsonData.ToJson()));
+		writer.Close();
+
+	}
+	
+	public void LoadStoneData()
+	{
+		if (!File.Exists(Application.persistentDataPath + stoneFileName + ".txt"))
+			return;
+
+		StreamReader readStr = new StreamReader(Application.persistentDataPath + stoneFileName + ".txt", System.Text.Encoding.UTF8);
+		if (readStr == null)
+			return;
+		string receiveInfo = readStr.ReadToEnd();
+		readStr.Close();
+		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+
+		for (int i = 0; i < itemData2["Stone"].Count; i++)
+		{
+			NetworkCommon.StoneInfo stoneInfo = new NetworkCommon.StoneInfo();
+			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "uniqueID"))
+			{
+				stoneInfo.uniqueID = Int64.Parse(itemData2["Stone"][i]["uniqueID"].ToString());
+			}
+			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "tableID"))
+			{
+				stoneInfo.tableID = Int32.Parse(itemData2["Stone"][i]["tableID"].ToString());
+			}
+			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "equipGauntletID"))
+			{
+				stoneInfo.equipGauntletID = Int64.Parse(itemData2["Stone"][i]["equipGauntletID"].ToString());
+			}
+			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "slot"))
+			{
+				stoneInfo.slot = Int32.Parse(itemData2["Stone"][i]["slot"].ToString());
+			}
+			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "stack"))
+			{
+				stoneInfo.stack = Int32.Parse(itemData2["Stone"][i]["stack"].ToString());
+			}
+
+			Stone stone = loadStoneInfo(stoneInfo);
+
+			if (stone != null)
+			{
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(stone);
+				if(stoneInfo.equipGauntletID == Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.uniqueID)
+					Singleton<TFMng>.Instance.GetTF<UserInfoTF>().EquipStone(stoneInfo.uniqueID, stoneInfo.slot);
+			}
+		}
+	}
+
+	//저장된 돌 데이터로 돌 정보 생성
+	public Stone loadStoneInfo(NetworkCommon.StoneInfo stoneInfo)
+	{
+		THStoneListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(stoneInfo.tableID);
+
+		if(table != null)
+		{
+			Stone loadedStone = new Stone(table,stoneInfo);
+			return loadedStone;
+		}
+
+		return null;
+	}
+	
+	public long CreateStone(int tableID, bool Equip)
+	{
+		Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
+		
+		if (isStone != null && !Equip)
+		{
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStoneStack(isStone.uniqueID);
+			return isStone.uniqueID;
+		}
+
+		THStoneListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(tableID);
+		int uniqueID = UnityEngine.Random.Range(400000, 499999);
+
+		bool complete = false;
+		while (!complete)
+		{
+			complete = true;
+		
+			if (Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(uniqueID) != null)
+			{
+				complete = false;
+				uniqueID = UnityEngine.Random.Range(400000, 499999);
+			}
+		}
+
+		NetworkCommon.StoneInfo stoneInfo = new NetworkCommon.StoneInfo();
+		stoneInfo.uniqueID = uniqueID;
+		stoneInfo.tableID = tableID;
+		stoneInfo.stack = 1;
+		
+		isStone = new Stone(table,stoneInfo);
+		
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(isStone);
+
+		return uniqueID;
+	}
+	
+	#endregion
+	
+	#region 서버연결
+	
+	
+	public void LoadGauntletServer(NetworkCommon.GauntletInfo[] gauntletInfos)
+	{
+		if (gauntletInfos.Length > 0)
+		{
+			foreach (NetworkCommon.GauntletInfo gauntlet in gauntletInfos)
+			{
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = loadGauntletInfo(gauntlet);
+				break;
+			}
+		}
+	}
+	public void LoadStoneServer(NetworkCommon.StoneInfo[] stoneInfos)
+	{
+		if (stoneInfos.Length > 0)
+		{
+			foreach (NetworkCommon.StoneInfo stoneinfo in stoneInfos)
+			{
+				Stone stone = loadStoneInfo(stoneinfo);
+				
+				if (stone != null)
+				{
+					Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(stone);
+					if(stoneinfo.equipGauntletID == Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.uniqueID)
+						Singleton<TFMng>.Instance.GetTF<UserInfoTF>().EquipStone(stoneinfo.uniqueID, stoneinfo.slot);
+				}
+			}
+		}
+	}
+	
+	public void UpdateStoneServer(NetworkCommon.StoneInfo stoneInfo)
+	{
+		Stone stone =loadStoneInfo(stoneInfo);
+		if (stone != null)
+		{
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().UpdateStone(stone);
+			if(stoneInfo.equipGauntletID == Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.uniqueID)
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().EquipStone(stoneInfo.uniqueID, stoneInfo.slot);
+		}
+	}
+	
+	#endregion
+
+
+	#region 캐릭터 저장, 로드
+
+	public void LoadCharData()
+	{
+		if (!File.Exists(Application.persistentDataPath + charFileName + ".txt"))
+			return;
+		
+		StreamReader readStr = new StreamReader(Application.persistentDataPath + charFileName + ".txt", System.Text.Encoding.UTF8);
+		if (readStr == null)
+			return;
+		string receiveInfo = readStr.ReadToEnd();
+		readStr.Close();
+		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		
+		for (int i = 0; i < itemData2["Char"].Count; i++)
+		{			
+			if (JsonManager.instance.JsonDataContainsKey(itemData2["Char"][i], "tableID"))
+			{
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddOpenChar(Int32.Parse(itemData2["Char"][i]["tableID"].ToString()));
+			}
+		}
+		
+	}
+	public void SaveCharData()
+	{
+		if (!MainFrame.Instance.isSinglePlay)
+			return;
+
+		JsonData jsonData = JsonManager.instance.MakeJsonNodeChar();
+		FileStream fileStream = new FileStream(Application.persistentDataPath + charFileName + ".txt", FileMode.Create, FileAccess.Write);
+		StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);
+		writer.WriteLine(Encrypt(jsonData.ToJson()));
+		writer.Close();
+	}
+
+	#endregion
+
+	public void RemoveUniqueStone()
+	{
+		long stone = 0;
+		List<KeyValuePair<long, Stone>> StoneList = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
+		foreach (KeyValuePair<long, Stone> stName in StoneList)
+		{
+			if (stName.Value.tableID == 1007)
+			{
+				stone = stName.Value.uniqueID;
+				break;
+			}
+		}
+
+		if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone == stone)
+		{
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone = 0;
+		}
+		else if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone == stone)
+		{
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone = 0;
+		}
+
+		{
+			Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stone);
+			
+			if (isStone != null)
+			{
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().DeleteStone(stone);
+			}
+			
+			SaveEquipGauntletData();
+			SaveStoneData();
+		}
+	}
+
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of controllers
+/// </summary>
+public class MAControllerBase : MonoBehaviourEx {
+}

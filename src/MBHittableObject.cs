@@ -1,0 +1,8 @@
+public class MBHittableObject
+{
+    public class HitResult
+    {
+
+    };
+
+}

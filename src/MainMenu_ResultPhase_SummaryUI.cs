@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class MainMenu_ResultPhase_SummaryUI : UISingleBase
+{
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PauseUI : UISingleBase
+{
+    Text remainTime;
+    Toggle SoundButton_1;
+    Toggle SoundButton_2;
+    Button OutButton;
+    Button OKButton;
+    Image background;
+
+    private bool pause;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        MatchingUIComponent<Text>("remainTime");
+
+        MatchingUIComponent<Toggle>("SoundButton_1");
+        MatchingUIComponent<Toggle>("SoundButton_2");
+        MatchingUIComponent<Button>("OutButton");
+        MatchingUIComponent<Button>("OKButton");
+        MatchingUIComponent<Image>("background");
+    }
+
+    public void ShowPause()
+    {
+        if( GameFrame.Instance.activeAlly.stateBase.stamina <= 10.0f || GameFrame.Instance.activeEnemy.stateBase.stamina <= 10.0f || GameFrame.Instance.tutorialClear == false )
+        {
+            if (pause == true)
+            {
+                pause = !pause;
+                background.gameObject.SetActive(pause);
+            }
+
+            return;
+        }
+        
+        pause = !pause;
+        background.gameObject.SetActive(pause);
+
+        SetInit();
+		
+        if (pause)
+        {
+            Time.timeScale = 0.0f;
+
+        }
+        else
+        {
+            Time.timeScale = 1.0f;
+        }
+    }
+
+    void SetInit()
+    {
+        bool IsOnBGM = (PlayerPrefs.GetInt(SoundManager.Instance.isMuteBGM, 0) == 0);
+        bool IsOnEffeck = (PlayerPrefs.GetInt(SoundManager.Instance.isMuteEffect, 0) == 0);
+
+        SoundButton_1.isOn = IsOnBGM;
+        SoundButton_2.isOn = IsOnEffeck;
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        remainTime.text = string.Format("{0:0}", GameFrame.Instance.remainTime);
+    }
+
+    public void ShowBGM ()
+    {
+        SoundManager.Instance.SetMuteBGM();
+    }
+
+    public void ShowEffect()
+    {
+        SoundManager.Instance.SetMuteEffect();
+    }
+
+    public void ButtonOutGame()
+    {
+        GameFrame.Instance.ChangeBattleState(GameFrame.BattleState.DrawResult);
+        GameFrame.Instance.StartCoroutine("StartLoadScene", "LobbyScene");
+    }
+}

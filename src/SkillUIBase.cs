@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkillUIBase : UISingleBase
+{
+    public MASkillBase currentSkill { get; set; }
+}
