@@ -11,7 +11,7 @@ using System.Text;
 using LitJson;
 
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
+
 
 public class LogInstall
 {

@@ -155,6 +155,12 @@ public class UISingleBase : MonoBehaviourEx
         return UIMng.MatchingUIComponent<T>(this, fieldName, throwException);
     }
 
+    protected bool MatchingUIComponent<T>(string fieldName, out T field, bool throwException) where T : Component
+    {
+        field = UIMng.GetUIComponent<T>(this, fieldName, throwException);
+        return field != null;
+    }
+
     protected T GetUIComponent<T>(string fieldName, bool throwException = true) where T : Component
     {
         return UIMng.GetUIComponent<T>(this, fieldName, throwException);

@@ -1,0 +1,7 @@
+namespace NetworkCommon
+{
+    public interface IMessageListener
+    {
+        MessageListener Listener { get; }
+    }
+}

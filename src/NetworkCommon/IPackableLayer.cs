@@ -1,0 +1,7 @@
+namespace NetworkCommon
+{
+    public interface IPackableLayer
+    {
+        ePackableLayer Layer { get; }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Global numbers keyed by name (attackTimingPerfectRatio, ...).
+/// </summary>
+public class THGlobalSettingTable : ITableHeader<string>
+{
+    public float value;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Story scripts (English), first play. Keyed by page (1..n); each column is one script,
+/// named by THStageTable.intro / outro; an empty cell ends the script.
+/// </summary>
+public class THScenarioTableEnglish : THScenarioTable
+{
+}

@@ -1,0 +1,113 @@
+// Stand-in for the device: the commands the host reads (taps, typing, keys, touches, time passing)
+// and the screen dump that stands in for what the player sees.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class HostCommands
+    {
+        public const float FrameTime = 1f / 60f;
+
+        public static void Frames(float seconds)
+        {
+            int n = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+            for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.RunFrame(FrameTime);
+        }
+
+        static GameObject FindActive(string path)
+        {
+            return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.transform.MatchesPath(path));
+        }
+
+        // Runs one command line; false once the program should end.
+        public static bool Run(string line, TextWriter output)
+        {
+            string[] parts = (line ?? "quit").Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return !Engine.QuitRequested;
+            string arg = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    Frames(float.Parse(arg, CultureInfo.InvariantCulture));
+                    return !Engine.QuitRequested;
+                case "show":
+                    output.Write(Dump());
+                    return true;
+                case "key":
+                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    break;
+                case "touch":
+                    {
+                        string[] t = line.Trim().Split(' ');
+                        Input.SetTouch(new Vector2(float.Parse(t[1], CultureInfo.InvariantCulture), float.Parse(t[2], CultureInfo.InvariantCulture)), t.Length < 4 || t[3] != "up");
+                        break;
+                    }
+                case "click":
+                case "type":
+                case "select":
+                    {
+                        GameObject go = FindActive(arg);
+                        if (go == null)
+                        {
+                            output.WriteLine("No active object at " + arg);
+                            return true;
+                        }
+                        string rest = parts.Length > 2 ? parts[2] : "";
+                        if (parts[0] == "type" && go.GetComponent<InputField>() != null) go.GetComponent<InputField>().Type(rest);
+                        else if (parts[0] == "select" && go.GetComponent<Dropdown>() != null) go.GetComponent<Dropdown>().value = int.Parse(rest);
+                        else if (parts[0] == "click" && go.GetComponent<Button>() != null) go.GetComponent<Button>().Press();
+                        else if (parts[0] == "click" && go.GetComponent<Toggle>() != null) go.GetComponent<Toggle>().Press();
+                        else output.WriteLine("Nothing to " + parts[0] + " at " + arg);
+                        break;
+                    }
+                default:
+                    output.WriteLine("Unknown command: " + parts[0]);
+                    return true;
+            }
+            Frames(FrameTime);
+            return !Engine.QuitRequested;
+        }
+
+        // Every active UI object with its text, toggle and interactable state.
+        public static string Dump()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject root in Engine.SceneObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
+                foreach (GameObject g in root.Tree())
+                {
+                    if (!g.activeInHierarchy) continue;
+                    string d = Describe(g);
+                    if (d != null) sb.Append(g.transform.Path).Append(d).Append('\n');
+                }
+            return sb.ToString();
+        }
+
+        static string Describe(GameObject g)
+        {
+            StringBuilder sb = new StringBuilder();
+            Text text = g.GetComponent<Text>();
+            InputField input = g.GetComponent<InputField>();
+            Dropdown dropdown = g.GetComponent<Dropdown>();
+            Toggle toggle = g.GetComponent<Toggle>();
+            Button button = g.GetComponent<Button>();
+            Image image = g.GetComponent<Image>();
+            if (text != null && text.enabled) sb.Append(" \"").Append((text.text ?? "").Replace("\n", "\\n")).Append('"');
+            if (input != null) sb.Append(" [input \"").Append(input.text).Append("\"]");
+            if (dropdown != null) sb.Append(" [dropdown \"").Append(dropdown.options.Count > dropdown.value ? dropdown.options[dropdown.value].text : "").Append("\"]");
+            if (toggle != null) sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
+            if (button != null) sb.Append(" [button]");
+            Selectable s = g.GetComponent<Selectable>();
+            if (s != null && !s.IsInteractable()) sb.Append(" [not interactable]");
+            if (image != null && image.enabled)
+                sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]");
+            return sb.Length == 0 ? null : sb.ToString();
+        }
+    }
+}

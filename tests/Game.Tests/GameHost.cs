@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+namespace Game.Tests
+{
+    // The game started the way a player starts it (host/, its own data folder), driven through its prompt.
+    public sealed class GameHost : IDisposable
+    {
+        const string Prompt = "starfall> ";
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+        int read;
+
+        public string DataDir { get; private set; }
+
+        public string Output { get { lock (output) return output.ToString(); } }
+
+        public GameHost(string dataDir = null)
+        {
+            DataDir = dataDir ?? NewDataDir();
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            info.WorkingDirectory = AppContext.BaseDirectory;
+            info.RedirectStandardInput = true;
+            info.RedirectStandardOutput = true;
+            info.UseShellExecute = false;
+            info.Environment["GAME_DATA_DIR"] = DataDir;
+            process = Process.Start(info);
+            new Thread(Pump) { IsBackground = true }.Start();
+            Wait();
+        }
+
+        public static string NewDataDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "starfall-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        void Pump()
+        {
+            char[] buffer = new char[4096];
+            int n;
+            while ((n = process.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
+                lock (output) output.Append(buffer, 0, n);
+        }
+
+        // What the game printed until it asked for the next command (or ended).
+        string Wait()
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (DateTime.Now < end)
+            {
+                lock (output)
+                {
+                    string text = output.ToString(read, output.Length - read);
+                    if (text.EndsWith(Prompt) || (process.HasExited && text == output.ToString(read, output.Length - read)))
+                    {
+                        read = output.Length;
+                        if (text.Contains("Exception:")) throw new Exception("The game threw:\n" + text);
+                        return text.EndsWith(Prompt) ? text.Substring(0, text.Length - Prompt.Length) : text;
+                    }
+                }
+                if (process.HasExited) Thread.Sleep(100);
+                Thread.Sleep(5);
+            }
+            throw new TimeoutException("No prompt from the game:\n" + Output);
+        }
+
+        public string Do(string command)
+        {
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+            return Wait();
+        }
+
+        public string Show() { return Do("show"); }
+
+        public bool HasExited { get { return process.WaitForExit(5000); } }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+            {
+                try { process.StandardInput.WriteLine("quit"); process.StandardInput.Close(); } catch (IOException) { }
+                if (!process.WaitForExit(5000)) process.Kill();
+            }
+        }
+    }
+}
