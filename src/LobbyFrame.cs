@@ -1,12 +1,25 @@
+using System.Collections;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
-/// 로비 씬의 프레임.
+/// 로비 씬의 프레임. 씬의 UI 와 로비 캐릭터를 만들고, 게임 씬으로 넘긴다.
 /// </summary>
 public class LobbyFrame : MonoBehaviour
 {
     public PlayMakerFSM pmFsm;
     public LobbySelectCharacter selectChatacter;
+
+    // 로비 씬의 UI (씬 대신 여기서 만든다)
+    private string[] lobbyUIs = new string[]
+    {
+        "MainMenu_CharPhase_ListUI", "MainMenu_CharPhase_DetailUI", "MainMenu_Char_GetUI",
+        "MainMenu_StonePhase_ListUI", "MainMenu_StonePhase_DetailUI", "MainMenu_StonePhase_SellUI", "MainMenu_StonePhase_GetUI", "MainMenu_StonePhase_Change_trade",
+        "MainMenu_GauntletPhase_ListUI", "MainMenu_GauntletPhase_UpgradeUI", "MainMenu_GauntletPhase_UpSuccesUI", "MainMenu_EquipStonePhase_ListUI",
+        "Worldmap_Board", "MainMenu_ScenarioUI", "EndingScript",
+        "MainMenu_VersusPhase_ReadyUI", "MainMenu_VersusPhase_DetailUI", "MainMenu_VersusPhase_WaitUI", "MainMenu_searchUI",
+        "MainMenu_Option", "MainMenu_Language", "MainMenu_Staff", "Popup_CommonUI",
+    };
 
     public static LobbyFrame Instance
     {
@@ -17,8 +30,23 @@ public class LobbyFrame : MonoBehaviour
     {
         Instance = this;
 
+        if (!Singleton<ItemManager>.isInitialized)
+            Singleton<ItemManager>.Instance.Initialization();
+
         pmFsm = gameObject.AddComponent<PlayMakerFSM>();
         Singleton<UIMng>.Instance.Initialization();
+
+        Singleton<UIMng>.Instance.CreateUI<MainMenu_TopCategoryUI>(true);
+        foreach (string ui in lobbyUIs)
+            Singleton<UIMng>.Instance.CreateUI(ui);
+
+        selectChatacter = new GameObject("LobbySelectCharacter").AddComponent<LobbySelectCharacter>();
+    }
+
+    void Start()
+    {
+        Singleton<UIMng>.Instance.FindUI<MainMenu_TopCategoryUI>().UpdateGold();
+        FadeInOutUI.FadeIn();
     }
 
     void OnDestroy()
@@ -26,5 +54,13 @@ public class LobbyFrame : MonoBehaviour
         Singleton<UIMng>.Instance.Finalization();
 
         Instance = null;
+    }
+
+    public IEnumerator StartGameScene()
+    {
+        FadeInOutUI.FadeOut();
+        yield return new WaitForSeconds(0.5f);
+
+        SceneManager.LoadScene("GameScene");
     }
 }

@@ -357,6 +357,7 @@ public class LoginUI : UISingleBase
 
             Social.localUser.Authenticate((bool success) =>
             {
+                MainFrame.Instance.isSinglePlay = true;
                 StartCoroutine("StartLobbyScene");
             });
         }

@@ -26,6 +26,7 @@ public class MainFrame : MonoBehaviour
         DontDestroyOnLoad(gameObject);
 
         Singleton<ObjectPoolMng>.Instance.Initialization();
+        Singleton<TFMng>.Instance.Initialization();
     }
 
     void OnDestroy()

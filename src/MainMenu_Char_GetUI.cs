@@ -53,5 +53,6 @@ public class MainMenu_Char_GetUI : UISingleBase
         GameFrame.Instance.StartCoroutine("StartLoadScene", "LobbyScene");
         Singleton<TFMng>.Instance.GetTF<UserInfoTF>().lastOpenStage = Singleton<TFMng>.Instance.GetTF<MatchingTF>().stageTableID;
         Singleton<TFMng>.Instance.GetTF<UserInfoTF>().lobbyUIStep = 6;
+        Singleton<TFMng>.Instance.GetTF<UserInfoTF>().getCharacterTemp = charTableID;
     }
 }

@@ -117,6 +117,7 @@ public class MainMenu_StonePhase_GetUI : UISingleBase
             GameFrame.Instance.StartCoroutine("StartLoadScene", "LobbyScene");
             Singleton<TFMng>.Instance.GetTF<UserInfoTF>().lastOpenStage = Singleton<TFMng>.Instance.GetTF<MatchingTF>().stageTableID;
             Singleton<TFMng>.Instance.GetTF<UserInfoTF>().lobbyUIStep = 5;
+            Singleton<TFMng>.Instance.GetTF<UserInfoTF>().getStoneTemp = stoneListTableID;
 
         }
         else

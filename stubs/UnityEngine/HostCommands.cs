@@ -1,6 +1,7 @@
 // Stand-in for the device: the commands the host reads (taps, typing, keys, touches, time passing)
 // and the screen dump that stands in for what the player sees.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -19,9 +20,14 @@ namespace UnityEngine
             for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.RunFrame(FrameTime);
         }
 
+        // "PATH#N" is the N-th active object at PATH, in the order of the screen dump.
         static GameObject FindActive(string path)
         {
-            return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.transform.MatchesPath(path));
+            int hash = path.LastIndexOf('#');
+            int index = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 1;
+            if (hash > 0) path = path.Substring(0, hash);
+            return Engine.SceneObjects().Where(g => g.transform.parent == null).SelectMany(r => r.Tree())
+                .Where(g => g.activeInHierarchy && g.transform.MatchesPath(path)).Skip(index - 1).FirstOrDefault();
         }
 
         // Runs one command line; false once the program should end.
@@ -79,12 +85,16 @@ namespace UnityEngine
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
+            Dictionary<string, int> seen = new Dictionary<string, int>();
             foreach (GameObject root in Engine.SceneObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
                 foreach (GameObject g in root.Tree())
                 {
                     if (!g.activeInHierarchy) continue;
+                    string path = g.transform.Path;
+                    int n;
+                    seen[path] = n = seen.TryGetValue(path, out n) ? n + 1 : 1;
                     string d = Describe(g);
-                    if (d != null) sb.Append(g.transform.Path).Append(d).Append('\n');
+                    if (d != null) sb.Append(path).Append(n > 1 ? "#" + n : "").Append(d).Append('\n');
                 }
             return sb.ToString();
         }
@@ -104,7 +114,7 @@ namespace UnityEngine
             if (toggle != null) sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
             if (button != null) sb.Append(" [button]");
             Selectable s = g.GetComponent<Selectable>();
-            if (s != null && !s.IsInteractable()) sb.Append(" [not interactable]");
+            if (s != null && (!s.enabled || !s.IsInteractable())) sb.Append(" [not interactable]");
             if (image != null && image.enabled)
                 sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]");
             return sb.Length == 0 ? null : sb.ToString();

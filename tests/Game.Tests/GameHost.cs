@@ -39,12 +39,18 @@ namespace Game.Tests
             return dir;
         }
 
+        // Raw reads: a StreamReader may wait for a full buffer while the game waits for its next command.
         void Pump()
         {
-            char[] buffer = new char[4096];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            byte[] bytes = new byte[4096];
+            char[] chars = new char[4096];
             int n;
-            while ((n = process.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
-                lock (output) output.Append(buffer, 0, n);
+            while ((n = process.StandardOutput.BaseStream.Read(bytes, 0, bytes.Length)) > 0)
+            {
+                int c = decoder.GetChars(bytes, 0, n, chars, 0);
+                lock (output) output.Append(chars, 0, c);
+            }
         }
 
         // What the game printed until it asked for the next command (or ended).

@@ -7,14 +7,6 @@ namespace Game.Tests
         const string Login = "Canvas/LoginUI/";
         const string Policy = "Canvas/Policy_Popup/";
 
-        static void AcceptPolicy(GameHost game)
-        {
-            game.Do("click " + Policy + "button_Terms");
-            game.Do("click " + Policy + "button_Privacy");
-            game.Do("click " + Policy + "button_Ok");
-            game.Do("wait 0.5");
-        }
-
         [Fact]
         public void LoginFormKeepsTheLastLoginAndEnablesLoginWithAName()
         {
@@ -22,7 +14,7 @@ namespace Game.Tests
             using (GameHost game = new GameHost())
             {
                 dataDir = game.DataDir;
-                AcceptPolicy(game);
+                SinglePlay.AcceptPolicy(game);
                 string screen = game.Show();
                 Assert.Contains("LoginUI/statusLabel \"Disconnected\"", screen);
                 Assert.Contains("LoginUI/serverDropdown [dropdown \"Local (tcp 127.0.0.1:7000)\"]", screen);
@@ -86,7 +78,7 @@ namespace Game.Tests
         {
             using (GameHost game = new GameHost())
             {
-                AcceptPolicy(game);
+                SinglePlay.AcceptPolicy(game);
                 game.Do("click " + Login + "clauseButton");
                 string screen = game.Show();
                 Assert.Contains("Clause_PopupUI/text_Page \"1/3\"", screen);
@@ -116,7 +108,7 @@ namespace Game.Tests
             {
                 game.Do("key Escape");
                 Assert.DoesNotContain("MainMenu_ExitGame", game.Show());
-                AcceptPolicy(game);
+                SinglePlay.AcceptPolicy(game);
 
                 game.Do("key Escape");
                 string screen = game.Show();

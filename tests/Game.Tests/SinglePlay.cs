@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace Game.Tests
+{
+    // The way into single play: the terms accepted, the expansion file in place, Single Play tapped.
+    public static class SinglePlay
+    {
+        public const string Obb = "Android/obb/com.FenvaLio.starfall/main.1.com.FenvaLio.starfall.obb";
+
+        public static void AcceptPolicy(GameHost game)
+        {
+            game.Do("click Policy_Popup/button_Terms");
+            game.Do("click Policy_Popup/button_Privacy");
+            game.Do("click Policy_Popup/button_Ok");
+            game.Do("wait 0.5");
+        }
+
+        public static void PutExpansionFile(string dataDir)
+        {
+            string file = Path.Combine(dataDir, Obb);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "obb");
+        }
+
+        // A save file as ItemManager writes it: Base64 of the JSON.
+        public static void Save(string dataDir, string name, string json)
+        {
+            File.WriteAllText(Path.Combine(dataDir, name), Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) + "\n");
+        }
+
+        public static string Load(string dataDir, string name)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(Path.Combine(dataDir, name)).Trim()));
+        }
+
+        public static GameHost Start(string dataDir = null)
+        {
+            dataDir = dataDir ?? GameHost.NewDataDir();
+            bool first = !File.Exists(Path.Combine(dataDir, "PlayerPrefs.txt"));
+            PutExpansionFile(dataDir);
+            GameHost game = new GameHost(dataDir);
+            if (first) AcceptPolicy(game);
+            game.Do("click LoginUI/singlePlayButton");
+            game.Do("wait 2");
+            return game;
+        }
+    }
+}
