@@ -91,7 +91,13 @@ namespace Game.Tests
                 string detail = game.Show();
                 Assert.Contains("MainMenu_CharPhase_DetailUI/profile/name \"피&위\"", detail);
                 game.Do("click MainMenu_CharPhase_DetailUI/status/accept");
-                Assert.Contains("Popup_CommonUI/caution", game.Show());
+                Assert.Contains("Popup_CommonUI/caution \"스토리를 진행하면 열리는 캐릭터입니다.\"", game.Show());
+                game.Do("click Popup_CommonUI/AcceptButton");
+                game.Do("click MainMenu_CharPhase_DetailUI/closeButton");
+                game.Do("wait 0.5");
+                game.Do("click CharListUIItem/nomal_button#4");
+                game.Do("click MainMenu_CharPhase_DetailUI/status/accept");
+                Assert.Contains("Popup_CommonUI/caution \"아직 선택할 수 없는 캐릭터입니다.\"", game.Show());
                 game.Do("click Popup_CommonUI/AcceptButton");
                 game.Do("click MainMenu_CharPhase_DetailUI/closeButton");
                 game.Do("wait 0.5");
@@ -103,6 +109,7 @@ namespace Game.Tests
                 Assert.Contains("MainMenu_CharPhase_DetailUI/status/accept \"Select\" [button]\n", detail);
                 game.Do("click MainMenu_CharPhase_DetailUI/status/accept");
                 Assert.Contains("\"actorTableID\":2", SinglePlay.Load(dataDir, "userData.txt"));
+                Assert.Contains(Top + "lobby_script \"투기장에서 이름을 떨친 검투사. 싸울수록 강해진다.\"", game.Show());
             }
             using (GameHost game = SinglePlay.Start(dataDir))
             {
