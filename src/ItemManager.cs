@@ -236,9 +236,6 @@ public class ItemManager : Singleton<ItemManager>
 		if(!MainFrame.Instance.isSinglePlay)
 			return;
 
-		if (Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneCount() < 1)
-			return;
-
 		JsonData jsonData = JsonManager.instance.MakeJsonNodeStone();
 		FileStream fileStream = new FileStream(Application.persistentDataPath + stoneFileName + ".txt", FileMode.Create, FileAccess.Write);
 		StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.UTF8);

@@ -40,6 +40,21 @@ public class StoneListUIItem : UIItemBase
 
     public void OnClickButton()
     {
+        // 슬롯에 넣을 보석을 고르는 목록이면 장착 화면에 넘긴다. 이미 찬 슬롯은 교체 화면으로.
+        if (equipSlot > 0)
+        {
+            MainMenu_EquipStonePhase_ListUI equipUI = Singleton<UIMng>.Instance.FindUI<MainMenu_EquipStonePhase_ListUI>();
+            equipUI.stoneUniqueID = stoneUniqueID;
+            equipUI.selectSlot = equipSlot;
+
+            Stone equipStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneInfo(equipSlot);
+            if (equipStone != null)
+            {
+                Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_Change_trade>().OpenUI(equipStone.uniqueID, stoneUniqueID, equipSlot);
+                return;
+            }
+        }
+
         Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_DetailUI>().OpenUI(stoneUniqueID, equipSlot);
     }
 }
