@@ -3,6 +3,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using NetworkCommon;
 
 public static class Program
 {
@@ -16,6 +17,7 @@ public static class Program
     public static int Main(string[] args)
     {
         RegisterScenes();
+        HostCommands.RealTime = () => SessionManager.Instance.sessionStatue == eSessionStatus.Connecting || SessionManager.Instance.IsConnected();
         SceneManager.LoadScene("LoginScene");
         HostCommands.Frames(HostCommands.FrameTime);
 

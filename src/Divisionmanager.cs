@@ -78,7 +78,7 @@ public class DivisionManager : Singleton<DivisionManager>
 		}
 		else
 		{
-			THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.tableID);
+			THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(tableID);
 			NetworkFrame.Instance.SendUpgradeGauntlet(gauntletUniqueID, tableID, table.upgradePrice);
 		}
 	}

@@ -37,6 +37,8 @@ public class MainFrame : MonoBehaviour
 
     void Update()
     {
+        NetworkCommon.SessionManager.Instance.Update();
+
         if (Singleton<UIMng>.isInitialized)
             Singleton<UIMng>.Instance.Update();
 

@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 
 namespace NetworkCommon
 {
     /// <summary>
-    /// Client session: the registered listeners and the packets sent to the server.
-    /// The TCP connection comes in a later issue; until then the session stays Disconnected
-    /// and SendPacket only logs a warning.
+    /// Client session: a TCP connection to the game server, the registered listeners and the packets
+    /// sent and received. Received packets wait in a queue until Update hands them to the listeners
+    /// on the main thread.
     /// </summary>
     public class SessionManager : Singleton<SessionManager>
     {
@@ -15,6 +17,10 @@ namespace NetworkCommon
         /// Listeners registered by MessageListener (NetworkCore.cs); received packets go to listener.Listener.Invoke(header, body).
         /// </summary>
         private List<IMessageListener> _Listeners = new List<IMessageListener>();
+
+        private TcpClient _Client = null;
+        private NetworkStream _Stream = null;
+        private Queue<PacketMessage> _Received = new Queue<PacketMessage>();
 
         private SessionManager()
         {
@@ -35,6 +41,106 @@ namespace NetworkCommon
         {
             return sessionStatue == eSessionStatus.Connected;
         }
+
+        #region Connection
+        /// <summary>
+        /// Connects in the background; sessionStatue goes Connecting, then Connected or ConnectFailed.
+        /// </summary>
+        public void Connect(string host, int port)
+        {
+            Disconnect();
+
+            sessionStatue = eSessionStatus.Connecting;
+            TcpClient client = new TcpClient();
+            _Client = client;
+            new Thread(() =>
+            {
+                try
+                {
+                    client.Connect(host, port);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning(string.Format("Connect {0}:{1} failed : {2}", host, port, e.Message));
+                    if (_Client == client)
+                        sessionStatue = eSessionStatus.ConnectFailed;
+                    return;
+                }
+
+                if (_Client != client)
+                    return;
+
+                _Stream = client.GetStream();
+                sessionStatue = eSessionStatus.Connected;
+                Receive(client, _Stream);
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Disconnect()
+        {
+            if (_Client != null)
+                _Client.Close();
+
+            _Client = null;
+            _Stream = null;
+            sessionStatue = eSessionStatus.Disconnected;
+        }
+
+        private void Receive(TcpClient client, NetworkStream stream)
+        {
+            byte[] header = new byte[NetworkDefines.HeaderSize];
+            try
+            {
+                while (ReadFully(stream, header, header.Length))
+                {
+                    short size = BitConverter.ToInt16(header, 3);
+                    byte[] data = new byte[NetworkDefines.HeaderSize + size];
+                    System.Buffer.BlockCopy(header, 0, data, 0, header.Length);
+                    if (!ReadFully(stream, data, data.Length, header.Length))
+                        break;
+
+                    lock (_Received)
+                        _Received.Enqueue(new PacketMessage(data, 0, data.Length));
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            if (_Client == client)
+                sessionStatue = eSessionStatus.Disconnected;
+        }
+
+        private static bool ReadFully(NetworkStream stream, byte[] buffer, int length, int offset = 0)
+        {
+            while (offset < length)
+            {
+                int read = stream.Read(buffer, offset, length - offset);
+                if (read <= 0)
+                    return false;
+                offset += read;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Hands the packets received since the last frame to the listeners (MainFrame calls it every frame).
+        /// </summary>
+        public void Update()
+        {
+            while (true)
+            {
+                PacketMessage message;
+                lock (_Received)
+                {
+                    if (_Received.Count == 0)
+                        return;
+                    message = _Received.Dequeue();
+                }
+                DispatchPacket(message.Header, message.Body);
+            }
+        }
+        #endregion
 
         #region Listener
         public void AddListener(IMessageListener listener)
@@ -147,8 +253,16 @@ namespace NetworkCommon
         /// </summary>
         private void WritePacket(byte[] data)
         {
-            // The TCP connection comes in a later issue: it writes data here.
-            Debug.LogError(string.Format("SendPacket : no connection to write {0} bytes", data.Length));
+            try
+            {
+                lock (_Stream)
+                    _Stream.Write(data, 0, data.Length);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("SendPacket failed : " + e.Message);
+                Disconnect();
+            }
         }
         #endregion
 

@@ -14,10 +14,19 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 60f;
 
+        // While this answers true (the game talks to a server), frames keep pace with real time.
+        public static Func<bool> RealTime;
+
         public static void Frames(float seconds)
         {
             int n = Math.Max(1, (int)Math.Round(seconds / FrameTime));
-            for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.RunFrame(FrameTime);
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < n && !Engine.QuitRequested; i++)
+            {
+                Engine.RunFrame(FrameTime);
+                int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0 && RealTime != null && RealTime()) System.Threading.Thread.Sleep(ahead);
+            }
         }
 
         // "PATH#N" is the N-th active object at PATH, in the order of the screen dump.
