@@ -17,6 +17,9 @@ public class EndingScript : UISingleBase
 	public void OpenUI ()
 	{
 		base.OpenUI();
+		// 지난번에 보던 페이지는 닫고 처음부터
+		foreach (GameObject page in ending)
+			page.SetActive(false);
 		StartCoroutine("ShowEnding");	
 	}
 

@@ -85,14 +85,14 @@ public class MainMenu_Option : UISingleBase
     // 언어 설정
     public void ResetLanguage()
     {
-        KoreanButton.isOn = (!PlayerPrefs.GetString(Language).Equals(LANGUAGE_KOREA) ? false : true);
-        EnglishButton.isOn = (!PlayerPrefs.GetString(Language).Equals(LANGUAGE_ENGLISH) ? false : true);
+        KoreanButton.isOn = (!PlayerPrefs.GetString(Language, LANGUAGE_KOREA).Equals(LANGUAGE_KOREA) ? false : true);
+        EnglishButton.isOn = (!PlayerPrefs.GetString(Language, LANGUAGE_KOREA).Equals(LANGUAGE_ENGLISH) ? false : true);
     }
 
     // 언어 설정 / 변경
     public void SetLanguage(string lang)
     {
-        if (PlayerPrefs.GetString(Language) != lang)
+        if (PlayerPrefs.GetString(Language, LANGUAGE_KOREA) != lang)
         {
             Singleton<UIMng>.Instance.FindUI<MainMenu_Language>().OpenUI();
         }
@@ -110,12 +110,17 @@ public class MainMenu_Option : UISingleBase
     // 배경음 끄고/ 켜기
     public void ShowBGM()
     {
+        // OpenUI 가 저장된 값으로 토글을 맞출 때는 바꾸지 않는다
+        if (SoundButton_1.isOn == (PlayerPrefs.GetInt(SoundManager.Instance.isMuteBGM, 0) == 0))
+            return;
         SoundManager.Instance.SetMuteBGM();
     }
 
     // 효과음 끄고/ 켜기
     public void ShowEffect()
     {
+        if (SoundButton_2.isOn == (PlayerPrefs.GetInt(SoundManager.Instance.isMuteEffect, 0) == 0))
+            return;
         SoundManager.Instance.SetMuteEffect();
     }
 
@@ -164,7 +169,7 @@ public class MainMenu_Option : UISingleBase
 
     private string EscapeURL(string url)
     {
-        return url;
+        return System.Uri.EscapeDataString(url);
     }
 
 	public void EnterClause()

@@ -81,7 +81,7 @@ namespace UnityEngine
             return !Engine.QuitRequested;
         }
 
-        // Every active UI object with its text, toggle and interactable state.
+        // Every active UI object with its text, toggle and interactable state, and every sound source with what it plays.
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
@@ -108,6 +108,7 @@ namespace UnityEngine
             Toggle toggle = g.GetComponent<Toggle>();
             Button button = g.GetComponent<Button>();
             Image image = g.GetComponent<Image>();
+            AudioSource audio = g.GetComponent<AudioSource>();
             if (text != null && text.enabled) sb.Append(" \"").Append((text.text ?? "").Replace("\n", "\\n")).Append('"');
             if (input != null) sb.Append(" [input \"").Append(input.text).Append("\"]");
             if (dropdown != null) sb.Append(" [dropdown \"").Append(dropdown.options.Count > dropdown.value ? dropdown.options[dropdown.value].text : "").Append("\"]");
@@ -117,6 +118,8 @@ namespace UnityEngine
             if (s != null && (!s.enabled || !s.IsInteractable())) sb.Append(" [not interactable]");
             if (image != null && image.enabled)
                 sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]");
+            if (audio != null && audio.enabled)
+                sb.Append(" [audio").Append(audio.clip != null ? " " + audio.clip.name : "").Append(audio.isPlaying ? " playing" : "").Append(audio.mute ? " muted" : "").Append(']');
             return sb.Length == 0 ? null : sb.ToString();
         }
     }
