@@ -23,11 +23,23 @@ public class GameFrame : MonoBehaviour
     void Awake()
     {
         Instance = this;
+
+        MatchingTF matching = Singleton<TFMng>.Instance.GetTF<MatchingTF>();
+        Debug.Log(string.Format("GameScene: stage {0}, enemy {1}, scenario {2}", matching.stageTableID, matching.actorTableID, NetworkCommon.SessionManager.Instance.IsScenario));
     }
 
     void OnDestroy()
     {
         Instance = null;
+    }
+
+    // 게임 중 시나리오(아웃트로)가 부른다. 전투 연출과 함께 전투 이슈에서 채운다.
+    public void SetRenderSetting(int stageTableID)
+    {
+    }
+
+    public void ShowBattleEndAction()
+    {
     }
 
     // 타이밍 등급 평균에 따른 보상 배율 (Gameover_Single_HudUI.GetRank 와 같은 구간)

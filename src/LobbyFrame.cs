@@ -41,6 +41,17 @@ public class LobbyFrame : MonoBehaviour
             Singleton<UIMng>.Instance.CreateUI(ui);
 
         selectChatacter = new GameObject("LobbySelectCharacter").AddComponent<LobbySelectCharacter>();
+
+        // 로비 카메라와 시나리오 배경 카메라 (MainMenu_ScenarioUI 가 바꿔 켠다)
+        CreateCamera("Main Camera", true);
+        CreateCamera("Scene_Camera", false);
+    }
+
+    private void CreateCamera(string cameraName, bool on)
+    {
+        GameObject go = new GameObject(cameraName);
+        go.AddComponent<Camera>().enabled = on;
+        go.AddComponent<AudioListener>().enabled = on;
     }
 
     void Start()
@@ -54,6 +65,13 @@ public class LobbyFrame : MonoBehaviour
         Singleton<UIMng>.Instance.Finalization();
 
         Instance = null;
+    }
+
+    // 시나리오 배경은 스테이지가 속한 장(chapter)의 스카이박스로 그린다
+    public void SetRenderSetting(int stageTableID)
+    {
+        MatchingTF.StageSceneID scene = (MatchingTF.StageSceneID)(stageTableID / 100 - 1);
+        RenderSettings.skybox = Resources.Load<Material>("Skybox/" + scene);
     }
 
     public IEnumerator StartGameScene()

@@ -1,6 +1,10 @@
 /// <summary>
 /// Story scripts (Korean), first play. Keyed by page (1..n); each column is one script,
 /// named by THStageTable.intro / outro; an empty cell ends the script.
+/// A page (MainMenu_ScenarioUI.ShowScenario) is e.g. "L1_0_1_0.5]C]R13_0_3_0.5]T1@-text": the left, centre and right actors
+/// (id_kind_event_time[_flip]; the letter alone hides the place), T and the speaker's id (title 200000 + id; "?" after it
+/// shows "???"), then the text; or "EndScenario" / "Pass".
+/// MainMenu_ScenarioUI reads pages 1..n-1, so the last row of each table stays empty.
 /// </summary>
 public class THScenarioTable : ITableHeader<int>
 {

@@ -81,7 +81,7 @@ namespace UnityEngine
             return !Engine.QuitRequested;
         }
 
-        // Every active UI object with its text, toggle and interactable state.
+        // Every active UI object with its text, toggle and interactable state (and an image's sprite).
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
@@ -116,7 +116,8 @@ namespace UnityEngine
             Selectable s = g.GetComponent<Selectable>();
             if (s != null && (!s.enabled || !s.IsInteractable())) sb.Append(" [not interactable]");
             if (image != null && image.enabled)
-                sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]");
+                sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]")
+                    .Append(image.sprite != null ? " " + image.sprite.name : "");
             return sb.Length == 0 ? null : sb.ToString();
         }
     }

@@ -13,6 +13,13 @@ namespace UnityEngine
         public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
     }
 
+    public class AudioListener : Behaviour { }
+
+    public static class RenderSettings
+    {
+        public static Material skybox;
+    }
+
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
