@@ -90,7 +90,7 @@ namespace UnityEngine
             return !Engine.QuitRequested;
         }
 
-        // Every active UI object with its text, toggle and interactable state, and every sound source with what it plays.
+        // Every active UI object with its text, toggle and interactable state (and an image's sprite), and every sound source with what it plays.
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
@@ -126,7 +126,8 @@ namespace UnityEngine
             Selectable s = g.GetComponent<Selectable>();
             if (s != null && (!s.enabled || !s.IsInteractable())) sb.Append(" [not interactable]");
             if (image != null && image.enabled)
-                sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]");
+                sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]")
+                    .Append(image.sprite != null ? " " + image.sprite.name : "");
             if (audio != null && audio.enabled)
                 sb.Append(" [audio").Append(audio.clip != null ? " " + audio.clip.name : "").Append(audio.isPlaying ? " playing" : "").Append(audio.mute ? " muted" : "").Append(']');
             return sb.Length == 0 ? null : sb.ToString();
