@@ -26,10 +26,21 @@ public class GameFrame : MonoBehaviour
 
         MatchingTF matching = Singleton<TFMng>.Instance.GetTF<MatchingTF>();
         Debug.Log(string.Format("GameScene: stage {0}, enemy {1}, scenario {2}", matching.stageTableID, matching.actorTableID, NetworkCommon.SessionManager.Instance.IsScenario));
+
+        Singleton<UIMng>.Instance.Initialization();
+        Singleton<UIMng>.Instance.CreateUI<OrderDecisionUI>(false);
+    }
+
+    void Start()
+    {
+        // 대전: 양쪽이 씬에 들어오면 선공 결정
+        if (Singleton<TFMng>.Instance.GetTF<MatchingTF>().matchingStatus == MatchingTF.MatchingStatus.StartMatching)
+            Singleton<TFMng>.Instance.GetTF<MatchingTF>().RequestReadyEnter();
     }
 
     void OnDestroy()
     {
+        Singleton<UIMng>.Instance.Finalization();
         Instance = null;
     }
 

@@ -128,6 +128,8 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
             percent = InUserInfo.percent,
             battleGauntletInfo = InUserInfo.battleGauntletInfo
         });
+
+        UIMng.Instance.FindUI<MainMenu_searchUI>().BeginCountdown();
 	}
     //Test
     public void InitListUserInfo()
@@ -265,6 +267,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
     void OnRecvBattleStart()
     {
         matchingStatus = MatchingStatus.StartMatching;
+        LobbyFrame.Instance.StartCoroutine("StartGameScene");
     }
 
     public void RequestReadyEnter()
@@ -283,6 +286,9 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
 
         user.beginOrderValue = beginOrderValue;
         user.readyEnter = true;
+
+        if (listUserInfo.TrueForAll((p) => p.readyEnter))
+            UIMng.Instance.FindUI<OrderDecisionUI>().OpenUI();
     }
 
     public void RequestOrderDecision(float value)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
+using System.Threading;
 using NetworkCommon;
 
 namespace GameServer
@@ -14,6 +15,8 @@ namespace GameServer
         readonly TcpClient client;
         readonly NetworkStream stream;
         User user;
+        Pack_ReqReadyGame ready;
+        ClientSession opponent;
 
         public MessageListener Listener { get; private set; }
 
@@ -39,12 +42,28 @@ namespace GameServer
 
                     PacketMessage message = new PacketMessage(data, 0, data.Length);
                     lock (world)
-                        Listener.Invoke(message.Header, message.Body);
+                    {
+                        // relayed packets go as they are to the other player
+                        if (((eCommand)message.Header.Cmd).ToString().StartsWith("RelayPacket"))
+                        {
+                            if (opponent != null)
+                                opponent.Write(data);
+                        }
+                        else
+                        {
+                            Listener.Invoke(message.Header, message.Body);
+                        }
+                    }
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine("Client closed: " + e.Message);
+            }
+            lock (world)
+            {
+                if (world.waiting == this)
+                    world.waiting = null;
             }
             Listener.Finalization();
             client.Close();
@@ -69,7 +88,13 @@ namespace GameServer
             Buffer.BlockCopy(BitConverter.GetBytes((short)cmd), 0, data, 0, 2);
             Buffer.BlockCopy(BitConverter.GetBytes((short)body.Length), 0, data, 3, 2);
             Buffer.BlockCopy(body, 0, data, NetworkDefines.HeaderSize, body.Length);
-            stream.Write(data, 0, data.Length);
+            Write(data);
+        }
+
+        void Write(byte[] data)
+        {
+            lock (stream)
+                stream.Write(data, 0, data.Length);
         }
 
         StoneInfo FindStone(long uniqueID)
@@ -216,6 +241,85 @@ namespace GameServer
                     pack.stone = AddStone(rewardStone, false);
             }
             Send(eCommand.AckClearMap, pack);
+        }
+    
+        [ProtocolMethod(eCommand.ReqRankInfo, eMethodSequence.First)]
+        void OnReqRankInfo(long nId)
+        {
+            List<User> ranking = world.Ranking();
+            Pack_RankingInfo pack = new Pack_RankingInfo();
+            pack.ranklist = ranking.Take(7).Select((u, i) => new RankingInfo
+            {
+                nId = u.info.nId, rn = i + 1, rank = i + 1, name = u.info.name,
+                actorTableID = u.info.actorTableID, point = u.point, win = u.win, lose = u.lose
+            }).ToArray();
+            pack.myRank = ranking.IndexOf(user) + 1;
+            pack.myPoint = user.point;
+            pack.myWin = user.win;
+            pack.myLose = user.lose;
+            Send(eCommand.AckRankInfo, pack);
+        }
+
+        [ProtocolMethod(eCommand.ReqGetPlayerInfo, eMethodSequence.First)]
+        void OnReqGetPlayerInfo(long nId)
+        {
+            User player = world.FindUser(nId);
+            Pack_PlayerInfo pack = new Pack_PlayerInfo();
+            pack.stones = player == null ? new StoneInfo[0] : player.stones.Where(s => s.equipGauntletID != 0).ToArray();
+            Send(eCommand.AckGetPlayerInfo, pack);
+        }
+
+        // Two players ready make a match: each hears of the other (GameInUser), and the battle starts
+        // once both have had the time to see the match.
+        [ProtocolMethod(eCommand.ReqReadyGame, eMethodSequence.First)]
+        void OnReqReadyGame(Pack_ReqReadyGame pack)
+        {
+            ready = pack;
+            opponent = null;
+            Send(eCommand.AckReadyGame);
+
+            ClientSession other = world.waiting;
+            if (other == null || other == this)
+            {
+                world.waiting = this;
+                return;
+            }
+            world.waiting = null;
+            opponent = other;
+            other.opponent = this;
+            byte map = (byte)(world.random.Next(2) + 1);
+            Send(eCommand.GameInUser, other.InUserInfo(map));
+            other.Send(eCommand.GameInUser, InUserInfo(map));
+            new Timer(state =>
+            {
+                lock (world)
+                {
+                    Send(eCommand.BattleStart);
+                    other.Send(eCommand.BattleStart);
+                }
+            }, null, 7000, Timeout.Infinite);
+        }
+
+        Pack_GameInUserInfo InUserInfo(byte map)
+        {
+            Pack_GameInUserInfo info = new Pack_GameInUserInfo();
+            info.map = map;
+            info.actorTableID = ready.actorTableID;
+            info.rank = ready.rank;
+            info.point = ready.point;
+            info.percent = ready.percent;
+            info.battleGauntletInfo = ready.battleGauntletInfo;
+            info.nId = user.info.nId.ToString();
+            info.userName = user.info.name;
+            return info;
+        }
+
+        [ProtocolMethod(eCommand.ReqReadyCancel, eMethodSequence.First)]
+        void OnReqReadyCancel()
+        {
+            if (world.waiting == this)
+                world.waiting = null;
+            Send(eCommand.AckReadyCancel);
         }
     }
 }

@@ -9,6 +9,9 @@ namespace GameServer
     public class User
     {
         public string password;
+        public int point;
+        public int win;
+        public int lose;
         public UserInfo info = new UserInfo();
         public List<GauntletInfo> gauntlets = new List<GauntletInfo>();
         public List<StoneInfo> stones = new List<StoneInfo>();
@@ -17,6 +20,9 @@ namespace GameServer
     public class World
     {
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
+
+        // The one player waiting for an opponent, if any.
+        public ClientSession waiting;
         long nextId = 1000;
 
         // Stone ids in table order: a draw picks one of the first stoneCount the client names.
@@ -33,6 +39,17 @@ namespace GameServer
         public long NewId()
         {
             return ++nextId;
+        }
+
+        public User FindUser(long nId)
+        {
+            return users.Values.FirstOrDefault(u => u.info.nId == nId);
+        }
+
+        // Best points first, then the earliest user.
+        public List<User> Ranking()
+        {
+            return users.Values.OrderByDescending(u => u.point).ThenBy(u => u.info.nId).ToList();
         }
 
         // The user of that name; a new name makes a new user with a new game. Null for a wrong password.
