@@ -2,11 +2,12 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("GameServer")]
     public class NetworkTests
     {
         const string Top = "Canvas/MainMenu_TopCategoryUI/";
 
-        static GameHost Login(string name, string password)
+        public static GameHost Login(string name, string password)
         {
             GameHost game = new GameHost();
             SinglePlay.AcceptPolicy(game);
