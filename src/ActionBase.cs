@@ -481,7 +481,7 @@ public class ActionBase : MonoBehaviourEx
         }
     }
 
-    public ActionSignal GetSignal(int elementIndex, string signalName, int index)
+    public ActionSignal GetSignal(int elementIndex, string signalName, int index = 0)
     {
         if (null == listActionElement)
         {

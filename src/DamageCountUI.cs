@@ -105,9 +105,9 @@ public class DamageCountUI : UIMultiBase
 
         parentPos = parentObj.transform.position;
 
-        Vector3 pos = Camera.main.WorldToScreenPoint(parentPos + Vector3.up * (posion ? 1.8f : 1.5f));
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(parentPos + Vector3.up * (posion ? 1.8f : 1.5f));
 
-        transform.position = ((!recorvery && !gold) || Igrh) ? pos : pos * 0.5f;
+        transform.position = ((!recorvery && !gold) || Igrh) ? screenPos : screenPos * 0.5f;
 
         textLabel.color = GetColor(color);
     }

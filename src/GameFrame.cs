@@ -1,19 +1,71 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityStandardAssets.ImageEffects;
 
 /// <summary>
 /// 게임(전투) 씬의 프레임.
 /// </summary>
 public class GameFrame : MonoBehaviour
 {
+    // 캐릭터 (값은 THActorTable id)
     public enum EnamyCharacter
     {
+        Dovermann = 1,
+        Zantino = 2,
+        Festival_Wiseman = 3,
+        New_Festival_Wizard = 3,
+        Igrh = 4,
+        Dog_AI = 101,
+        Ravera_AI = 102,
+        Wolf_AI = 103,
     }
 
-    public EnamyCharacter allyCharacter;
-    public EnamyCharacter enamyCharacter;
+    public enum BattleState
+    {
+        None,
+        Attack,
+        Defence,
+        WinResult,
+        LoseResult,
+        DrawResult,
+    }
+
+    // 전투 HUD (씬 대신 여기서 만든다)
+    private string[] battleUIs = new string[]
+    {
+        "BattleMainHudUI", "SkillMainHudUI", "TimingResultUI", "BattleStateAlarmUI",
+    };
+
+    public EnamyCharacter allyCharacter = EnamyCharacter.Dovermann;
+    public EnamyCharacter enamyCharacter = EnamyCharacter.Dog_AI;
 
     // 0 = Miss, 1 = Bad, 2 = Good, 3 = Perfect
     public int[] battleTimingClass = new int[4];
+
+    public PlayMakerFSM pmFsm;
+    public SFActor activeAlly;
+    public SFActor activeEnemy;
+    public BattleState battleState { get; private set; }
+    public float remainTime;
+
+    public float maxAttackValue;
+    public float maxDefenceValue;
+    public float HitFreezeTime;
+    public float FreezeColorRed;
+    public float FreezeColorGreen;
+    public float FreezeColorBlue;
+    public int quality;
+
+    public bool singlePlay;
+    public bool defenceGuide;
+    public bool tutorialClear;
+    public bool tutorialInput;
+
+    // 페이즈별로 발동할 수 있는 액티브 스킬 (MASkillBase.ActiveSkill)
+    public List<int> listAttackSkill = new List<int>() { 1000, 1001, 1002, 1005, 1006, 1007 };
+    public List<int> listDefenceSkill = new List<int>() { 1003, 1004, 1008 };
 
     public static GameFrame Instance
     {
@@ -26,11 +78,246 @@ public class GameFrame : MonoBehaviour
 
         MatchingTF matching = Singleton<TFMng>.Instance.GetTF<MatchingTF>();
         Debug.Log(string.Format("GameScene: stage {0}, enemy {1}, scenario {2}", matching.stageTableID, matching.actorTableID, NetworkCommon.SessionManager.Instance.IsScenario));
+
+        pmFsm = gameObject.AddComponent<PlayMakerFSM>();
+        battleTimingClass = new int[4];
+        battleState = BattleState.None;
+
+        singlePlay = !NetworkCommon.SessionManager.Instance.IsConnected();
+        UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
+        defenceGuide = userInfoTF.showDefenceGuide;
+        // 튜토리얼 안내(TutorialGuide)가 없는 전투는 튜토리얼을 거치지 않는다
+        tutorialClear = userInfoTF.userInfo.tutorialClear || Resources.Load<GameObject>("UI/TutorialGuide") == null;
+        quality = QualitySettings.GetQualityLevel();
+
+        remainTime = GetSetting("battleTime");
+        maxAttackValue = GetSetting("maxAttackValue");
+        maxDefenceValue = GetSetting("maxDefenceValue");
+        HitFreezeTime = GetSetting("hitFreezeTime");
+        FreezeColorRed = GetSetting("freezeColorRed");
+        FreezeColorGreen = GetSetting("freezeColorGreen");
+        FreezeColorBlue = GetSetting("freezeColorBlue");
+
+        Singleton<UIMng>.Instance.Initialization();
+        foreach (string ui in battleUIs)
+            Singleton<UIMng>.Instance.CreateUI(ui);
+
+        // 싱글 플레이는 스테이지의 적과, 대전은 서버가 보낸 상대와 싸운다
+        if (singlePlay)
+            matching.Initialize(true);
+
+        foreach (MatchingTF.UserInfo info in matching.listUserInfo)
+        {
+            if (info.team == MatchingTF.Team.Ally)
+                activeAlly = CreateFighter(info, true);
+            else
+                activeEnemy = CreateFighter(info, singlePlay);
+        }
+
+        Singleton<UIMng>.Instance.FindUI<SkillMainHudUI>().inputController = SundriesFunc.GetComponent<MAInputController>(activeAlly.gameObject);
+        activeAlly.targetActor = activeEnemy;
+        activeEnemy.targetActor = activeAlly;
+
+        CreateCamera();
+
+        activeAlly.gameObject.SetActive(true);
+        activeEnemy.gameObject.SetActive(true);
+    }
+
+    void Start()
+    {
+        GCamera.main.SetActive<GBattleCamera>(GCamera.ActiveCameraEffect.None, 0f);
+        Singleton<UIMng>.Instance.FindUI<BattleMainHudUI>().OpenUI();
+        Singleton<UIMng>.Instance.FindUI<SkillMainHudUI>().OpenUI();
+        FadeInOutUI.FadeIn();
+
+        StartCoroutine("StartBattle");
     }
 
     void OnDestroy()
     {
+        Singleton<UIMng>.Instance.Finalization();
+
         Instance = null;
+    }
+
+    void Update()
+    {
+        if (battleState != BattleState.Attack && battleState != BattleState.Defence)
+            return;
+
+        if (activeEnemy.stateBase.hp <= 0f)
+        {
+            ChangeBattleState(BattleState.WinResult);
+            return;
+        }
+        if (activeAlly.stateBase.hp <= 0f)
+        {
+            ChangeBattleState(BattleState.LoseResult);
+            return;
+        }
+
+        remainTime = Mathf.Max(0f, remainTime - Time.deltaTime);
+        if (remainTime <= 0f)
+        {
+            // 시간이 다 되면 남은 체력 비율로 가린다
+            float ally = activeAlly.stateBase.hp / activeAlly.stateBase.maxHp;
+            float enemy = activeEnemy.stateBase.hp / activeEnemy.stateBase.maxHp;
+            ChangeBattleState(ally > enemy ? BattleState.WinResult : (ally < enemy ? BattleState.LoseResult : BattleState.DrawResult));
+            return;
+        }
+
+        // 공격하는 쪽이 기력이 떨어지고 두 캐릭터의 행동이 끝나면 공수 교대
+        SFActor attacker = (battleState == BattleState.Attack) ? activeAlly : activeEnemy;
+        if (attacker.stateBase.stamina < 20f && activeAlly.GetCurrentAction() == "Idle" && activeEnemy.GetCurrentAction() == "Idle"
+            && !Singleton<UIMng>.Instance.FindUI<BattleStateAlarmUI>().isActiveAndEnabled)
+        {
+            ChangeBattleState(battleState == BattleState.Attack ? BattleState.Defence : BattleState.Attack);
+        }
+    }
+
+    private float GetSetting(string key)
+    {
+        THGlobalSettingTable setting = Singleton<GTableMng>.Instance.Key2Item<string, THGlobalSettingTable>(key);
+        return (setting == null) ? 0f : setting.value;
+    }
+
+    private SFActor CreateFighter(MatchingTF.UserInfo info, bool local)
+    {
+        bool ally = (info.team == MatchingTF.Team.Ally);
+
+        // 컴포넌트를 다 붙인 뒤 켜야 Awake 에서 서로를 찾는다
+        GameObject go = new GameObject(ally ? "Ally" : "Enemy");
+        go.SetActive(false);
+        go.AddComponent<TraceLine>();
+        go.AddComponent<MBActionBase>();
+        go.AddComponent<MBAniBase>();
+        go.AddComponent<RootMotionBase>();
+        go.AddComponent<MAState>();
+        go.AddComponent<MABipedalism>().traceDirection = ally ? MAMovementBase.TraceDirection.Forward : MAMovementBase.TraceDirection.Backward;
+
+        SFActor actor;
+        if (ally)
+        {
+            go.AddComponent<MAInputController>();
+            actor = go.AddComponent<SFLocalActor>();
+        }
+        else
+        {
+            go.AddComponent<MAAIController>();
+            actor = go.AddComponent<SFActor>();
+        }
+
+        actor.actorTableID = info.actorTableID;
+        actor.battleGauntletInfo = info.battleGauntletInfo;
+        actor.isAlly = ally;
+        actor.isLocalActor = local;
+        actor.nId = info.nID;
+        actor.userName = info.userName;
+        actor.inputTouchValueRatio = 1f;
+        actor.CreateActor(info.actorTableID, ally);
+
+        go.transform.position = new Vector3(ally ? -1f : 1f, 0f, 0f);
+        go.transform.forward = ally ? Vector3.right : Vector3.left;
+        return actor;
+    }
+
+    private void CreateCamera()
+    {
+        GameObject go = new GameObject("Main Camera");
+        go.SetActive(false);
+        go.AddComponent<Camera>();
+        go.AddComponent<AudioListener>();
+        go.AddComponent<MotionBlur>().enabled = false;
+
+        GCamera camera = go.AddComponent<GCamera>();
+        camera.curves = go.AddComponent<ColorCorrectionCurves>();
+        camera.grayScale = go.AddComponent<Grayscale>();
+        camera.grayScale.enabled = false;
+        camera.finishPosition = new List<Vector3>();
+        camera.finishRotation = new List<Vector3>();
+
+        go.AddComponent<GBattleCamera>().attachActor = activeAlly;
+        go.SetActive(true);
+    }
+
+    IEnumerator StartBattle()
+    {
+        ShowAllyIntro();
+        yield return new WaitForSeconds(1f);
+
+        ShowEnemyIntro();
+        yield return new WaitForSeconds(1f);
+
+        ChangeBattleState(BattleState.Attack);
+    }
+
+    public void ShowAllyIntro()
+    {
+        Singleton<UIMng>.Instance.CreateUI<CharacterNameUI>(true).OpenUI(true);
+    }
+
+    public void ShowEnemyIntro()
+    {
+        Singleton<UIMng>.Instance.CreateUI<CharacterNameUI>(true).OpenUI(false);
+    }
+
+    /// <summary>
+    /// 전투 상태 변경. 공격/방어는 두 캐릭터의 상태를 바꾸고 페이즈 알림을 띄운다 (delay 초 뒤).
+    /// </summary>
+    public void ChangeBattleState(BattleState state, bool showAlarm = true, float delay = 0f)
+    {
+        battleState = state;
+
+        if (delay > 0f)
+            StartCoroutine(ApplyBattleState(state, showAlarm, delay));
+        else
+            ApplyBattleState(state, showAlarm);
+    }
+
+    IEnumerator ApplyBattleState(BattleState state, bool showAlarm, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+
+        ApplyBattleState(state, showAlarm);
+    }
+
+    private void ApplyBattleState(BattleState state, bool showAlarm)
+    {
+        switch (state)
+        {
+            case BattleState.Attack:
+            case BattleState.Defence:
+                bool allyAttack = (state == BattleState.Attack);
+                activeAlly.ChangeBattleState(allyAttack ? SFActor.BattleState.Attack : SFActor.BattleState.Defence);
+                activeEnemy.ChangeBattleState(allyAttack ? SFActor.BattleState.Defence : SFActor.BattleState.Attack);
+                if (showAlarm)
+                    Singleton<UIMng>.Instance.FindUI<BattleStateAlarmUI>().OpenUI(state.ToString());
+                break;
+
+            default:
+                activeAlly.ChangeBattleState(SFActor.BattleState.Wait);
+                activeEnemy.ChangeBattleState(SFActor.BattleState.Wait);
+                activeEnemy.EnableAI(false);
+                Debug.Log(string.Format("GameScene: {0}, hp {1:0} / {2:0}", state, activeAlly.stateBase.hp, activeEnemy.stateBase.hp));
+                break;
+        }
+    }
+
+    public void TutorialClear()
+    {
+        tutorialClear = true;
+
+        UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
+        userInfoTF.userInfo.tutorialClear = true;
+    }
+
+    public IEnumerator StartLoadScene(string sceneName)
+    {
+        FadeInOutUI.FadeOut();
+        yield return new WaitForSeconds(0.5f);
+
+        SceneManager.LoadScene(sceneName);
     }
 
     // 게임 중 시나리오(아웃트로)가 부른다. 전투 연출과 함께 전투 이슈에서 채운다.

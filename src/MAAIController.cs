@@ -222,7 +222,7 @@ public class MAAIController : MAControllerBase {
         CheckUseSkillAttack();
 
 		// 開始執行攻擊行為
-		actorBase.CmdAttack(action);
+		actorBase.CmdAttack(action, 1f);
 
 		// 攻擊狀態被使用
 		actorBase.checkHit = false;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HutongGames.PlayMaker;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Collections;
@@ -517,10 +516,10 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
     /// </summary>
     private void UpdateOutline()
     {
-        if (skillBase.skillState != MASkillBase.State.None)
+        if (skillBase.skillState != MASkillBase.SkillState.None)
             return;
 
-        if (targetActor.skillBase.skillState != MASkillBase.State.None)
+        if (targetActor.skillBase.skillState != MASkillBase.SkillState.None)
             return;
 
         if (hasLocalComponent == true)
@@ -556,7 +555,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         {
             ratio = 0f;
         }
-        if (skillBase.skillState != MASkillBase.State.None)
+        if (skillBase.skillState != MASkillBase.SkillState.None)
         {
             ratio = 0f;
         }

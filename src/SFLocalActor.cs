@@ -90,7 +90,7 @@ public class SFLocalActor : SFActor
             }
         }    
 
-        if (skillBase.skillState != MASkillBase.UsedSkill.None)
+        if (skillBase.skillState != MASkillBase.SkillState.None)
         {
             value = 0f;
         }
@@ -262,11 +262,11 @@ public class SFLocalActor : SFActor
         if(stateBase.hp <= 0)
             return false;
 
-        if (skillBase.skillState != MASkillBase.UsedSkill.None)
+        if (skillBase.skillState != MASkillBase.SkillState.None)
             return false;
 
         // 적 플레이어 스킬 사용시 창조 날린다.
-        if (targetActor.skillBase.skillState != MASkillBase.UsedSkill.None)
+        if (targetActor.skillBase.skillState != MASkillBase.SkillState.None)
             return false;
                     
         // 입력 버튼을 누르기 부족한 상태에서는 무시한다.

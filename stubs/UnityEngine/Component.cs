@@ -30,6 +30,8 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
 
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray(); }
+
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }

@@ -78,17 +78,22 @@ namespace UnityEngine
             held.Add(key);
         }
 
-        // A touch the host hands in for the next frame.
-        public static void SetTouch(Vector2 position, bool isDown)
+        // A touch the host hands in for the next frame: a finger already down moves to the position.
+        public static void SetTouch(Vector2 position, bool isDown, int finger = 0)
         {
-            Touch t = new Touch();
+            int i = touchList.FindIndex(x => x.fingerId == finger);
+            Touch t = i >= 0 ? touchList[i] : new Touch();
+            t.fingerId = finger;
+            t.deltaPosition = i >= 0 ? position - t.position : Vector2.zero;
             t.position = position;
-            t.phase = isDown ? TouchPhase.Began : TouchPhase.Ended;
+            t.phase = !isDown ? TouchPhase.Ended : i >= 0 ? TouchPhase.Moved : TouchPhase.Began;
             t.tapCount = 1;
-            touchList.Clear();
-            touchList.Add(t);
+            if (i >= 0) touchList[i] = t;
+            else touchList.Add(t);
             mousePosition = position;
         }
+
+        public static void ResetInputAxes() { down.Clear(); held.Clear(); }
 
         internal static void EndFrame()
         {

@@ -61,7 +61,7 @@ namespace UnityEngine
                 case "touch":
                     {
                         string[] t = line.Trim().Split(' ');
-                        Input.SetTouch(new Vector2(float.Parse(t[1], CultureInfo.InvariantCulture), float.Parse(t[2], CultureInfo.InvariantCulture)), t.Length < 4 || t[3] != "up");
+                        Input.SetTouch(new Vector2(float.Parse(t[1], CultureInfo.InvariantCulture), float.Parse(t[2], CultureInfo.InvariantCulture)), t.Length < 4 || t[3] != "up", t.Length > 4 ? int.Parse(t[4]) : 0);
                         break;
                     }
                 case "click":
@@ -123,6 +123,8 @@ namespace UnityEngine
             if (dropdown != null) sb.Append(" [dropdown \"").Append(dropdown.options.Count > dropdown.value ? dropdown.options[dropdown.value].text : "").Append("\"]");
             if (toggle != null) sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
             if (button != null) sb.Append(" [button]");
+            Scrollbar bar = g.GetComponent<Scrollbar>();
+            if (bar != null) sb.Append(" [bar ").Append(bar.size.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
             Selectable s = g.GetComponent<Selectable>();
             if (s != null && (!s.enabled || !s.IsInteractable())) sb.Append(" [not interactable]");
             if (image != null && image.enabled)

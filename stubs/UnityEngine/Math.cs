@@ -1,5 +1,7 @@
-// Stand-in for Unity's engine: vectors, quaternions, colours, Mathf, Random, Rect, LayerMask.
+// Stand-in for Unity's engine: vectors, quaternions, colours, Mathf, Random, Rect, LayerMask, AnimationCurve.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -354,6 +356,7 @@ namespace UnityEngine
             {
                 case "Default": return 0;
                 case "UI": return 5;
+                case "Actor": return 8;
                 default: return -1;
             }
         }
@@ -363,6 +366,65 @@ namespace UnityEngine
             int mask = 0;
             foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
             return mask;
+        }
+    }
+
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
+        }
+    }
+
+    // Keys evaluated as Unity does: cubic Hermite between neighbouring keys, clamped outside them.
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys = new Keyframe[0];
+
+        public AnimationCurve() { }
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
+
+        public int length { get { return keys.Length; } }
+
+        public int AddKey(Keyframe key)
+        {
+            List<Keyframe> list = keys.ToList();
+            int i = list.FindIndex(k => k.time > key.time);
+            if (i < 0) i = list.Count;
+            list.Insert(i, key);
+            keys = list.ToArray();
+            return i;
+        }
+
+        // The key's tangents become the mean of the slopes to its neighbours (weight 0 in Unity's terms).
+        public void SmoothTangents(int index, float weight)
+        {
+            Keyframe k = keys[index];
+            Keyframe prev = keys[Math.Max(0, index - 1)], next = keys[Math.Min(keys.Length - 1, index + 1)];
+            float inSlope = k.time > prev.time ? (k.value - prev.value) / (k.time - prev.time) : 0f;
+            float outSlope = next.time > k.time ? (next.value - k.value) / (next.time - k.time) : 0f;
+            float t = index == 0 ? outSlope : index == keys.Length - 1 ? inSlope : (inSlope + outSlope) * 0.5f;
+            keys[index].inTangent = keys[index].outTangent = t;
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            if (time >= keys[keys.Length - 1].time) return keys[keys.Length - 1].value;
+            int i = 0;
+            while (keys[i + 1].time < time) i++;
+            Keyframe a = keys[i], b = keys[i + 1];
+            float dt = b.time - a.time, t = (time - a.time) / dt;
+            float t2 = t * t, t3 = t2 * t;
+            return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
         }
     }
 }

@@ -11,6 +11,16 @@ namespace UnityEngine
         public Color backgroundColor = Color.black;
 
         public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
+
+        // Perspective projection on the screen: x, y in pixels, z the distance in front of the camera.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float half = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * local.z;
+            if (half == 0f) half = 1f;
+            float aspect = (float)Screen.width / Screen.height;
+            return new Vector3((local.x / (half * aspect) + 1f) * 0.5f * Screen.width, (local.y / half + 1f) * 0.5f * Screen.height, local.z);
+        }
     }
 
     public class AudioListener : Behaviour { }
@@ -46,9 +56,15 @@ namespace UnityEngine
 
         public bool IsAlive(bool withChildren) { return alive; }
 
+        public bool playOnAwake = true;
+        public float duration = 1f;
+        public float startLifetime = 1f;
+
         public void Play() { alive = true; }
 
         public void Stop() { alive = false; }
+
+        public void Stop(bool withChildren) { alive = false; }
     }
 }
 
@@ -64,9 +80,21 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    // The collider a walking character moves with: Move changes the position.
+    public class CharacterController : Behaviour
+    {
+        public Vector3 center;
+
+        public void Move(Vector3 motion) { transform.position += motion; }
+    }
+
     public class SkinnedMeshRenderer : Renderer { }
 
     public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
+
+    public enum AnimationBlendMode { Blend, Additive }
+
+    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
 
     public class AnimationClip : Object
     {
@@ -84,15 +112,24 @@ namespace UnityEngine
         public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
         public WrapMode wrapMode;
         public bool enabled;
+        public int layer;
+        public AnimationBlendMode blendMode;
+        [System.NonSerialized] public readonly System.Collections.Generic.List<Transform> mixingTransforms = new System.Collections.Generic.List<Transform>();
+
+        public void AddMixingTransform(Transform mix, bool recursive = true) { mixingTransforms.Add(mix); }
     }
 
     // Plays named states over time; a state ends after its clip's length unless it loops.
-    public class Animation : Behaviour
+    public class Animation : Behaviour, System.Collections.IEnumerable
     {
         [System.NonSerialized] readonly System.Collections.Generic.Dictionary<string, AnimationState> states = new System.Collections.Generic.Dictionary<string, AnimationState>();
         [System.NonSerialized] AnimationState playing;
         public AnimationClip clip;
         public WrapMode wrapMode;
+        public bool playAutomatically = true;
+        public AnimationCullingType cullingType;
+
+        public System.Collections.IEnumerator GetEnumerator() { return new System.Collections.Generic.List<AnimationState>(states.Values).GetEnumerator(); }
 
         public AnimationState this[string name]
         {
@@ -137,6 +174,11 @@ namespace UnityEngine
             playing = null;
         }
 
+        public void Stop(string name)
+        {
+            if (playing != null && playing.name == name) Stop();
+        }
+
         public bool IsPlaying(string name) { return playing != null && playing.name == name && playing.enabled; }
 
         public bool isPlaying { get { return playing != null && playing.enabled; } }
@@ -170,7 +212,20 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { parameters[name] = value; }
 
-        public void Play(string stateName) { triggers.Add(stateName); }
+        public void Play(string stateName) { triggers.Add(stateName); Play(Animator.StringToHash(stateName)); }
+
+        [System.NonSerialized] int stateHash;
+
+        public void Play(int stateNameHash) { stateHash = stateNameHash; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { fullPathHash = stateHash }; }
+
+        public static int StringToHash(string name) { return name.GetHashCode(); }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public int fullPathHash;
     }
 
     public static class QualitySettings
