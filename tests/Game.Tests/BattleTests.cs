@@ -1,0 +1,89 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleTests
+    {
+        const string Hud = "Canvas/BattleMainHudUI/";
+        const string Left = "touch 100 300 ";
+
+        // Stage 102 has no intro: picked on the world map, the battle starts at once.
+        static GameHost EnterStage()
+        {
+            string dataDir = GameHost.NewDataDir();
+            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":101,\"actorTableID\":1,\"tutorialClear\":true}]}");
+            GameHost game = SinglePlay.Start(dataDir);
+            game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
+            game.Do("click Canvas/Worldmap_Board/world1/stage102");
+            return game;
+        }
+
+        static string TapLeft(GameHost game, string seconds)
+        {
+            game.Do(Left + "down");
+            game.Do(Left + "up");
+            return game.Do("wait " + seconds);
+        }
+
+        [Fact]
+        public void TheStageBuildsBothFightersWithTheirHudThenTheAttackPhaseBegins()
+        {
+            using (GameHost game = EnterStage())
+            {
+                game.Do("wait 1");
+                string hud = game.Show();
+                Assert.Contains(Hud + "Player1/hpText \"6200\"", hud);
+                Assert.Contains(Hud + "Player1/staminaGauge [bar 1.00]", hud);
+                Assert.Contains(Hud + "Player2/userName \"들개\"", hud);
+                Assert.Contains(Hud + "Player2/hpText \"3000\"", hud);
+                Assert.Contains("CharacterNameUI/ally_text \"user\"", hud);
+
+                game.Do("wait 2");
+                Assert.Contains("BattleStateAlarmUI/phaseLabel \"공격\"", game.Show());
+            }
+        }
+
+        [Fact]
+        public void ATouchStartsAnAttackAndTheNextOneOnTimeIsAPerfectCombo()
+        {
+            using (GameHost game = EnterStage())
+            {
+                game.Do("wait 4");
+                TapLeft(game, "0.63");
+                TapLeft(game, "0.5");
+                string screen = game.Show();
+                Assert.Contains(Hud + "combo/combo_normal_1slot/combo_left [image]", screen);
+                Assert.Contains(Hud + "combo/combo_normal_2slot/combo_left [image]", screen);
+                Assert.Contains("TimingResultUI/massege \"공격 퍼펙트!\"", screen);
+                Assert.DoesNotContain(Hud + "Player1/staminaGauge [bar 1.00]", screen);
+            }
+        }
+
+        [Fact]
+        public void TheEarlierTheNextInputTheWorseItsGrade()
+        {
+            using (GameHost game = EnterStage())
+            {
+                game.Do("wait 4");
+                TapLeft(game, "0.45");
+                TapLeft(game, "0.3");
+                Assert.Contains("TimingResultUI/massege \"공격 배드\"", game.Show());
+            }
+        }
+
+        [Fact]
+        public void WithoutInputTheStaminaRunsOutTheEnemyAttacksUnguardedAndTheTimeLimitEndsInALoss()
+        {
+            using (GameHost game = EnterStage())
+            {
+                game.Do("wait 11");
+                string screen = game.Show();
+                Assert.Contains("BattleStateAlarmUI/phaseLabel \"방어\"", screen);
+
+                string log = game.Do("wait 100");
+                Assert.Contains("GameScene: LoseResult", log);
+                Assert.DoesNotContain(Hud + "Player1/hpText \"6200\"", game.Show());
+            }
+        }
+    }
+}
