@@ -1,86 +1,22 @@
 using UnityEngine;
 
 /// <summary>
-/// Open/close effect of a UI: Play(true, sec) fades it in, Play(false, sec) fades it out (alpha of the
-/// CanvasGroup on the same object, when there is one), over sec seconds of real time. At the end it sends
-/// "OnFinishMethodOpenClose"(forward) to the UI on the same object (UISingleBase / UIMultiBase), which
-/// hides the other UIs on open and deactivates (or gives back) the UI on close.
+/// Open/close effect of a UI that fades it in on open and out on close: the alpha of the CanvasGroup on the
+/// same object, when there is one (see MUOpenCloseBase).
 /// </summary>
-public class MUFadeOpenClose : MonoBehaviour
+public class MUFadeOpenClose : MUOpenCloseBase
 {
     private CanvasGroup canvasGroup;
     private float originAlpha = 1f;
-    private bool originCached = false;
 
-    private bool playing = false;
-    private bool forward = true;
-    private float duration = 0f;
-    private float elapsed = 0f;
-    private float beginOpenness = 1f;
-    private float openness = 1f;                // 0 = transparent, 1 = open
-
-    private void Awake()
+    protected override void CacheOrigin()
     {
-        CacheOrigin();
-    }
-
-    public void Play(bool forward, float sec)
-    {
-        CacheOrigin();
-
-        this.forward = forward;
-        duration = sec;
-        elapsed = 0f;
-        beginOpenness = forward ? 0f : openness;
-        playing = true;
-
-        if (sec <= 0f || !gameObject.activeInHierarchy)
-        {
-            Finish(gameObject.activeInHierarchy);
-            return;
-        }
-
-        Apply(beginOpenness);
-    }
-
-    private void Update()
-    {
-        if (!playing)
-            return;
-
-        elapsed += Time.unscaledDeltaTime;
-        float t = (duration > 0f) ? Mathf.Clamp01(elapsed / duration) : 1f;
-        Apply(Mathf.Lerp(beginOpenness, forward ? 1f : 0f, t));
-
-        if (t >= 1f)
-            Finish(true);
-    }
-
-    private void Finish(bool notify)
-    {
-        playing = false;
-        Apply(forward ? 1f : 0f);
-
-        if (notify)
-            SendMessage("OnFinishMethodOpenClose", forward, SendMessageOptions.DontRequireReceiver);
-
-        // closed and put away: back to the original alpha for whoever shows it next
-        if (!forward && this != null && !gameObject.activeInHierarchy)
-            Apply(1f);
-    }
-
-    private void CacheOrigin()
-    {
-        if (originCached)
-            return;
-
-        originCached = true;
         canvasGroup = GetComponent<CanvasGroup>();
         if (canvasGroup != null)
             originAlpha = canvasGroup.alpha;
     }
 
-    private void Apply(float value)
+    protected override void Apply(float value)
     {
         openness = value;
         if (canvasGroup != null)
