@@ -20,6 +20,7 @@ public class PatchFrame : MonoBehaviour
 		Instance = this;
 
 		Singleton<UIMng>.Instance.Initialization();
+		Singleton<UIMng>.Instance.CreateUI<PatchDownloadUI>(false);
 	}
 
 	void OnDestroy()
@@ -31,6 +32,8 @@ public class PatchFrame : MonoBehaviour
 
 	void Start()
 	{
+		Singleton<ResMng>.Instance.Initialization(ResMng.ResourceAccessType.Dropbox, delegate { Debug.Log("Complete Resource Access"); });
+		StartPatch();
 	}
 
 	void Update()
@@ -72,7 +75,7 @@ public class PatchFrame : MonoBehaviour
 	private IEnumerator BeginDownload( )
 	{
 		string	rootDropboxPath = url;
-		string	baseBundleName = string.Format("{0}/{1}/{1}.", rootDropboxPath, GetPlatformName());
+		string	baseBundleName = string.Format("{0}/{1}/{1}", rootDropboxPath, GetPlatformName());
 
 		WWW		wwwManifest = new WWW(baseBundleName);
 		while(!wwwManifest.isDone)

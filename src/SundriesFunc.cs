@@ -12,6 +12,7 @@ public static class SundriesFunc
     /// <summary>
     /// Loads an asset by its Resources-relative path ("UI/LoginUI", "Effect/rage_effect.prefab", ...).
     /// The extension and a leading "Assets/Resources/" are ignored. Returns null when the asset is missing.
+    /// Once the patch has started ResMng, an asset missing from Resources is looked up in the downloaded bundles.
     /// </summary>
     public static T LoadResource<T>(string path) where T : Object
     {
@@ -26,6 +27,9 @@ public static class SundriesFunc
         assetPath = WithoutExtension(assetPath);
         if (assetPath.Length == 0)
             return null;
+
+        if (Singleton<ResMng>.isInitialized)
+            return Singleton<ResMng>.Instance.Load<T>(assetPath);
 
         return Resources.Load(assetPath, typeof(T)) as T;
     }

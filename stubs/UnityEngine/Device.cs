@@ -104,7 +104,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
+    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, OSXEditor, OSXPlayer, Android, IPhonePlayer, LinuxPlayer }
 
     public enum SystemLanguage { Korean, English, Unknown }
 

@@ -70,17 +70,23 @@ namespace UnityEngine
                 string f = FindFile(path, false);
                 if (f != null) result = new TextAsset(File.ReadAllBytes(f));
             }
-            else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !wantsPrefab && !systemTypeInstance.IsAbstract)
-            {
-                result = (Object)Activator.CreateInstance(systemTypeInstance, true);
-                Sprite sprite = result as Sprite;
-                if (sprite != null) sprite.texture = new Texture2D();
-            }
+            else if (!wantsPrefab)
+                result = Placeholder(systemTypeInstance);
             if (result != null)
             {
                 if (!(result is GameObject) && !(result is Component)) result.name = Path.GetFileName(path);
                 loaded[cacheKey] = result;
             }
+            return result;
+        }
+
+        // Art: a blank object of the type (null for views, components and other types).
+        internal static Object Placeholder(Type type)
+        {
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return null;
+            Object result = (Object)Activator.CreateInstance(type, true);
+            Sprite sprite = result as Sprite;
+            if (sprite != null) sprite.texture = new Texture2D();
             return result;
         }
 

@@ -18,10 +18,11 @@ namespace Game.Tests
 
         public string Output { get { lock (output) return output.ToString(); } }
 
-        public GameHost(string dataDir = null)
+        // args: more command-line arguments for the host, e.g. "--patch URL".
+        public GameHost(string dataDir = null, string args = "")
         {
             DataDir = dataDir ?? NewDataDir();
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " " + args);
             info.WorkingDirectory = AppContext.BaseDirectory;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
