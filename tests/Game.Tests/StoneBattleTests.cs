@@ -1,0 +1,67 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    // Battles with stones in the gauntlet (gauntlet 5: attack +50, defence +25, hp +1000).
+    public class StoneBattleTests
+    {
+        const string P1 = "Canvas/BattleMainHudUI/Player1/";
+        const string Skill = "Canvas/SkillMainHudUI/ignight_gage/";
+
+        // stones: "tableID:slot,..." (slot 99/100: the left/right I-stone); stage 102, the wild dog.
+        static GameHost EnterStage(string stones, int actor = 1)
+        {
+            string dataDir = GameHost.NewDataDir();
+            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":101,\"actorTableID\":" + actor + ",\"tutorialClear\":true}]}");
+            SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":5,\"equipCharacter\":" + actor + "}]}");
+            string json = "";
+            string[] list = stones.Split(',');
+            for (int i = 0; i < list.Length; i++)
+            {
+                string[] s = list[i].Split(':');
+                json += (i > 0 ? "," : "") + "{\"uniqueID\":" + (i + 1) + ",\"tableID\":" + s[0] + ",\"equipGauntletID\":77,\"slot\":" + s[1] + ",\"stack\":1}";
+            }
+            SinglePlay.Save(dataDir, "stoneData.txt", "{\"Stone\":[" + json + "]}");
+            GameHost game = SinglePlay.Start(dataDir);
+            game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
+            game.Do("click Canvas/Worldmap_Board/world1/stage102");
+            game.Do("wait 4");
+            return game;
+        }
+
+        static string Attack(GameHost game, string x = "100")
+        {
+            game.Do("touch " + x + " 300 down");
+            game.Do("touch " + x + " 300 up");
+            game.Do("wait 1.2");
+            return game.Show();
+        }
+
+        [Fact]
+        public void TheStonesAddToTheFighterAndTriggerOnAHit()
+        {
+            // might (+5 attack), momentum (+5 attack on a hit), leeching (+50 hp on a hit), gold (5% of attack)
+            using (GameHost game = EnterStage("101:1,114:2,112:3,116:4"))
+            {
+                string hud = game.Show();
+                Assert.Contains(P1 + "hpText \"7000\"", hud);
+                Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
+                Assert.Contains(P1 + "Player_status/Player_DefStatus/status_back/Text \"75\"", hud);
+
+                // The dog guards at random: a blocked attack triggers nothing, the first hit triggers all three.
+                for (int i = 0; i < 4; i++)
+                {
+                    hud = Attack(game);
+                    if (!hud.Contains(P1 + "stoneEffect"))
+                    {
+                        Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
+                        continue;
+                    }
+                    Assert.Contains(P1 + "stoneEffect \"\\n체력 +50\\n공격력 +5\\n<color=#FEA700ff>골드 +10</color>\"", hud);
+                    Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"210\"", hud);
+                    break;
+                }
+            }
+        }
+    }
+}
