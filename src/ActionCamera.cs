@@ -9,8 +9,20 @@ public class ActionCamera : MonoBehaviour
 
     bool isWin;
 
+    string skillClip;       // 재생 중인 스킬 컷신 클립
+
     void Start()
     {}
+
+    // 스킬 컷신 클립이 끝나면 컷신을 마친다 (클립 끝의 애니메이션 이벤트)
+    void Update()
+    {
+        if (skillClip != null && !animation.IsPlaying(skillClip))
+        {
+            skillClip = null;
+            CameraActionFinish();
+        }
+    }
 
 
     public void CameraActionFinish()
@@ -136,6 +148,7 @@ public class ActionCamera : MonoBehaviour
                 }
             }
             animation.Play(skillName);
+            skillClip = skillName;
         }
         catch (Exception)
         {

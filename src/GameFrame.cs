@@ -218,6 +218,7 @@ public class GameFrame : MonoBehaviour
         actor.nId = info.nID;
         actor.userName = info.userName;
         actor.inputTouchValueRatio = 1f;
+        actor.SkillCamera = Resources.Load<GameObject>("Camera/ActionCamera");
         actor.CreateActor(info.actorTableID, ally);
 
         go.transform.position = new Vector3(ally ? -1f : 1f, 0f, 0f);

@@ -249,8 +249,8 @@ public class SkillMainHudUI : UISingleBase
         if (actorBase.battleState == SFActor.BattleState.Attack && actorBase.stateBase.stamina < 20f) return;
         if (inputController.doTap)
             return;
-        inputController.OnTouchDown(Input.GetTouch(0), true);
-        inputController.OnTouchUp(Input.GetTouch(0));
+        inputController.OnTouchDown(SkillButtonTouch(true), true);
+        inputController.OnTouchUp(SkillButtonTouch(true));
         if (!GameFrame.Instance.tutorialClear)
         {
             if (!GameFrame.Instance.tutorialInput)
@@ -264,6 +264,14 @@ public class SkillMainHudUI : UISingleBase
             activeSkillLeft = true;
     }
 
+    // 버튼을 누른 손가락 (터치가 없으면 버튼 쪽 화면 아래 구석)
+    Touch SkillButtonTouch(bool left)
+    {
+        Touch touch = Input.touchCount > 0 ? Input.GetTouch(0) : new Touch();
+        touch.position = left ? Vector2.zero : new Vector2(Screen.width, 0f);
+        return touch;
+    }
+
     public void ExitLeftButton()
     {
         if (!actorBase.showSkill)
@@ -275,8 +283,8 @@ public class SkillMainHudUI : UISingleBase
         if (actorBase.battleState == SFActor.BattleState.Attack && actorBase.stateBase.stamina < 20f) return;
         if (inputController.doTap)
             return;
-        inputController.OnTouchDown(Input.GetTouch(0), true);
-        inputController.OnTouchUp(Input.GetTouch(0));
+        inputController.OnTouchDown(SkillButtonTouch(false), true);
+        inputController.OnTouchUp(SkillButtonTouch(false));
         if (!GameFrame.Instance.tutorialClear)
         {
             if (!GameFrame.Instance.tutorialInput)
