@@ -94,5 +94,18 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ZantinosPassiveRaisesAttackAndDefenceByATenthWhenTheBattleBegins()
+        {
+            // Zantino: attack 180 + 50 + 5, defence 40 + 25; the passive adds 10% at the attack phase
+            using (GameHost game = EnterStage("101:1", 2))
+            {
+                string hud = game.Show();
+                Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"258\"", hud);
+                Assert.Contains(P1 + "Player_status/Player_DefStatus/status_back/Text \"71.5\"", hud);
+                Assert.Contains(P1 + "hpText \"6500\"", hud);
+            }
+        }
     }
 }
