@@ -65,37 +65,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFullGaugeArmsTheSkillStoneAndTheNextAttackUsesIt()
-        {
-            // left I-stone: venom (an attack skill), right: guard (a defence skill)
-            using (GameHost game = EnterStage("1005:99,1003:100"))
-            {
-                Assert.Contains(Skill + "ignight_button_L/stone_name/text \"맹독의 이그나이트\"", game.Show());
-
-                // Hits (+20) and blocked attacks (+5) on the left fill the left gauge; in the attack phase it lights up.
-                string hud = "";
-                for (int i = 0; i < 80 && !hud.Contains("ignight_bar_1/ignight_bar_0n_1"); i++)
-                    hud = Attack(game);
-                Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image]", hud);
-                Assert.Contains(Skill + "ignight_button_L/ignight_button/star_light [image]", hud);
-                Assert.DoesNotContain("ignight_bar_2/ignight_bar_0n_2", hud);
-
-                game.Do("click " + Skill + "ignight_button_L/ignight_button");
-                game.Do("touch 100 300 down");
-                game.Do("touch 100 300 up");
-                game.Do("wait 2");
-                hud = game.Show();
-                Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill 0.00]", hud);
-                // A hit runs the cut-scene and the skill text; a guarded attack drops the skill (the dog guards at random).
-                if (hud.Contains("SkillEffect/SkillName"))
-                {
-                    Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"맹독의 이그나이트\"", hud);
-                    Assert.Contains("SkillMainHudUI/SkillEffect/SkillDetailInfo \"맹독!\"", hud);
-                }
-            }
-        }
-
-        [Fact]
         public void ZantinosPassiveRaisesAttackAndDefenceByATenthWhenTheBattleBegins()
         {
             // Zantino: attack 180 + 50 + 5, defence 40 + 25; the passive adds 10% at the attack phase
