@@ -86,8 +86,8 @@ public class GameFrame : MonoBehaviour
         singlePlay = !NetworkCommon.SessionManager.Instance.IsConnected();
         UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
         defenceGuide = userInfoTF.showDefenceGuide;
-        // 튜토리얼 안내(TutorialGuide)가 없는 전투는 튜토리얼을 거치지 않는다
-        tutorialClear = userInfoTF.userInfo.tutorialClear || Resources.Load<GameObject>("UI/TutorialGuide") == null;
+        // 튜토리얼은 싱글 플레이 전투에서만 (대전 상대는 튜토리얼을 따르지 않는다)
+        tutorialClear = userInfoTF.userInfo.tutorialClear || !singlePlay;
         quality = QualitySettings.GetQualityLevel();
 
         remainTime = GetSetting("battleTime");
@@ -101,6 +101,8 @@ public class GameFrame : MonoBehaviour
         Singleton<UIMng>.Instance.Initialization();
         foreach (string ui in battleUIs)
             Singleton<UIMng>.Instance.CreateUI(ui);
+        if (!tutorialClear)
+            Singleton<UIMng>.Instance.CreateUI("TutorialGuide");
 
         // 싱글 플레이는 스테이지의 적과, 대전은 서버가 보낸 상대와 싸운다
         if (singlePlay)
@@ -160,7 +162,9 @@ public class GameFrame : MonoBehaviour
             return;
         }
 
-        remainTime = Mathf.Max(0f, remainTime - Time.deltaTime);
+        // 튜토리얼 중에는 시간이 흐르지 않는다
+        if (tutorialClear)
+            remainTime = Mathf.Max(0f, remainTime - Time.deltaTime);
         if (remainTime <= 0f)
         {
             // 시간이 다 되면 남은 체력 비율로 가린다
@@ -253,6 +257,8 @@ public class GameFrame : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
         ChangeBattleState(BattleState.Attack);
+        if (!tutorialClear)
+            Singleton<UIMng>.Instance.FindUI<TutorialGuide>().OpenUI();
     }
 
     public void ShowAllyIntro()
@@ -313,6 +319,7 @@ public class GameFrame : MonoBehaviour
 
         UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
         userInfoTF.userInfo.tutorialClear = true;
+        Singleton<ItemManager>.Instance.SaveUserData();
     }
 
     public IEnumerator StartLoadScene(string sceneName)

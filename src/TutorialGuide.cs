@@ -105,7 +105,7 @@ public class TutorialGuide : UISingleBase
         resultType = TimingResultUI.ResultType.Bad;
     }
 
-    public void OpenUI()
+    public override void OpenUI()
     {
         base.OpenUI();
 
@@ -113,7 +113,7 @@ public class TutorialGuide : UISingleBase
         next = false;
         tutorialStap = Stap.stap1_1;
 
-        language = PlayerPrefs.GetString("Language");
+        language = PlayerPrefs.GetString("Language", "Korean");
 
         if (language.Equals("Korean"))
         {
