@@ -1,0 +1,153 @@
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TutorialTests
+    {
+        const string Guide = "Canvas/TutorialGuide/";
+
+        // A new game (no save): the first stage from the world map, its intro skipped, the battle's intros played.
+        static GameHost EnterFirstBattle(string dataDir = null)
+        {
+            GameHost game = SinglePlay.Start(dataDir);
+            game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
+            game.Do("click Canvas/Worldmap_Board/world1/stage101");
+            game.Do("wait 0.5");
+            game.Do("click Canvas/MainMenu_ScenarioUI/SkipButton");
+            game.Do("wait 3");
+            return game;
+        }
+
+        // The four guide pages with Next; the first step begins a second later.
+        static string StartSteps(GameHost game)
+        {
+            for (int i = 0; i < 4; i++) game.Do("click " + Guide + "buttonNext");
+            game.Do("wait 1.1");
+            return game.Show();
+        }
+
+        static string Attack(GameHost game, string x)
+        {
+            game.Do("touch " + x + " 300 down");
+            game.Do("touch " + x + " 300 up");
+            game.Do("wait 1.5");
+            return game.Show();
+        }
+
+        // Waits (at most a minute of game time) until the screen shows the text.
+        static string Until(GameHost game, string text)
+        {
+            string screen = game.Show();
+            for (int i = 0; i < 120 && !screen.Contains(text); i++)
+            {
+                game.Do("wait 0.5");
+                screen = game.Show();
+            }
+            Assert.Contains(text, screen);
+            return screen;
+        }
+
+        static void Skip(GameHost game)
+        {
+            Until(game, Guide + "buttonSkip [button]");
+            game.Do("click " + Guide + "buttonSkip");
+        }
+
+        [Fact]
+        public void ANewGamesFirstBattleShowsTheGuidePagesThenCountsTheStepsMission()
+        {
+            using (GameHost game = EnterFirstBattle())
+            {
+                string screen = game.Show();
+                Assert.Contains(Guide + "guide1 \"전투는 공격과 방어를 번갈아 합니다. 먼저 공격하는 법을 배워 봅시다.\"", screen);
+                Assert.Contains(Guide + "buttonNext/Text \"다음\"", screen);
+
+                screen = StartSteps(game);
+                Assert.DoesNotContain("guide4", screen);
+                Assert.Contains(Guide + "stap/title \"오른쪽 공격\"", screen);
+                Assert.Contains(Guide + "stap/mission \"오른쪽 공격 0/3\"", screen);
+
+                // Input waits for the blind to be tapped; a left attack does not count for the right-attack mission.
+                game.Do("click " + Guide + "blind_right");
+                Assert.Contains("mission \"오른쪽 공격 0/3\"", Attack(game, "100"));
+                Assert.Contains("mission \"오른쪽 공격 1/3\"", Attack(game, "1100"));
+                Attack(game, "1100");
+                screen = Attack(game, "1100");
+                Assert.Contains("BattleStateAlarmUI/phaseLabel \"미션 성공\"", screen);
+                game.Do("wait 1");
+                screen = game.Show();
+                Assert.Contains(Guide + "stap/mission \"왼쪽 공격 0/3\"", screen);
+                Assert.Contains(Guide + "blind_left [button]", screen);
+            }
+        }
+
+        [Fact]
+        public void SkipAppearsAfterTenSecondsOfAStepAndGoesToTheNext()
+        {
+            using (GameHost game = EnterFirstBattle())
+            {
+                StartSteps(game);
+                game.Do("wait 9.8");
+                Assert.DoesNotContain("buttonSkip", game.Show());
+                game.Do("wait 0.3");
+                Assert.Contains(Guide + "buttonSkip/Text \"건너뛰기\"", game.Show());
+
+                game.Do("click " + Guide + "buttonSkip");
+                string screen = game.Show();
+                Assert.Contains(Guide + "stap/title \"왼쪽 공격\"", screen);
+                Assert.DoesNotContain("buttonSkip", screen);
+            }
+        }
+
+        [Fact]
+        public void InEnglishTheGuideAndStepsComeFromTheEnglishTable()
+        {
+            string dataDir = GameHost.NewDataDir();
+            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.txt"), "terms\t100\nprivacy\t100\nLanguage\tEnglish\n");
+            using (GameHost game = EnterFirstBattle(dataDir))
+            {
+                Assert.Contains(Guide + "buttonNext/Text \"Next\"", game.Show());
+                string screen = StartSteps(game);
+                Assert.Contains(Guide + "stap/title \"Right attack\"", screen);
+                Assert.Contains(Guide + "stap/tip \"Touch the right of the screen to attack with the right hand.\"", screen);
+                Assert.Contains(Guide + "stap/mission \"Right attacks 0/3\"", screen);
+            }
+        }
+
+        [Fact]
+        public void TheLastStepClearsTheTutorialInTheSaveAndTheNextBattleHasNone()
+        {
+            string dataDir = GameHost.NewDataDir();
+            using (GameHost game = EnterFirstBattle(dataDir))
+            {
+                StartSteps(game);
+                for (int i = 0; i < 7; i++) Skip(game);    // attacks, combos, perfect attack
+
+                // Out of stamina, the phases change and the enemy attacks for the guard steps.
+                Until(game, "BattleStateAlarmUI/phaseLabel \"방어\"");
+                for (int i = 0; i < 3; i++) Skip(game);
+
+                // The first guard at the perfect moment stops time with a guide to touch.
+                Until(game, Guide + "guide6");
+                game.Do("touch 100 300 down");
+                game.Do("click " + Guide + "guide6/tapLeft");
+                game.Do("touch 100 300 up");
+                Skip(game);
+
+                Until(game, Guide + "stap/title \"공격 스킬\"");
+                Skip(game);
+                Until(game, Guide + "stap/title \"방어 스킬\"");
+                Skip(game);
+                Until(game, Guide + "stap/title \"튜토리얼 완료\"");
+                Assert.Contains("\"tutorialClear\":true", SinglePlay.Load(dataDir, "userData.txt"));
+            }
+            using (GameHost game = EnterFirstBattle(dataDir))
+            {
+                string screen = game.Show();
+                Assert.Contains("BattleStateAlarmUI/phaseLabel \"공격\"", screen);
+                Assert.DoesNotContain("TutorialGuide", screen);
+            }
+        }
+    }
+}
