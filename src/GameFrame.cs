@@ -101,6 +101,7 @@ public class GameFrame : MonoBehaviour
         Singleton<UIMng>.Instance.Initialization();
         foreach (string ui in battleUIs)
             Singleton<UIMng>.Instance.CreateUI(ui);
+        CreateResultUI();
 
         // 싱글 플레이는 스테이지의 적과, 대전은 서버가 보낸 상대와 싸운다
         if (singlePlay)
@@ -303,6 +304,7 @@ public class GameFrame : MonoBehaviour
                 activeEnemy.ChangeBattleState(SFActor.BattleState.Wait);
                 activeEnemy.EnableAI(false);
                 Debug.Log(string.Format("GameScene: {0}, hp {1:0} / {2:0}", state, activeAlly.stateBase.hp, activeEnemy.stateBase.hp));
+                FinishStage(state);
                 break;
         }
     }
@@ -328,9 +330,59 @@ public class GameFrame : MonoBehaviour
     {
     }
 
+    #region 전투 결과 (스테이지 클리어, 아웃트로, 결과 화면)
+    private string[] resultUIs = new string[]
+    {
+        "Gameover_Single_HudUI", "PauseUI", "Popup_CommonUI", "MainMenu_ScenarioUI", "EndingScript",
+    };
+
+    private int preClearMap;
+    private bool resultScenario;
+
+    private void CreateResultUI()
+    {
+        foreach (string ui in resultUIs)
+            Singleton<UIMng>.Instance.CreateUI(ui);
+        Singleton<UIMng>.Instance.FindUI<PauseUI>().OpenUI();
+    }
+
+    // 싱글 플레이 스테이지의 승패: 이기면 클리어를 보내고(골드, 첫 클리어면 다음 스테이지와 보상 돌) 결과 연출로
+    private void FinishStage(BattleState state)
+    {
+        if (!singlePlay || (state != BattleState.WinResult && state != BattleState.LoseResult))
+            return;
+
+        Singleton<UIMng>.Instance.FindUI<PauseUI>().CloseUI(0f);
+        UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
+        preClearMap = userInfoTF.userInfo.lastClearMap;
+        if (state == BattleState.WinResult)
+            userInfoTF.SendClearStage(Singleton<TFMng>.Instance.GetTF<MatchingTF>().stageTableID);
+
+        StartCoroutine("ShowResultScenario", state == BattleState.WinResult);
+    }
+
+    // 이긴 스테이지에 아웃트로가 있으면 시나리오(마지막 스테이지는 엔딩까지)를, 끝나면 결과 화면을 연다
+    IEnumerator ShowResultScenario(bool isWin)
+    {
+        yield return new WaitForSeconds(1f);
+
+        int stageTableID = Singleton<TFMng>.Instance.GetTF<MatchingTF>().stageTableID;
+        if (isWin && !resultScenario && Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioOutro(stageTableID) != null)
+        {
+            resultScenario = true;
+            Singleton<UIMng>.Instance.FindUI<MainMenu_ScenarioUI>().OpenUI(stageTableID, true, preClearMap);
+        }
+        else
+            ShowBattleEndAction();
+    }
+
     public void ShowBattleEndAction()
     {
+        THStageTable stage = Singleton<GTableMng>.Instance.Key2Item<int, THStageTable>(Singleton<TFMng>.Instance.GetTF<MatchingTF>().stageTableID);
+        int gold = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.gold;
+        Singleton<UIMng>.Instance.FindUI<Gameover_Single_HudUI>().OpenUI(stage.rewardGold, battleState == BattleState.WinResult, false, gold);
     }
+    #endregion
 
     // 타이밍 등급 평균에 따른 보상 배율 (Gameover_Single_HudUI.GetRank 와 같은 구간)
     public int GetRewardGold(int stageGold)

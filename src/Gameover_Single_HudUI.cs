@@ -237,7 +237,7 @@ public class Gameover_Single_HudUI : UISingleBase
         float time = 0.0f;
         bool countEnd = false;
 
-        for (int i = 3; i > 0; --i)
+        for (int i = 3; i >= 0; --i)
         {
             for (int j = 0; j <= GameFrame.Instance.battleTimingClass[i]; ++j)
             {

@@ -58,6 +58,26 @@ public class LobbyFrame : MonoBehaviour
     {
         Singleton<UIMng>.Instance.FindUI<MainMenu_TopCategoryUI>().UpdateGold();
         FadeInOutUI.FadeIn();
+        OpenLobbyUIStep();
+    }
+
+    // 게임 씬의 결과 화면이 고른 로비 화면을 연다 (3 스토리, 4 건틀릿, 5 돌 장착, 6 캐릭터 변경)
+    private void OpenLobbyUIStep()
+    {
+        UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
+        MainMenu_TopCategoryUI topCategory = Singleton<UIMng>.Instance.FindUI<MainMenu_TopCategoryUI>();
+        switch (userInfoTF.lobbyUIStep)
+        {
+            case 3:
+                topCategory.OnButtonStory();
+                Singleton<UIMng>.Instance.FindUI<Worldmap_Board>().ShowChapter(userInfoTF.lastOpenStage);
+                break;
+            case 4: topCategory.OnButtonGauntlet(); break;
+            case 5: topCategory.OnButtonStoneEquip(); break;
+            case 6: topCategory.OnButtonCharacterChange(); break;
+            default: return;
+        }
+        userInfoTF.lobbyUIStep = 0;
     }
 
     void OnDestroy()

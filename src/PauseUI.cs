@@ -70,16 +70,22 @@ public class PauseUI : UISingleBase
 
     public void ShowBGM ()
     {
+        // SetInit 이 저장된 값으로 토글을 맞출 때는 바꾸지 않는다
+        if (SoundButton_1.isOn == (PlayerPrefs.GetInt(SoundManager.Instance.isMuteBGM, 0) == 0))
+            return;
         SoundManager.Instance.SetMuteBGM();
     }
 
     public void ShowEffect()
     {
+        if (SoundButton_2.isOn == (PlayerPrefs.GetInt(SoundManager.Instance.isMuteEffect, 0) == 0))
+            return;
         SoundManager.Instance.SetMuteEffect();
     }
 
     public void ButtonOutGame()
     {
+        Time.timeScale = 1.0f;
         GameFrame.Instance.ChangeBattleState(GameFrame.BattleState.DrawResult);
         GameFrame.Instance.StartCoroutine("StartLoadScene", "LobbyScene");
     }

@@ -9,6 +9,7 @@ public class Worldmap_Board : UISingleBase
     public override void OpenUI()
     {
         base.OpenUI();
+        ShowChapter(0);
 
         int lastClearMap = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.lastClearMap;
         GTable table = Singleton<GTableMng>.Instance.GetTable<THStageTable>();
@@ -22,6 +23,13 @@ public class Worldmap_Board : UISingleBase
             if (stage > lastClearMap)
                 open = false;
         }
+    }
+
+    // 그 스테이지의 장(chapter)만 보여 준다 (0 = 모든 장)
+    public void ShowChapter(int stage)
+    {
+        foreach (Transform world in transform)
+            world.gameObject.SetActive(stage == 0 || world.name == "world" + stage / 100);
     }
 
     public void OnClickStage(int stage)

@@ -1,0 +1,124 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ResultTests
+    {
+        const string Result = "Canvas/Gameover_Single_HudUI/";
+
+        // A save at lastClearMap with the strongest gauntlet (Starfall, attack 100), into stage 102 (no intro, no outro).
+        static GameHost EnterStage(string dataDir, int lastClearMap, int stage = 102)
+        {
+            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":" + lastClearMap + ",\"actorTableID\":1,\"tutorialClear\":true}]}");
+            SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":10,\"equipCharacter\":1}]}");
+            GameHost game = SinglePlay.Start(dataDir);
+            game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
+            game.Do("click Canvas/Worldmap_Board/world" + stage / 100 + "/stage" + stage);
+            game.Do("wait 4");
+            return game;
+        }
+
+        // Attacks on the beat until the enemy falls.
+        static void Win(GameHost game)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                game.Do("touch 100 300 down");
+                game.Do("touch 100 300 up");
+                if (game.Do("wait 0.63").Contains("GameScene: WinResult"))
+                    return;
+            }
+            Assert.Fail("no win");
+        }
+
+        [Fact]
+        public void AFirstClearShowsTheWinWithTheGradedRewardSavesTheGoldTheNextStageAndTheStoneThenLobbyOpensTheStoryMap()
+        {
+            string dataDir = GameHost.NewDataDir();
+            using (GameHost game = EnterStage(dataDir, 101))
+            {
+                Win(game);
+                game.Do("wait 8");
+                string screen = game.Show();
+                Assert.Contains(Result + "WinNLose_text \"승리\"", screen);
+                Assert.Contains(Result + "Stage_Gold \"400\"", screen);
+                Assert.Contains(Result + "window/grade/", screen);
+                string user = SinglePlay.Load(dataDir, "userData.txt");
+                Assert.Contains("\"lastClearMap\":102", user);
+                int reward = int.Parse(screen.Split(Result + "Result_Gold/Text \"")[1].Split('"')[0]);
+                Assert.True(reward >= 400, screen);
+                Assert.Contains("\"gold\":" + (2000 + reward), user);
+                Assert.Contains(Result + "goldList/goldList/Text \"" + (2000 + reward) + "\"", screen);
+                Assert.Contains("\"tableID\":107", SinglePlay.Load(dataDir, "stoneData.txt"));
+
+                game.Do("click " + Result + "Button_Lobby");
+                game.Do("wait 2");
+                screen = game.Show();
+                Assert.Contains("Worldmap_Board/world1/stage103", screen);
+                Assert.DoesNotContain("Worldmap_Board/world2", screen);
+            }
+        }
+
+        [Fact]
+        public void ARepeatedClearGivesOnlyTheGoldAndGauntletOpensTheGauntletList()
+        {
+            string dataDir = GameHost.NewDataDir();
+            using (GameHost game = EnterStage(dataDir, 102))
+            {
+                Win(game);
+                game.Do("wait 5");
+                string user = SinglePlay.Load(dataDir, "userData.txt");
+                Assert.Contains("\"lastClearMap\":102", user);
+                Assert.DoesNotContain("\"gold\":2000,", user);
+                Assert.DoesNotContain("\"tableID\":107", SinglePlay.Load(dataDir, "stoneData.txt"));
+
+                game.Do("click " + Result + "Button_Gauntlet");
+                game.Do("wait 2");
+                Assert.Contains("Canvas/MainMenu_GauntletPhase_ListUI/", game.Show());
+            }
+        }
+
+        [Fact]
+        public void ALossByTimeShowsDefeatGivesAndMovesNothingAndContinuePlaysTheStageAgain()
+        {
+            string dataDir = GameHost.NewDataDir();
+            using (GameHost game = EnterStage(dataDir, 101))
+            {
+                Assert.Contains("GameScene: LoseResult", game.Do("wait 100"));
+                game.Do("wait 5");
+                string screen = game.Show();
+                Assert.Contains(Result + "WinNLose_text \"패배\"", screen);
+                Assert.Contains(Result + "Result_Gold/Text \"0\"", screen);
+                Assert.Contains(Result + "goldList/goldList/Text \"2000\"", screen);
+                Assert.Contains("\"lastClearMap\":101", SinglePlay.Load(dataDir, "userData.txt"));
+
+                game.Do("click " + Result + "Button_Continue");
+                Assert.Contains("GameScene: stage 102", game.Do("wait 1"));
+            }
+        }
+
+        [Fact]
+        public void PauseStopsTheClockItsSoundToggleMutesAndQuitGoesBackToTheLobbyWithoutAResult()
+        {
+            using (GameHost game = EnterStage(GameHost.NewDataDir(), 101))
+            {
+                game.Do("click PauseUI/pauseButton");
+                string paused = game.Show();
+                game.Do("wait 5");
+                Assert.Contains("PauseUI/background/remainTime \"98\"", paused);
+                Assert.Contains("PauseUI/background/remainTime \"98\"", game.Show());
+                Assert.Contains("PauseUI/background/SoundButton_1 \"배경음\" [toggle on]", paused);
+                game.Do("click PauseUI/background/SoundButton_1");
+                Assert.Contains("[toggle off]", game.Show());
+                game.Do("click PauseUI/background/OKButton");
+                Assert.DoesNotContain("PauseUI/background", game.Show());
+
+                string log = game.Do("click PauseUI/pauseButton") + game.Do("click PauseUI/background/OutButton") + game.Do("wait 2");
+                Assert.Contains("GameScene: DrawResult", log);
+                string lobby = game.Show();
+                Assert.Contains("Canvas/MainMenu_TopCategoryUI/", lobby);
+                Assert.DoesNotContain("Gameover_Single_HudUI", lobby);
+            }
+        }
+    }
+}
