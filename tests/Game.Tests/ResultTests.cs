@@ -120,5 +120,22 @@ namespace Game.Tests
                 Assert.DoesNotContain("Gameover_Single_HudUI", lobby);
             }
         }
+
+        [Fact]
+        public void AfterAFirstClearTheStageOutroPlaysThenTheResult()
+        {
+            using (GameHost game = EnterStage(GameHost.NewDataDir(), 100, 101))
+            {
+                game.Do("click MainMenu_ScenarioUI/SkipButton");
+                game.Do("wait 4");
+                Win(game);
+                game.Do("wait 2");
+                string screen = game.Show();
+                Assert.Contains("MainMenu_ScenarioUI/TextBox/Text_Message \"도망쳤군", screen);
+                Assert.DoesNotContain("Gameover_Single_HudUI", screen);
+                game.Do("click MainMenu_ScenarioUI/SkipButton");
+                Assert.Contains(Result + "WinNLose_text \"승리\"", game.Show());
+            }
+        }
     }
 }
