@@ -38,6 +38,12 @@ public class GameFrame : MonoBehaviour
         "BattleMainHudUI", "SkillMainHudUI", "TimingResultUI", "BattleStateAlarmUI", "OrderDecisionUI",
     };
 
+    // 대전에서만 쓰는 UI
+    private string[] versusUIs = new string[] { "Popup_CommonUI", "Gameover_MultyWin_HudUI", "ChatIcon" };
+
+    // 처음 페이즈 (대전은 선공 결정으로 정한다)
+    private BattleState firstState = BattleState.Attack;
+
     public EnamyCharacter allyCharacter = EnamyCharacter.Dovermann;
     public EnamyCharacter enamyCharacter = EnamyCharacter.Dog_AI;
 
@@ -133,7 +139,7 @@ public class GameFrame : MonoBehaviour
 
         // 대전: 양쪽이 씬에 들어오면 선공 결정
         if (Singleton<TFMng>.Instance.GetTF<MatchingTF>().matchingStatus == MatchingTF.MatchingStatus.StartMatching)
-            Singleton<TFMng>.Instance.GetTF<MatchingTF>().RequestReadyEnter();
+            StartVersus();
         else
             StartCoroutine("StartBattle");
     }
@@ -172,10 +178,10 @@ public class GameFrame : MonoBehaviour
 
         // 공격하는 쪽이 기력이 떨어지고 두 캐릭터의 행동이 끝나면 공수 교대
         SFActor attacker = (battleState == BattleState.Attack) ? activeAlly : activeEnemy;
-        if (attacker.stateBase.stamina < 20f && activeAlly.GetCurrentAction() == "Idle" && activeEnemy.GetCurrentAction() == "Idle"
+        if (attacker.isLocalActor && attacker.stateBase.stamina < 20f && activeAlly.GetCurrentAction() == "Idle" && activeEnemy.GetCurrentAction() == "Idle"
             && !Singleton<UIMng>.Instance.FindUI<BattleStateAlarmUI>().isActiveAndEnabled)
         {
-            ChangeBattleState(battleState == BattleState.Attack ? BattleState.Defence : BattleState.Attack);
+            ChangeTurn(battleState == BattleState.Attack ? BattleState.Defence : BattleState.Attack);
         }
     }
 
@@ -252,7 +258,46 @@ public class GameFrame : MonoBehaviour
         ShowEnemyIntro();
         yield return new WaitForSeconds(1f);
 
-        ChangeBattleState(BattleState.Attack);
+        ChangeBattleState(firstState);
+    }
+
+    // 대전: 양쪽이 씬에 들어오면 선공 결정. 결과 화면도 함께 만든다.
+    private void StartVersus()
+    {
+        foreach (string ui in versusUIs)
+            Singleton<UIMng>.Instance.CreateUI(ui);
+        Singleton<UIMng>.Instance.FindUI<ChatIcon>().OpenUI();
+        Singleton<TFMng>.Instance.GetTF<MatchingTF>().RequestReadyEnter();
+    }
+
+    // 선공 결정이 끝나면 (MatchingTF) 결정 화면을 잠시 보여 주고 전투를 시작한다
+    public void BeginVersusBattle(bool allyFirst)
+    {
+        firstState = allyFirst ? BattleState.Attack : BattleState.Defence;
+        StartCoroutine(CloseOrderDecision());
+    }
+
+    IEnumerator CloseOrderDecision()
+    {
+        yield return new WaitForSeconds(3f);
+
+        Singleton<UIMng>.Instance.FindUI<OrderDecisionUI>().CloseUI();
+        StartCoroutine("StartBattle");
+    }
+
+    // 대전 결과: 결과 화면을 열고 서버에 알린다 (비기면 이기지 못한 것)
+    private void ShowVersusResult(bool win)
+    {
+        Singleton<UIMng>.Instance.FindUI<Gameover_MultyWin_HudUI>().OpenUI(win, activeEnemy.nId);
+        Singleton<TFMng>.Instance.GetTF<MatchingTF>().RequestGameResult(win);
+    }
+
+    // 공수 교대. 대전에서는 공격하던 쪽이 정하고 상대에게 알린다 (MatchingTF.OnRecvChangeTurn).
+    private void ChangeTurn(BattleState state)
+    {
+        ChangeBattleState(state);
+        if (!singlePlay)
+            NetworkCommon.SessionManager.Instance.SendPacket(NetworkCommon.eCommand.RelayPacketChangeTurn, false);
     }
 
     public void ShowAllyIntro()
@@ -303,6 +348,8 @@ public class GameFrame : MonoBehaviour
                 activeEnemy.ChangeBattleState(SFActor.BattleState.Wait);
                 activeEnemy.EnableAI(false);
                 Debug.Log(string.Format("GameScene: {0}, hp {1:0} / {2:0}", state, activeAlly.stateBase.hp, activeEnemy.stateBase.hp));
+                if (!singlePlay)
+                    ShowVersusResult(state == BattleState.WinResult);
                 break;
         }
     }

@@ -58,6 +58,10 @@ public class LobbyFrame : MonoBehaviour
     {
         Singleton<UIMng>.Instance.FindUI<MainMenu_TopCategoryUI>().UpdateGold();
         FadeInOutUI.FadeIn();
+
+        // 대전 결과에서 새 대전을 고르면 대전 준비로 (ReadyUI 가 바로 매칭을 요청한다)
+        if (Singleton<TFMng>.Instance.GetTF<UserInfoTF>().lobbyUIStep == 2)
+            Singleton<UIMng>.Instance.FindUI<MainMenu_VersusPhase_ReadyUI>().GetRanking();
     }
 
     void OnDestroy()

@@ -306,17 +306,44 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
         }
 
         user.resultOrderValue = resultOrderValue;
+
+        if (listUserInfo.TrueForAll((p) => p.resultOrderValue != float.MinValue))
+            GameFrame.Instance.BeginVersusBattle(IsAllyFirst());
     }
 
-    public void RequestGameResult()
+    // 선공: 결정 점수가 높은 쪽 (OrderDecisionUI 와 같은 계산), 같으면 nID 가 작은 쪽
+    bool IsAllyFirst()
     {
-        SessionManager.Instance.SendPacket( eCommand.ReqGameResult, false, ePackableLayer.None );
+        UserInfo ally = listUserInfo.Find((p) => p.team == Team.Ally);
+        UserInfo enemy = listUserInfo.Find((p) => p.team == Team.Enemy);
+        int allyPoint = OrderPoint(ally.resultOrderValue), enemyPoint = OrderPoint(enemy.resultOrderValue);
+        return allyPoint != enemyPoint ? allyPoint > enemyPoint : ally.nID < enemy.nID;
+    }
+
+    public static int OrderPoint(float value)
+    {
+        return Mathf.Max(1, (int)((1.0f - Mathf.Abs((value % 1.0f) * 2.0f - 1.0f)) * 100.0f));
+    }
+
+    // 상대가 공격을 마치면 내가 공격한다 (GameFrame.ChangeTurn)
+    [ProtocolMethod(eCommand.RelayPacketChangeTurn, eMethodSequence.First)]
+    void OnRecvChangeTurn()
+    {
+        if (GameFrame.Instance != null && GameFrame.Instance.battleState == GameFrame.BattleState.Defence)
+            GameFrame.Instance.ChangeBattleState(GameFrame.BattleState.Attack);
+    }
+
+    public void RequestGameResult(bool win)
+    {
+        SessionManager.Instance.SendPacket( eCommand.ReqGameResult, false, win );
     }
 
     [ProtocolMethod(eCommand.AckGameResult, eMethodSequence.First)]
-    void OnRecvGameResult()
+    void OnRecvGameResult(int gold, int point)
     {
         matchingStatus = MatchingStatus.MatchResult;
+        Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.gold = gold;
+        Singleton<TFMng>.Instance.GetTF<UserInfoTF>().score = point;
     }
 
     [ProtocolMethod(eCommand.GameOutUser, eMethodSequence.First)]

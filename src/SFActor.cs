@@ -677,6 +677,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                     }
 
                     float damage = (preCalculateDamageInfo.damage * hitSignal.damageRatio);
+                    SendDamageSync(targetAction, localAction, damage);
                     targetActor.OnDamage(GetCurrentAction(), ref targetAction, localAction, ref damage, ref preCalculateDamageInfo.recoveryStamina, ref preCalculateDamageInfo.guardTimingRatio, false);
                     checkHit = true;
 
@@ -1686,6 +1687,11 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         tmpEffect.transform.SetParent(null);
     }
 
+    // 대전: 내 캐릭터의 타격을 상대 화면에도 같게 적용한다 (OnDamageEnter)
+    protected virtual void SendDamageSync(string targetAction, string localAction, float damage)
+    {
+    }
+
     public virtual void CmdAction(string actionName)
     {
         SetActionQueue(actionName);
@@ -1947,6 +1953,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         ActiveSkill((MASkillBase.ActiveSkill)skill);
 
         CmdDefence(actionName);       
+        Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketPreDamageSync, false, targetActor.preCalculateDamageInfo);
     }
 
     [NetworkCommon.ProtocolMethod(NetworkCommon.eCommand.RelayPacketCmdUseSkill, NetworkCommon.eMethodSequence.First)]

@@ -245,6 +245,12 @@ public class SFLocalActor : SFActor
         Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketCmdDefence, false, nId, actionName, guardPerfectTime, guardTryTime, (int)skillBase.useSkill);
     }
 
+    protected override void SendDamageSync(string targetAction, string localAction, float damage)
+    {
+        Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketDamageSyncEnter, false, nId, GetCurrentAction(), targetAction, localAction, damage,
+            preCalculateDamageInfo.recoveryStamina, preCalculateDamageInfo.guardTimingRatio, targetActor.stateBase.hp, stateBase.hp);
+    }
+
     public override void CmdUseSkill()
     {
         base.CmdUseSkill();

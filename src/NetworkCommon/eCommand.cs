@@ -62,6 +62,7 @@ namespace NetworkCommon
         RelayPacketDamageSync,
         RelayPacketDamageSyncEnter,
         RelayPacketTimingResult,
+        RelayPacketChangeTurn,
         #endregion
     }
 }

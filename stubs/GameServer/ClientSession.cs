@@ -314,6 +314,42 @@ namespace GameServer
             return info;
         }
 
+        // The end of a versus battle as the player saw it: points and gold as the result screen shows them
+        // (a user without points counts from 500).
+        [ProtocolMethod(eCommand.ReqGameResult, eMethodSequence.First)]
+        void OnReqGameResult(bool win)
+        {
+            if (user.point == 0)
+                user.point = 500;
+            if (win)
+            {
+                user.win++;
+                user.point += 10;
+                user.info.gold += 2000;
+            }
+            else
+            {
+                user.lose++;
+                user.point -= 5;
+                user.info.gold += 1500;
+            }
+            Send(eCommand.AckGameResult, user.info.gold, user.point);
+        }
+
+        // The player leaves the finished game: the opponent hears of it (GameOutUser).
+        [ProtocolMethod(eCommand.ReqLeaverGame, eMethodSequence.First)]
+        void OnReqLeaverGame(long nId)
+        {
+            if (opponent != null)
+            {
+                Pack_GameOutUserInfo pack = new Pack_GameOutUserInfo();
+                pack.nId = user.info.nId.ToString();
+                opponent.Send(eCommand.GameOutUser, pack);
+                opponent.opponent = null;
+            }
+            opponent = null;
+        }
+
         [ProtocolMethod(eCommand.ReqReadyCancel, eMethodSequence.First)]
         void OnReqReadyCancel()
         {

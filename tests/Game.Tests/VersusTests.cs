@@ -18,6 +18,12 @@ namespace Game.Tests
             return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "OrderDecisionUI/" + name + " \"(\\d+)\"").Groups[1].Value);
         }
 
+        static bool Decided(string a, string b)
+        {
+            return a.Contains("OrderDecisionUI/allyPoint") && b.Contains("OrderDecisionUI/allyPoint") && Point(a, "allyPoint") > 0 && Point(a, "enemyPoint") > 0
+                && Point(a, "allyPoint") == Point(b, "enemyPoint") && Point(a, "enemyPoint") == Point(b, "allyPoint");
+        }
+
         // Both players' games run, half a second each in turn.
         static void Both(GameHost a, GameHost b, int halfSeconds)
         {
@@ -26,6 +32,52 @@ namespace Game.Tests
                 a.Do("wait 0.5");
                 b.Do("wait 0.5");
             }
+        }
+
+        static int Hp(string screen, string player)
+        {
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "BattleMainHudUI/" + player + "/hpText \"(\\d+)\"").Groups[1].Value);
+        }
+
+        // Two new players matched, through the first-move decision, into the battle, where both tap a number of times.
+        static void Fight(string first, string second, int taps, System.Action<GameHost, GameHost> then)
+        {
+            using (new ServerProcess())
+            {
+                using (GameHost a = NetworkTests.Login(first, "pw"))
+                using (GameHost b = NetworkTests.Login(second, "pw"))
+                {
+                    Versus(a);
+                    Versus(b);
+                    a.Do("click " + Ready + "readyButton");
+                    b.Do("click " + Ready + "readyButton");
+                    Both(a, b, 34);
+                    for (int i = 0; i < taps; i++)
+                        Tap(a, b);
+                    then(a, b);
+                }
+            }
+        }
+
+        // Both games run at once (each wait lets real time pass while connected).
+        static void Together(GameHost a, GameHost b, int seconds)
+        {
+            System.Threading.Thread other = new System.Threading.Thread(() => { for (int i = 0; i < seconds; i += 20) b.Do("wait 20"); });
+            other.Start();
+            for (int i = 0; i < seconds; i += 20)
+                a.Do("wait 20");
+            other.Join();
+        }
+
+        // A tap on the left of each screen: the attacker attacks, the defender guards.
+        static void Tap(GameHost a, GameHost b)
+        {
+            foreach (GameHost game in new[] { a, b })
+            {
+                game.Do("touch 100 300 down");
+                game.Do("touch 100 300 up");
+            }
+            Both(a, b, 1);
         }
 
         [Fact]
@@ -80,9 +132,14 @@ namespace Game.Tests
                     Assert.Contains("\"cat\"", wait);
                     Assert.Contains("\"dan\"", wait);
 
-                    Both(a, b, 16);
-                    string decisionA = a.Show();
-                    string decisionB = b.Show();
+                    // The decision shows until both have stopped and their points are in, then the battle begins.
+                    string decisionA = "", decisionB = "";
+                    for (int i = 0; i < 40 && !Decided(decisionA, decisionB); i++)
+                    {
+                        Both(a, b, 1);
+                        decisionA = a.Show();
+                        decisionB = b.Show();
+                    }
                     Assert.Contains("OrderDecisionUI/scrollBarEnemy1/userName \"dan\"", decisionA);
                     Assert.Contains("OrderDecisionUI/scrollBarEnemy1/userName \"cat\"", decisionB);
                     Assert.DoesNotContain("MainMenu_TopCategoryUI", decisionA);
@@ -92,6 +149,69 @@ namespace Game.Tests
                     Assert.Equal(enemyA, Point(decisionB, "allyPoint"));
                 }
             }
+        }
+    
+        [Fact]
+        public void EachPlayerDrivesOneFighterAndBothScreensShowTheSameHp()
+        {
+            Fight("eve", "fay", 12, (a, b) =>
+            {
+                Both(a, b, 14);
+                string screenA = a.Show(), screenB = b.Show();
+                Assert.Equal(Hp(screenA, "Player1"), Hp(screenB, "Player2"));
+                Assert.Equal(Hp(screenA, "Player2"), Hp(screenB, "Player1"));
+                Assert.True(Hp(screenA, "Player1") < 6200 || Hp(screenA, "Player2") < 6200, screenA);
+            });
+        }
+    
+        [Fact]
+        public void AChatIconSentByOnePlayerShowsOnTheOthersScreen()
+        {
+            Fight("ida", "joe", 0, (a, b) =>
+            {
+                a.Do("click ChatIcon/chatButton");
+                a.Do("click ChatIcon/chatList/icon3");
+                Assert.Matches("ChatIcon/sendBubble/icon \\[image\\] \\S*chat_icon_3", a.Show());
+                Both(a, b, 1);
+                Assert.Matches("ChatIcon/receiveBubble/icon \\[image\\] \\S*chat_icon_3", b.Show());
+            });
+        }
+
+        [Fact]
+        public void AtTheTimeLimitTheResultGoesToTheServerAndThePlayersLeaveForTheLobby()
+        {
+            Fight("gus", "hal", 6, (a, b) =>
+            {
+                Together(a, b, 100);
+                string screenA = a.Show(), screenB = b.Show();
+                Assert.Equal(Hp(screenA, "Player1"), Hp(screenB, "Player2"));
+                bool aWins = Hp(screenA, "Player1") > Hp(screenA, "Player2");
+                string winner = aWins ? screenA : screenB, loser = aWins ? screenB : screenA;
+                Assert.NotEqual(Hp(screenA, "Player1"), Hp(screenA, "Player2"));
+                Assert.Contains("Gameover_MultyWin_HudUI/WinNLose_text \"승리\"", winner);
+                Assert.Contains("Gameover_MultyWin_HudUI/Result_Gold/Text \"2000\"", winner);
+                Assert.Contains("Gameover_MultyWin_HudUI/RankPoint/ColletcPoint \"510\"", winner);
+                Assert.Contains("Gameover_MultyWin_HudUI/WinNLose_text \"패배\"", loser);
+                Assert.Contains("Gameover_MultyWin_HudUI/Result_Gold/Text \"1500\"", loser);
+                Assert.Contains("Gameover_MultyWin_HudUI/RankPoint/ColletcPoint \"495\"", loser);
+                Assert.Matches("Gameover_MultyWin_HudUI/window/resultGrade/(SSS|SS|S|A|B|D) ", winner);
+
+                // The loser goes home at once; the winner may pick a new match after 10 seconds.
+                GameHost first = aWins ? b : a, second = aWins ? a : b;
+                first.Do("click Gameover_MultyWin_HudUI/Button_Lobby");
+                first.Do("wait 1");
+                Assert.Contains("MainMenu_TopCategoryUI/goldList/Text \"3500\"", first.Show());
+                second.Do("click Gameover_MultyWin_HudUI/Button_Nextstage");
+                second.Do("wait 1");
+                Assert.Contains("Gameover_MultyWin_HudUI", second.Show());
+                second.Do("wait 10");
+                second.Do("click Gameover_MultyWin_HudUI/Button_Nextstage");
+                second.Do("wait 2");
+                string search = second.Show();
+                Assert.Contains("MainMenu_TopCategoryUI/goldList/Text \"4000\"", search);
+                Assert.Contains("MainMenu_searchUI/cancelButton", search);
+                Assert.Contains(Ready + "player_score/score \"510\"", search);
+            });
         }
     }
 }
