@@ -68,6 +68,10 @@ public class LobbyFrame : MonoBehaviour
         MainMenu_TopCategoryUI topCategory = Singleton<UIMng>.Instance.FindUI<MainMenu_TopCategoryUI>();
         switch (userInfoTF.lobbyUIStep)
         {
+            // 대전 결과에서 새 대전: 대전 준비로 (ReadyUI 가 바로 매칭을 요청하고 단계를 지운다)
+            case 2:
+                Singleton<UIMng>.Instance.FindUI<MainMenu_VersusPhase_ReadyUI>().GetRanking();
+                return;
             case 3:
                 topCategory.OnButtonStory();
                 Singleton<UIMng>.Instance.FindUI<Worldmap_Board>().ShowChapter(userInfoTF.lastOpenStage);

@@ -79,7 +79,7 @@ namespace Game.Tests
                     game.Do("wait 0.5");
                     game.Do("click MainMenu_GauntletPhase_UpSuccesUI/closeButton");
 
-                    // the server's draws with seed 1: Stone of Combos, then Stone of Might
+                    // the server's draws with seed 18: Stone of Combos, then Stone of Might
                     game.Do("click " + Top + "stoneButton");
                     foreach (int draw in new[] { 1, 2 })
                     {

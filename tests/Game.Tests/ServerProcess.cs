@@ -11,7 +11,7 @@ namespace Game.Tests
 
         public ServerProcess()
         {
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GameServer.dll") + " --port 7000 --seed 1");
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GameServer.dll") + " --port 7000 --seed 18");
             info.RedirectStandardOutput = true;
             info.UseShellExecute = false;
             process = Process.Start(info);
