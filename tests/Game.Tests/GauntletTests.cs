@@ -166,5 +166,33 @@ namespace Game.Tests
                 Assert.Contains(Equip + "Gauntlet_info/Left_Istone/Left_Istone_title \"파괴의 이그나이트\"", slots);
             }
         }
+
+        [Fact]
+        public void FillingEverySlotUnlocksItsAchievement()
+        {
+            string dataDir = GameHost.NewDataDir();
+            SaveGame(dataDir, 2000, 10);
+            // every slot of the top gauntlet filled but slot 10; Stone of Focus (309) waits in the inventory
+            string stones = "";
+            int[] tableIDs = { 101, 203, 101, 107, 208, 313, 116, 112, 114 };
+            for (int slot = 1; slot <= 9; slot++)
+                stones += "{\"uniqueID\":" + slot + ",\"tableID\":" + tableIDs[slot - 1] + ",\"equipGauntletID\":77,\"slot\":" + slot + ",\"stack\":1},";
+            SinglePlay.Save(dataDir, "stoneData.txt", "{\"Stone\":[" + stones +
+                "{\"uniqueID\":20,\"tableID\":1000,\"equipGauntletID\":77,\"slot\":99,\"stack\":1}," +
+                "{\"uniqueID\":21,\"tableID\":1001,\"equipGauntletID\":77,\"slot\":100,\"stack\":1}," +
+                "{\"uniqueID\":30,\"tableID\":309,\"equipGauntletID\":0,\"slot\":0,\"stack\":1}]}");
+            string achievements = Path.Combine(dataDir, "achievements.txt");
+            using (GameHost game = SinglePlay.Start(dataDir))
+            {
+                game.Do("click " + Top + "gauntletButton");
+                game.Do("click " + Item + "equipButton/equipButton");
+                game.Do("wait 0.5");
+                game.Do("click " + Equip + "Gauntlet_back/stone_slot10");
+                game.Do("click " + Row);
+                Assert.False(File.Exists(achievements));
+                game.Do("click MainMenu_StonePhase_DetailUI/equipButton");
+                Assert.Equal("achievement_equip_stone", File.ReadAllText(achievements).Trim());
+            }
+        }
     }
 }
