@@ -11,7 +11,7 @@ namespace Game.Tests
         static GameHost EnterStage()
         {
             string dataDir = GameHost.NewDataDir();
-            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":101,\"actorTableID\":1,\"tutorialClear\":true}]}");
+            SinglePlay.SaveUser(dataDir, 2000, 101, 1, true);
             GameHost game = SinglePlay.Start(dataDir);
             game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
             game.Do("click Canvas/Worldmap_Board/world1/stage102");
@@ -80,7 +80,7 @@ namespace Game.Tests
                 string screen = game.Show();
                 Assert.Contains("BattleStateAlarmUI/phaseLabel \"방어\"", screen);
 
-                string log = game.Do("wait 100");
+                string log = game.Elapse(100);
                 Assert.Contains("GameScene: LoseResult", log);
                 Assert.DoesNotContain(Hud + "Player1/hpText \"6200\"", game.Show());
             }

@@ -85,6 +85,15 @@ namespace Game.Tests
 
         public string Show() { return Do("show"); }
 
+        // A long wait in steps of ten seconds, so that a slow machine is not taken for a hung game.
+        public string Elapse(int seconds)
+        {
+            StringBuilder log = new StringBuilder();
+            for (int s = 0; s < seconds; s += 10)
+                log.Append(Do("wait " + Math.Min(10, seconds - s)));
+            return log.ToString();
+        }
+
         public bool HasExited { get { return process.WaitForExit(5000); } }
 
         public void Dispose()

@@ -12,7 +12,7 @@ namespace Game.Tests
 
         static void SaveGame(string dataDir, int gold, int gauntlet)
         {
-            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":" + gold + ",\"lastClearMap\":100,\"actorTableID\":1,\"tutorialClear\":false}]}");
+            SinglePlay.SaveUser(dataDir, gold, 100, 1, false);
             SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":" + gauntlet + ",\"equipCharacter\":1}]}");
         }
 

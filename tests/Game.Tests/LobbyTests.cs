@@ -33,8 +33,7 @@ namespace Game.Tests
         public void SinglePlayLoadsTheSavedGame()
         {
             string dataDir = GameHost.NewDataDir();
-            SinglePlay.Save(dataDir, "userData.txt",
-                "{\"UserInfo\":[{\"nId\":1,\"name\":\"kim\",\"gold\":5555,\"lastClearMap\":101,\"actorTableID\":1,\"tutorialClear\":true}]}");
+            SinglePlay.SaveUser(dataDir, 5555, 101, 1, true, "kim");
             using (GameHost game = SinglePlay.Start(dataDir))
             {
                 Assert.Contains(Top + "goldList/Text \"5555\"", game.Show());

@@ -137,8 +137,7 @@ namespace Game.Tests
         public void ResetProgressAsksFirstThenSetsTheStoryBackAndSavesIt()
         {
             string dataDir = GameHost.NewDataDir();
-            SinglePlay.Save(dataDir, "userData.txt",
-                "{\"UserInfo\":[{\"nId\":1,\"name\":\"kim\",\"gold\":700,\"lastClearMap\":104,\"actorTableID\":1,\"tutorialClear\":true}]}");
+            SinglePlay.SaveUser(dataDir, 700, 104, 1, true, "kim");
             using (GameHost game = StartInOptions(dataDir))
             {
                 game.Do("click " + Option + "InitButton");

@@ -9,7 +9,7 @@ namespace Game.Tests
         // A save at lastClearMap with the strongest gauntlet (Starfall, attack 100), into stage 102 (no intro, no outro).
         static GameHost EnterStage(string dataDir, int lastClearMap, int stage = 102)
         {
-            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":" + lastClearMap + ",\"actorTableID\":1,\"tutorialClear\":true}]}");
+            SinglePlay.SaveUser(dataDir, 2000, lastClearMap, 1, true);
             SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":10,\"equipCharacter\":1}]}");
             GameHost game = SinglePlay.Start(dataDir);
             game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
@@ -84,7 +84,7 @@ namespace Game.Tests
             string dataDir = GameHost.NewDataDir();
             using (GameHost game = EnterStage(dataDir, 101))
             {
-                Assert.Contains("GameScene: LoseResult", game.Do("wait 100"));
+                Assert.Contains("GameScene: LoseResult", game.Elapse(100));
                 game.Do("wait 5");
                 string screen = game.Show();
                 Assert.Contains(Result + "WinNLose_text \"패배\"", screen);

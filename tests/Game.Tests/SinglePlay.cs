@@ -30,6 +30,13 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(dataDir, name), Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) + "\n");
         }
 
+        // The user's save (userData.txt) as ItemManager writes it.
+        public static void SaveUser(string dataDir, int gold, int lastClearMap, int actorTableID, bool tutorialClear, string name = "user")
+        {
+            Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"" + name + "\",\"gold\":" + gold + ",\"lastClearMap\":" + lastClearMap +
+                ",\"actorTableID\":" + actorTableID + ",\"tutorialClear\":" + (tutorialClear ? "true" : "false") + "}]}");
+        }
+
         public static string Load(string dataDir, string name)
         {
             return Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(Path.Combine(dataDir, name)).Trim()));

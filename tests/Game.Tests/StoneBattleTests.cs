@@ -12,7 +12,7 @@ namespace Game.Tests
         static GameHost EnterStage(string stones, int actor = 1)
         {
             string dataDir = GameHost.NewDataDir();
-            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":101,\"actorTableID\":" + actor + ",\"tutorialClear\":true}]}");
+            SinglePlay.SaveUser(dataDir, 2000, 101, actor, true);
             SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":5,\"equipCharacter\":" + actor + "}]}");
             string json = "";
             string[] list = stones.Split(',');

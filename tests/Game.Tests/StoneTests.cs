@@ -11,7 +11,7 @@ namespace Game.Tests
 
         static void SaveGold(string dataDir, int gold)
         {
-            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":" + gold + ",\"lastClearMap\":100,\"actorTableID\":1,\"tutorialClear\":false}]}");
+            SinglePlay.SaveUser(dataDir, gold, 100, 1, false);
         }
 
         // uniqueID 1: Stone of Might x2, 2: Stone of the Wall (rank 3), 3: an I-stone, 4: Stone of Combos (rank 2)

@@ -12,7 +12,7 @@ namespace Game.Tests
         static string SaveLastClearMap(int lastClearMap)
         {
             string dataDir = GameHost.NewDataDir();
-            SinglePlay.Save(dataDir, "userData.txt", "{\"UserInfo\":[{\"nId\":1,\"name\":\"user\",\"gold\":2000,\"lastClearMap\":" + lastClearMap + ",\"actorTableID\":1,\"tutorialClear\":true}]}");
+            SinglePlay.SaveUser(dataDir, 2000, lastClearMap, 1, true);
             return dataDir;
         }
 
