@@ -90,7 +90,7 @@ namespace UnityEngine
             return !Engine.QuitRequested;
         }
 
-        // Every active UI object with its text, toggle and interactable state (and an image's sprite), and every sound source with what it plays.
+        // Every active UI object with its text, toggle and interactable state (and an image's sprite), every sound source with what it plays, and every model with the animation it plays.
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
@@ -118,6 +118,7 @@ namespace UnityEngine
             Button button = g.GetComponent<Button>();
             Image image = g.GetComponent<Image>();
             AudioSource audio = g.GetComponent<AudioSource>();
+            Animation animation = g.GetComponent<Animation>();
             if (text != null && text.enabled) sb.Append(" \"").Append((text.text ?? "").Replace("\n", "\\n")).Append('"');
             if (input != null) sb.Append(" [input \"").Append(input.text).Append("\"]");
             if (dropdown != null) sb.Append(" [dropdown \"").Append(dropdown.options.Count > dropdown.value ? dropdown.options[dropdown.value].text : "").Append("\"]");
@@ -132,6 +133,7 @@ namespace UnityEngine
                     .Append(image.sprite != null ? " " + image.sprite.name : "");
             if (audio != null && audio.enabled)
                 sb.Append(" [audio").Append(audio.clip != null ? " " + audio.clip.name : "").Append(audio.isPlaying ? " playing" : "").Append(audio.mute ? " muted" : "").Append(']');
+            if (animation != null && animation.isPlaying) sb.Append(" [animation ").Append(animation.playingName).Append(']');
             return sb.Length == 0 ? null : sb.ToString();
         }
     }

@@ -183,6 +183,9 @@ namespace UnityEngine
 
         public bool isPlaying { get { return playing != null && playing.enabled; } }
 
+        // The clip on screen, for the screen dump.
+        internal string playingName { get { return isPlaying ? playing.name : null; } }
+
         void Advance()
         {
             if (destroyed) { Engine.Tick -= Advance; return; }

@@ -137,5 +137,29 @@ namespace Game.Tests
                 Assert.Contains(Result + "WinNLose_text \"승리\"", game.Show());
             }
         }
+
+        [Fact]
+        public void TheLastStagesOutroEndsInTheEndingSlideshowWhoseLastPageOpensTheResult()
+        {
+            string dataDir = GameHost.NewDataDir();
+            using (GameHost game = EnterStage(dataDir, 203, 1101))
+            {
+                Win(game);
+                game.Do("wait 2");
+                game.Do("click MainMenu_ScenarioUI/SkipButton");
+                string screen = game.Show();
+                Assert.Contains("EndingScript/page_1 \"STARFALL 제작진\"", screen);
+                Assert.DoesNotContain("EndingScript/page_2", screen);
+                game.Do("wait 3");
+                Assert.Contains("EndingScript/page_2", game.Show());
+                game.Do("wait 3");
+                Assert.Contains("EndingScript/page_3", game.Show());
+                game.Do("wait 5");
+                screen = game.Show();
+                Assert.DoesNotContain("EndingScript/", screen);
+                Assert.Contains(Result + "WinNLose_text \"승리\"", screen);
+                Assert.Contains("\"lastClearMap\":1101", SinglePlay.Load(dataDir, "userData.txt"));
+            }
+        }
     }
 }
