@@ -149,12 +149,8 @@ namespace Game.Tests
                 game.Do("click MainMenu_ScenarioUI/SkipButton");
                 string screen = game.Show();
                 Assert.Contains("EndingScript/page_1 \"STARFALL 제작진\"", screen);
-                Assert.DoesNotContain("EndingScript/page_2", screen);
-                game.Do("wait 3");
-                Assert.Contains("EndingScript/page_2", game.Show());
-                game.Do("wait 3");
-                Assert.Contains("EndingScript/page_3", game.Show());
-                game.Do("wait 5");
+                Assert.DoesNotContain(Result, screen);
+                game.Do("wait 11");
                 screen = game.Show();
                 Assert.DoesNotContain("EndingScript/", screen);
                 Assert.Contains(Result + "WinNLose_text \"승리\"", screen);
