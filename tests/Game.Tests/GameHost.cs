@@ -85,6 +85,19 @@ namespace Game.Tests
 
         public string Show() { return Do("show"); }
 
+        // Waits (at most a minute of game time) until the screen shows the text.
+        public string Until(string text)
+        {
+            string screen = Show();
+            for (int i = 0; i < 120 && !screen.Contains(text); i++)
+            {
+                Do("wait 0.5");
+                screen = Show();
+            }
+            Xunit.Assert.Contains(text, screen);
+            return screen;
+        }
+
         // A long wait in steps of ten seconds, so that a slow machine is not taken for a hung game.
         public string Elapse(int seconds)
         {

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -37,6 +38,21 @@ namespace Game.Tests
             return game.Show();
         }
 
+        // At the start of an attack phase an attack on the left, then on time the next one, which the enemy, still reeling, cannot guard;
+        // with a full gauge the skill button arms its stone for that one.
+        static string Combo(GameHost game)
+        {
+            game.Until("BattleStateAlarmUI/phaseLabel \"공격\"");
+            game.Do("wait 2");
+            bool full = game.Show().Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1");
+            game.Do("touch 100 300 down");
+            game.Do("touch 100 300 up");
+            game.Do("wait 0.63");
+            if (full)
+                game.Do("click " + Skill + "ignight_button_L/ignight_button");
+            return Attack(game, "100");
+        }
+
         [Fact]
         public void TheStonesAddToTheFighterAndTriggerOnAHit()
         {
@@ -61,6 +77,26 @@ namespace Game.Tests
                     Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"210\"", hud);
                     break;
                 }
+            }
+        }
+
+        [Fact]
+        public void HitsFillTheGaugeThenTheArmedSkillStoneRunsItsCutSceneAndPoisonsTheEnemy()
+        {
+            // FiWi (no bleeding passive) with the venom I-stone on the left: a hit fills its gauge by a fifth, a block by a twentieth
+            using (GameHost game = EnterStage("1005:99", 3))
+            {
+                string hud = "";
+                for (int i = 0; i < 8 && !hud.Contains("SkillEffect/SkillName"); i++)
+                    hud = Combo(game);
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"맹독의 이그나이트\"", hud);
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillDetailInfo \"맹독!\"", hud);
+                Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill 0.00]", hud);
+
+                // the poison keeps hurting the enemy with no attack
+                string hp = Regex.Match(hud, "Player2/hpText \"\\d+\"").Value;
+                game.Do("wait 1.5");
+                Assert.DoesNotContain(hp, game.Show());
             }
         }
 

@@ -35,22 +35,9 @@ namespace Game.Tests
             return game.Show();
         }
 
-        // Waits (at most a minute of game time) until the screen shows the text.
-        static string Until(GameHost game, string text)
-        {
-            string screen = game.Show();
-            for (int i = 0; i < 120 && !screen.Contains(text); i++)
-            {
-                game.Do("wait 0.5");
-                screen = game.Show();
-            }
-            Assert.Contains(text, screen);
-            return screen;
-        }
-
         static void Skip(GameHost game)
         {
-            Until(game, Guide + "buttonSkip [button]");
+            game.Until(Guide + "buttonSkip [button]");
             game.Do("click " + Guide + "buttonSkip");
         }
 
@@ -125,21 +112,21 @@ namespace Game.Tests
                 for (int i = 0; i < 7; i++) Skip(game);    // attacks, combos, perfect attack
 
                 // Out of stamina, the phases change and the enemy attacks for the guard steps.
-                Until(game, "BattleStateAlarmUI/phaseLabel \"방어\"");
+                game.Until("BattleStateAlarmUI/phaseLabel \"방어\"");
                 for (int i = 0; i < 3; i++) Skip(game);
 
                 // The first guard at the perfect moment stops time with a guide to touch.
-                Until(game, Guide + "guide6");
+                game.Until(Guide + "guide6");
                 game.Do("touch 100 300 down");
                 game.Do("click " + Guide + "guide6/tapLeft");
                 game.Do("touch 100 300 up");
                 Skip(game);
 
-                Until(game, Guide + "stap/title \"공격 스킬\"");
+                game.Until(Guide + "stap/title \"공격 스킬\"");
                 Skip(game);
-                Until(game, Guide + "stap/title \"방어 스킬\"");
+                game.Until(Guide + "stap/title \"방어 스킬\"");
                 Skip(game);
-                Until(game, Guide + "stap/title \"튜토리얼 완료\"");
+                game.Until(Guide + "stap/title \"튜토리얼 완료\"");
                 Assert.Contains("\"tutorialClear\":true", SinglePlay.Load(dataDir, "userData.txt"));
             }
             using (GameHost game = EnterFirstBattle(dataDir))
