@@ -35,7 +35,7 @@ public class GameFrame : MonoBehaviour
     // 전투 HUD (씬 대신 여기서 만든다)
     private string[] battleUIs = new string[]
     {
-        "BattleMainHudUI", "SkillMainHudUI", "TimingResultUI", "BattleStateAlarmUI", "OrderDecisionUI",
+        "BattleMainHudUI", "SkillMainHudUI", "TimingResultUI", "BattleStateAlarmUI", "OrderDecisionUI", "SpeedTapSkillUI", "SkillStateAlarmUI",
     };
 
     // 대전에서만 쓰는 UI

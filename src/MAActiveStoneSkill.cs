@@ -15,6 +15,8 @@ public class MAActiveStoneSkill : MASkillBase {
 		base.Awake();
 
 		inputBase = SundriesFunc.GetComponent<MAInputController>(gameObject);
+		MatchingSkillTableValue("competeGauge");
+		MatchingSkillTableValue("competeTime");
 	}
 	
 	/// <summary>
@@ -111,8 +113,11 @@ public class MAActiveStoneSkill : MASkillBase {
 			case SkillState.DoCompete: {
 				// 攻撃側によるCompleteが終了したかの判定
 				if (IsCompeteUser()) {
+					// 力比べ中はゲージを満たせば勝ち、時間切れで負け
+					if (skillUI != null && !remainCompete.Update()) {
+						ChangeSkillState(SkillState.ResultLose);
 					// 石化スキル発動者の確認は、showSkillで可能
-					if (showSkill) {
+					} else if (showSkill && (skillUI == null || allyGaugeRatio >= 1.0f)) {
 						ChangeSkillState(SkillState.ResultWin);
 					}
 				} else {
@@ -149,6 +154,13 @@ public class MAActiveStoneSkill : MASkillBase {
 			}
 		}
 
+		// 力比べの結果を知らせて画面を閉じる
+		if (skillUI != null && state != SkillState.DoCompete) {
+			skillUI.CloseUI();
+			skillUI = null;
+			Singleton<UIMng>.Instance.FindUI<SkillStateAlarmUI>().OpenUI(state);
+		}
+
 		switch (skillState) {
 			case SkillState.DoCompete: {
 				// 自分が石化スキルの発動者
@@ -164,6 +176,7 @@ public class MAActiveStoneSkill : MASkillBase {
 					actorBase.targetActor.SetActionQueue("Skill_ExplosiveBeat_Fail", 0);
 
 					ShowActionCamera(true, actorBase.skillBase.useSkill);
+					if (actorBase.isAlly) OpenCompete(Singleton<UIMng>.Instance.FindUI<SpeedTapSkillUI>());
 				} else if (
 				    // 玄武或白虎一定會成功...(不管另一方是拳技或蟻踩)
 				    (actorBase.targetActor.skillBase.useSkill == ActiveSkill.DamageReflect)
@@ -199,8 +212,21 @@ public class MAActiveStoneSkill : MASkillBase {
 
 			// 敗北側は処理なし
 			case SkillState.ResultLose:
+				actorBase.ActiveSkill(ActiveSkill.None);
 				break;
 		}
+	}
+
+	/// <summary>
+	/// 力比べ: 画面を開いてゲージを空にし、制限時間を測る
+	/// </summary>
+	void OpenCompete(SkillUIBase ui) {
+		allyGauge = 0f;
+		remainCompete.Reset(competeTime);
+		skillUI = ui;
+		skillUI.currentSkill = this;
+		skillUI.OpenUI();
+		Singleton<UIMng>.Instance.FindUI<SkillStateAlarmUI>().OpenUI(SkillState.DoCompete);
 	}
 
 	void ShowActionCamera(bool ally, ActiveSkill skill) {

@@ -63,10 +63,13 @@ public class MASkillBase : MonoBehaviourEx, IMessageListener
     public SkillState skillState { get; protected set; }
     public DeltaImp remainCompete { get; protected set; }
 
-    public virtual float allyGaugeRatio { get { return 0.0f; } }
+    public virtual float allyGaugeRatio { get { return allyGauge; } }
     public virtual float enemyGaugeRatio { get { return 0.0f; } }
 
     protected SkillUIBase skillUI;
+    protected float allyGauge;      // 겨루기에서 플레이어의 탭으로 차는 게이지
+    protected float competeGauge;   // 탭 한 번에 차는 양 (스킬 테이블)
+    protected float competeTime;    // 겨루기 제한 시간 (스킬 테이블)
     public float skillDamage { get; set; }
     public bool showSkill { get; set; }
 
@@ -137,7 +140,9 @@ public class MASkillBase : MonoBehaviourEx, IMessageListener
     }
 
     public virtual void IncreaseAllyGauge(float ratio = 1.0f)
-    { }
+    {
+        allyGauge = Mathf.Min(1.0f, allyGauge + competeGauge * ratio);
+    }
 
     protected bool MatchingSkillTableValue(string fieldName, bool throwException = true)
     {

@@ -85,6 +85,12 @@ namespace Game.Tests
 
         public string Show() { return Do("show"); }
 
+        // The hp a player's HUD shows ("Player1" or "Player2").
+        public static int Hp(string screen, string player)
+        {
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "BattleMainHudUI/" + player + "/hpText \"(\\d+)\"").Groups[1].Value);
+        }
+
         // Waits (at most a minute of game time) until the screen shows the text.
         public string Until(string text)
         {

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -53,6 +52,24 @@ namespace Game.Tests
             return Attack(game, "100");
         }
 
+        // Combos until the full gauge's stone is armed and used; the screen after that attack.
+        static string UseSkill(GameHost game)
+        {
+            string hud = "";
+            for (int i = 0; i < 8 && !hud.Contains("SkillEffect/SkillName"); i++)
+                hud = Combo(game);
+            return hud;
+        }
+
+        // Taps on the compete screen, then the screen after the seconds given.
+        static string Tap(GameHost game, int times, string seconds)
+        {
+            for (int i = 0; i < times; i++)
+                game.Do("click SpeedTapSkillUI/tapButton");
+            game.Do("wait " + seconds);
+            return game.Show();
+        }
+
         [Fact]
         public void TheStonesAddToTheFighterAndTriggerOnAHit()
         {
@@ -86,17 +103,45 @@ namespace Game.Tests
             // FiWi (no bleeding passive) with the venom I-stone on the left: a hit fills its gauge by a fifth, a block by a twentieth
             using (GameHost game = EnterStage("1005:99", 3))
             {
-                string hud = "";
-                for (int i = 0; i < 8 && !hud.Contains("SkillEffect/SkillName"); i++)
-                    hud = Combo(game);
+                string hud = UseSkill(game);
                 Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"맹독의 이그나이트\"", hud);
                 Assert.Contains("SkillMainHudUI/SkillEffect/SkillDetailInfo \"맹독!\"", hud);
                 Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill 0.00]", hud);
 
                 // the poison keeps hurting the enemy with no attack
-                string hp = Regex.Match(hud, "Player2/hpText \"\\d+\"").Value;
                 game.Do("wait 1.5");
-                Assert.DoesNotContain(hp, game.Show());
+                Assert.True(GameHost.Hp(game.Show(), "Player2") < GameHost.Hp(hud, "Player2"));
+            }
+        }
+
+        [Fact]
+        public void TheFuryStonesCompeteOpensItsScreenAndTapsFillingTheGaugeWinIt()
+        {
+            // FiWi with the fury I-stone (combo critical: twice the attack, 2 x 180) on the left
+            using (GameHost game = EnterStage("1001:99", 3))
+            {
+                string hud = UseSkill(game);
+                Assert.Contains("SkillStateAlarmUI/phaseLabel \"Compete\"", hud);
+                Assert.Contains("SpeedTapSkillUI/Ally/Scrollbar [bar 0.00]", hud);
+
+                Assert.Contains("SpeedTapSkillUI/Ally/Scrollbar [bar 0.50]", Tap(game, 5, "0"));
+                string screen = Tap(game, 5, "1");
+                Assert.Contains("SkillStateAlarmUI/phaseLabel \"Success\"", screen);
+                Assert.DoesNotContain("SpeedTapSkillUI", screen);
+                Assert.Equal(GameHost.Hp(hud, "Player2") - 360, GameHost.Hp(screen, "Player2"));
+            }
+        }
+
+        [Fact]
+        public void ACompeteNotFilledInTimeIsLostAndTheSkillDoesNothing()
+        {
+            using (GameHost game = EnterStage("1001:99", 3))
+            {
+                string hud = UseSkill(game);
+                string screen = Tap(game, 3, "5");
+                Assert.Contains("SkillStateAlarmUI/phaseLabel \"Failed\"", screen);
+                Assert.DoesNotContain("SpeedTapSkillUI", screen);
+                Assert.Equal(GameHost.Hp(hud, "Player2"), GameHost.Hp(screen, "Player2"));
             }
         }
 

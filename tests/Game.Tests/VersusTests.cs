@@ -34,11 +34,6 @@ namespace Game.Tests
             }
         }
 
-        static int Hp(string screen, string player)
-        {
-            return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "BattleMainHudUI/" + player + "/hpText \"(\\d+)\"").Groups[1].Value);
-        }
-
         // Two new players matched, through the first-move decision, into the battle, where both tap a number of times.
         static void Fight(string first, string second, int taps, System.Action<GameHost, GameHost> then)
         {
@@ -148,9 +143,9 @@ namespace Game.Tests
             {
                 Both(a, b, 14);
                 string screenA = a.Show(), screenB = b.Show();
-                Assert.Equal(Hp(screenA, "Player1"), Hp(screenB, "Player2"));
-                Assert.Equal(Hp(screenA, "Player2"), Hp(screenB, "Player1"));
-                Assert.True(Hp(screenA, "Player1") < 6200 || Hp(screenA, "Player2") < 6200, screenA);
+                Assert.Equal(GameHost.Hp(screenA, "Player1"), GameHost.Hp(screenB, "Player2"));
+                Assert.Equal(GameHost.Hp(screenA, "Player2"), GameHost.Hp(screenB, "Player1"));
+                Assert.True(GameHost.Hp(screenA, "Player1") < 6200 || GameHost.Hp(screenA, "Player2") < 6200, screenA);
             });
         }
     
