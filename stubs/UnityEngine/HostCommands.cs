@@ -90,7 +90,7 @@ namespace UnityEngine
             return !Engine.QuitRequested;
         }
 
-        // Every active UI object with its text, toggle and interactable state (and an image's sprite), and every sound source with what it plays.
+        // Every active UI object with its text, toggle and interactable state (and an image's sprite), every effect, and every sound source with what it plays.
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
@@ -130,6 +130,7 @@ namespace UnityEngine
             if (image != null && image.enabled)
                 sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]")
                     .Append(image.sprite != null ? " " + image.sprite.name : "");
+            if (g.GetComponent<ParticleSystem>() != null) sb.Append(" [effect]");
             if (audio != null && audio.enabled)
                 sb.Append(" [audio").Append(audio.clip != null ? " " + audio.clip.name : "").Append(audio.isPlaying ? " playing" : "").Append(audio.mute ? " muted" : "").Append(']');
             return sb.Length == 0 ? null : sb.ToString();

@@ -146,6 +146,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AtTwoFifthsOfItsHpTheEnemyEntersRage()
+        {
+            using (GameHost game = EnterStage("101:1"))
+            {
+                string hud = game.Show();
+                for (int i = 0; i < 8 && GameHost.Hp(hud, "Player2") > 1200; i++)
+                {
+                    Assert.DoesNotContain("rage_on_effect", hud);
+                    hud = Combo(game);
+                }
+                Assert.Contains("Enemy/rage_on_effect [effect]", hud);
+                Assert.Contains("Enemy/WildDog/Bip001/Bip001 R Hand/rage_effect [effect]", hud);
+            }
+        }
+
+        [Fact]
+        public void DovermannsHitMakesTheEnemyBleedAFifthOfItEachSecond()
+        {
+            using (GameHost game = EnterStage("101:1"))
+            {
+                // the dog bleeds with no attack (five times, once a second)
+                string hud = Combo(game);
+                game.Do("wait 1.5");
+                Assert.True(GameHost.Hp(game.Show(), "Player2") < GameHost.Hp(hud, "Player2"));
+            }
+        }
+
+        [Fact]
         public void ZantinosPassiveRaisesAttackAndDefenceByATenthWhenTheBattleBegins()
         {
             // Zantino: attack 180 + 50 + 5, defence 40 + 25; the passive adds 10% at the attack phase
