@@ -104,6 +104,7 @@ namespace Game.Tests
             using (GameHost game = EnterStage("1005:99", 3))
             {
                 string hud = UseSkill(game);
+                Assert.Contains("Ign_on_effect [effect]", hud);
                 Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"맹독의 이그나이트\"", hud);
                 Assert.Contains("SkillMainHudUI/SkillEffect/SkillDetailInfo \"맹독!\"", hud);
                 Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill 0.00]", hud);
@@ -125,7 +126,7 @@ namespace Game.Tests
                 Assert.Contains("SpeedTapSkillUI/Ally/Scrollbar [bar 0.00]", hud);
 
                 Assert.Contains("SpeedTapSkillUI/Ally/Scrollbar [bar 0.50]", Tap(game, 5, "0"));
-                string screen = Tap(game, 5, "1");
+                string screen = Tap(game, 5, "0.9");
                 Assert.Contains("SkillStateAlarmUI/phaseLabel \"Success\"", screen);
                 Assert.DoesNotContain("SpeedTapSkillUI", screen);
                 Assert.Equal(GameHost.Hp(hud, "Player2") - 360, GameHost.Hp(screen, "Player2"));
