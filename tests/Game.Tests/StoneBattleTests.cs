@@ -81,19 +81,18 @@ namespace Game.Tests
                 Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
                 Assert.Contains(P1 + "Player_status/Player_DefStatus/status_back/Text \"75\"", hud);
 
-                // The dog guards at random: a blocked attack triggers nothing, the first hit triggers all three.
-                for (int i = 0; i < 4; i++)
+                // The dog guards at random: a blocked attack triggers nothing; then the next attack on time, which it cannot guard, triggers all three.
+                game.Do("touch 100 300 down");
+                game.Do("touch 100 300 up");
+                game.Do("wait 0.63");
+                hud = game.Show();
+                if (!hud.Contains(P1 + "stoneEffect \"\\n"))
                 {
+                    Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
                     hud = Attack(game);
-                    if (!hud.Contains(P1 + "stoneEffect"))
-                    {
-                        Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
-                        continue;
-                    }
-                    Assert.Contains(P1 + "stoneEffect \"\\n체력 +50\\n공격력 +5\\n<color=#FEA700ff>골드 +10</color>\"", hud);
-                    Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"210\"", hud);
-                    break;
                 }
+                Assert.Contains(P1 + "stoneEffect \"\\n체력 +50\\n공격력 +5\\n<color=#FEA700ff>골드 +10</color>\"", hud);
+                Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"210\"", hud);
             }
         }
 
