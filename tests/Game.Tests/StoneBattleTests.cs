@@ -162,11 +162,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DovermannsHitMakesTheEnemyBleedAFifthOfItEachSecond()
+        public void DovermannsHitMakesTheEnemyBleedWithNoFurtherAttack()
         {
             using (GameHost game = EnterStage("101:1"))
             {
-                // the dog bleeds with no attack (five times, once a second)
+                // the dog bleeds a fifth of the hit, once a second, five times
                 string hud = Combo(game);
                 game.Do("wait 1.5");
                 Assert.True(GameHost.Hp(game.Show(), "Player2") < GameHost.Hp(hud, "Player2"));
