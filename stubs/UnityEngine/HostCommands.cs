@@ -90,7 +90,7 @@ namespace UnityEngine
             return !Engine.QuitRequested;
         }
 
-        // Every active UI object with its text, toggle and interactable state (and an image's sprite), every sound source with what it plays, and every model with the animation it plays.
+        // Every active UI object with its text, toggle and interactable state (and an image's sprite), every effect, every sound source with what it plays, and every model with the animation it plays.
         public static string Dump()
         {
             StringBuilder sb = new StringBuilder();
@@ -131,6 +131,7 @@ namespace UnityEngine
             if (image != null && image.enabled)
                 sb.Append(image.fillAmount < 1f ? " [image fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]" : " [image]")
                     .Append(image.sprite != null ? " " + image.sprite.name : "");
+            if (g.GetComponent<ParticleSystem>() != null) sb.Append(" [effect]");
             if (audio != null && audio.enabled)
                 sb.Append(" [audio").Append(audio.clip != null ? " " + audio.clip.name : "").Append(audio.isPlaying ? " playing" : "").Append(audio.mute ? " muted" : "").Append(']');
             if (animation != null && animation.isPlaying) sb.Append(" [animation ").Append(animation.playingName).Append(']');

@@ -37,6 +37,39 @@ namespace Game.Tests
             return game.Show();
         }
 
+        // At the start of an attack phase an attack on the left, then on time the next one, which the enemy, still reeling, cannot guard;
+        // with a full gauge the skill button arms its stone for that one.
+        static string Combo(GameHost game)
+        {
+            game.Until("BattleStateAlarmUI/phaseLabel \"공격\"");
+            game.Do("wait 2");
+            bool full = game.Show().Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1");
+            game.Do("touch 100 300 down");
+            game.Do("touch 100 300 up");
+            game.Do("wait 0.63");
+            if (full)
+                game.Do("click " + Skill + "ignight_button_L/ignight_button");
+            return Attack(game, "100");
+        }
+
+        // Combos until the full gauge's stone is armed and used; the screen after that attack.
+        static string UseSkill(GameHost game)
+        {
+            string hud = "";
+            for (int i = 0; i < 8 && !hud.Contains("SkillEffect/SkillName"); i++)
+                hud = Combo(game);
+            return hud;
+        }
+
+        // Taps on the compete screen, then the screen after the seconds given.
+        static string Tap(GameHost game, int times, string seconds)
+        {
+            for (int i = 0; i < times; i++)
+                game.Do("click SpeedTapSkillUI/tapButton");
+            game.Do("wait " + seconds);
+            return game.Show();
+        }
+
         [Fact]
         public void TheStonesAddToTheFighterAndTriggerOnAHit()
         {
@@ -48,19 +81,95 @@ namespace Game.Tests
                 Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
                 Assert.Contains(P1 + "Player_status/Player_DefStatus/status_back/Text \"75\"", hud);
 
-                // The dog guards at random: a blocked attack triggers nothing, the first hit triggers all three.
-                for (int i = 0; i < 4; i++)
+                // The dog guards at random: a blocked attack triggers nothing; then the next attack on time, which it cannot guard, triggers all three.
+                game.Do("touch 100 300 down");
+                game.Do("touch 100 300 up");
+                game.Do("wait 0.63");
+                hud = game.Show();
+                if (!hud.Contains(P1 + "stoneEffect \"\\n"))
                 {
+                    Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
                     hud = Attack(game);
-                    if (!hud.Contains(P1 + "stoneEffect"))
-                    {
-                        Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"205\"", hud);
-                        continue;
-                    }
-                    Assert.Contains(P1 + "stoneEffect \"\\n체력 +50\\n공격력 +5\\n<color=#FEA700ff>골드 +10</color>\"", hud);
-                    Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"210\"", hud);
-                    break;
                 }
+                Assert.Contains(P1 + "stoneEffect \"\\n체력 +50\\n공격력 +5\\n<color=#FEA700ff>골드 +10</color>\"", hud);
+                Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"210\"", hud);
+            }
+        }
+
+        [Fact]
+        public void HitsFillTheGaugeThenTheArmedSkillStoneRunsItsCutSceneAndPoisonsTheEnemy()
+        {
+            // FiWi (no bleeding passive) with the venom I-stone on the left: a hit fills its gauge by a fifth, a block by a twentieth
+            using (GameHost game = EnterStage("1005:99", 3))
+            {
+                string hud = UseSkill(game);
+                Assert.Contains("Ign_on_effect [effect]", hud);
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"맹독의 이그나이트\"", hud);
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillDetailInfo \"맹독!\"", hud);
+                Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill 0.00]", hud);
+
+                // the poison keeps hurting the enemy with no attack
+                game.Do("wait 1.5");
+                Assert.True(GameHost.Hp(game.Show(), "Player2") < GameHost.Hp(hud, "Player2"));
+            }
+        }
+
+        [Fact]
+        public void TheFuryStonesCompeteOpensItsScreenAndTapsFillingTheGaugeWinIt()
+        {
+            // FiWi with the fury I-stone (combo critical: twice the attack, 2 x 180) on the left
+            using (GameHost game = EnterStage("1001:99", 3))
+            {
+                string hud = UseSkill(game);
+                Assert.Contains("SkillStateAlarmUI/phaseLabel \"Compete\"", hud);
+                Assert.Contains("SpeedTapSkillUI/Ally/Scrollbar [bar 0.00]", hud);
+
+                Assert.Contains("SpeedTapSkillUI/Ally/Scrollbar [bar 0.50]", Tap(game, 5, "0"));
+                string screen = Tap(game, 5, "0.9");
+                Assert.Contains("SkillStateAlarmUI/phaseLabel \"Success\"", screen);
+                Assert.DoesNotContain("SpeedTapSkillUI", screen);
+                Assert.Equal(GameHost.Hp(hud, "Player2") - 360, GameHost.Hp(screen, "Player2"));
+            }
+        }
+
+        [Fact]
+        public void ACompeteNotFilledInTimeIsLostAndTheSkillDoesNothing()
+        {
+            using (GameHost game = EnterStage("1001:99", 3))
+            {
+                string hud = UseSkill(game);
+                string screen = Tap(game, 3, "5");
+                Assert.Contains("SkillStateAlarmUI/phaseLabel \"Failed\"", screen);
+                Assert.DoesNotContain("SpeedTapSkillUI", screen);
+                Assert.Equal(GameHost.Hp(hud, "Player2"), GameHost.Hp(screen, "Player2"));
+            }
+        }
+
+        [Fact]
+        public void AtTwoFifthsOfItsHpTheEnemyEntersRage()
+        {
+            using (GameHost game = EnterStage("101:1"))
+            {
+                string hud = game.Show();
+                for (int i = 0; i < 8 && GameHost.Hp(hud, "Player2") > 1200; i++)
+                {
+                    Assert.DoesNotContain("rage_on_effect", hud);
+                    hud = Combo(game);
+                }
+                Assert.Contains("Enemy/rage_on_effect [effect]", hud);
+                Assert.Contains("Enemy/WildDog/Bip001/Bip001 R Hand/rage_effect [effect]", hud);
+            }
+        }
+
+        [Fact]
+        public void DovermannsHitMakesTheEnemyBleedWithNoFurtherAttack()
+        {
+            using (GameHost game = EnterStage("101:1"))
+            {
+                // the dog bleeds a fifth of the hit, once a second, five times
+                string hud = Combo(game);
+                game.Do("wait 1.5");
+                Assert.True(GameHost.Hp(game.Show(), "Player2") < GameHost.Hp(hud, "Player2"));
             }
         }
 
