@@ -6,7 +6,6 @@ namespace Game.Tests
     {
         const string Hud = "Canvas/BattleMainHudUI/";
         const string Left = "touch 100 300 ";
-        const string Attacking = "Enemy/WildDog/Model [animation attack_";
 
         // Stage 102 has no intro: picked on the world map, the battle starts at once.
         static GameHost EnterStage()
@@ -24,32 +23,6 @@ namespace Game.Tests
             game.Do(Left + "down");
             game.Do(Left + "up");
             return game.Do("wait " + seconds);
-        }
-
-        // The enemy's attack on the screen: "1_l" of attack_1_l, the side its last letter.
-        static string Attack(string screen)
-        {
-            string[] parts = screen.Split(Attacking);
-            return parts.Length > 1 ? parts[1].Substring(0, 3) : null;
-        }
-
-        // Watches the enemy frame by frame until it starts an attack, then after the wait taps the guard on its side (or the next side).
-        static string Guard(GameHost game, string seconds, bool wrongSide)
-        {
-            string screen = game.Show(), last = Attack(screen);
-            for (int i = 0; i < 900 && (Attack(screen) == null || Attack(screen) == last); i++)
-            {
-                last = Attack(screen);
-                game.Do("wait 0.016");
-                screen = game.Show();
-            }
-            int side = "lmr".IndexOf(Attack(screen)[2]);
-            string x = new[] { "100", "640", "1180" }[wrongSide ? (side + 1) % 3 : side];
-            game.Do("wait " + seconds);
-            game.Do("touch " + x + " 300 down");
-            game.Do("touch " + x + " 300 up");
-            game.Do("wait 0.6");
-            return game.Show();
         }
 
         static int Hp(string screen)
@@ -124,7 +97,7 @@ namespace Game.Tests
             using (GameHost game = EnterStage())
             {
                 game.Do("wait 11");
-                string screen = Guard(game, "0.15", false);
+                string screen = game.Guard("0.15", false);
                 Assert.Contains("TimingResultUI/massege \"퍼펙트 가드!\"", screen);
                 Assert.Contains("Ally/Dovermann/Model [animation block_", screen);
                 Assert.Contains(Hud + "Player1/hpText \"6200\"", screen);
@@ -137,10 +110,10 @@ namespace Game.Tests
             using (GameHost game = EnterStage())
             {
                 game.Do("wait 11");
-                string blocked = Guard(game, "0", false);
+                string blocked = game.Guard("0", false);
                 Assert.Contains("TimingResultUI/massege \"배드 가드\"", blocked);
                 Assert.Contains("Ally/Dovermann/Model [animation block_", blocked);
-                string hit = Guard(game, "0", true);
+                string hit = game.Guard("0", true);
                 Assert.Contains("Ally/Dovermann/Model [animation hit_", hit);
                 Assert.InRange(6200 - Hp(blocked), 1, Hp(blocked) - Hp(hit) - 1);
             }

@@ -91,6 +91,33 @@ namespace Game.Tests
             return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "BattleMainHudUI/" + player + "/hpText \"(\\d+)\"").Groups[1].Value);
         }
 
+        // The wild dog's attack on the screen: "1_l" of attack_1_l, the side its last letter.
+        static string EnemyAttack(string screen)
+        {
+            string[] parts = screen.Split("Enemy/WildDog/Model [animation attack_");
+            return parts.Length > 1 ? parts[1].Substring(0, 3) : null;
+        }
+
+        // Watches the wild dog frame by frame until it starts an attack, then after the wait taps the guard on its side (or the next side);
+        // the screen 0.6 seconds later.
+        public string Guard(string seconds, bool wrongSide)
+        {
+            string screen = Show(), last = EnemyAttack(screen);
+            for (int i = 0; i < 900 && (EnemyAttack(screen) == null || EnemyAttack(screen) == last); i++)
+            {
+                last = EnemyAttack(screen);
+                Do("wait 0.016");
+                screen = Show();
+            }
+            int side = "lmr".IndexOf(EnemyAttack(screen)[2]);
+            string x = new[] { "100", "640", "1180" }[wrongSide ? (side + 1) % 3 : side];
+            Do("wait " + seconds);
+            Do("touch " + x + " 300 down");
+            Do("touch " + x + " 300 up");
+            Do("wait 0.6");
+            return Show();
+        }
+
         // Waits (at most a minute of game time) until the screen shows the text.
         public string Until(string text)
         {

@@ -115,6 +115,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMirrorStoneArmedInTheDefencePhaseMakesAPerfectBlockHurtTheEnemyAndEmptiesItsGauge()
+        {
+            // FiWi with the mirror I-stone (damage reflect, a defence skill: its button lights in the defence phase only) on the left
+            using (GameHost game = EnterStage("1004:99", 3))
+            {
+                string hud = game.Show();
+                for (int i = 0; i < 8 && hud.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill"); i++)
+                    hud = Combo(game);
+
+                // pressed while the defence phase's banner holds off guards, the button arms the stone for the next guard
+                game.Until("BattleStateAlarmUI/phaseLabel \"방어\"");
+                game.Do("click " + Skill + "ignight_button_L/ignight_button");
+                string before = game.Show();
+                Assert.Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1", before);
+                string screen = game.Guard("0.15", false);
+                Assert.Contains("TimingResultUI/massege \"퍼펙트 가드!\"", screen);
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillDetailInfo \"데미지 반사!\"", screen);
+
+                game.Do("wait 1");
+                screen = game.Show();
+                Assert.Contains(Skill + "Ignight_gage/ignight_bar_1 [image fill 0.00]", screen);
+                Assert.Equal(GameHost.Hp(before, "Player1"), GameHost.Hp(screen, "Player1"));
+                Assert.True(GameHost.Hp(screen, "Player2") < GameHost.Hp(before, "Player2"));
+            }
+        }
+
+        [Fact]
         public void TheFuryStonesCompeteOpensItsScreenAndTapsFillingTheGaugeWinIt()
         {
             // FiWi with the fury I-stone (combo critical: twice the attack, 2 x 180) on the left
