@@ -89,11 +89,11 @@ public class GameFrame : MonoBehaviour
         battleTimingClass = new int[4];
         battleState = BattleState.None;
 
-        singlePlay = !NetworkCommon.SessionManager.Instance.IsConnected();
+        singlePlay = matching.matchingStatus != MatchingTF.MatchingStatus.StartMatching;
         UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
         defenceGuide = userInfoTF.showDefenceGuide;
         // 튜토리얼은 싱글 플레이 전투에서만 (대전 상대는 튜토리얼을 따르지 않는다)
-        tutorialClear = userInfoTF.userInfo.tutorialClear || !singlePlay;
+        tutorialClear = userInfoTF.userInfo.tutorialClear || !MainFrame.Instance.isSinglePlay;
         quality = QualitySettings.GetQualityLevel();
 
         remainTime = GetSetting("battleTime");

@@ -112,5 +112,32 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void AStoryStageWonWhileLoggedInIsClearedOnTheServer()
+        {
+            using (new ServerProcess())
+            {
+                using (GameHost game = Login("cid", "pw"))
+                {
+                    game.Do("click " + Top + "storyButton");
+                    game.Do("click Canvas/Worldmap_Board/world1/stage101");
+                    game.Do("wait 0.5");
+                    game.Do("click MainMenu_ScenarioUI/SkipButton");
+                    game.Do("wait 4");
+                    ResultTests.Win(game);
+                    game.Do("wait 2");
+                    game.Do("click MainMenu_ScenarioUI/SkipButton");
+                    Assert.Contains("Gameover_Single_HudUI/WinNLose_text \"승리\"", game.Show());
+                }
+                using (GameHost game = Login("cid", "pw"))
+                {
+                    game.Do("click " + Top + "storyButton");
+                    string screen = game.Show();
+                    Assert.Contains(Top + "goldList/Text \"2300\"", screen);
+                    Assert.Contains("Worldmap_Board/world1/stage102", screen);
+                }
+            }
+        }
     }
 }

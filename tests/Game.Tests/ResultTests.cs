@@ -19,7 +19,7 @@ namespace Game.Tests
         }
 
         // Attacks on the beat until the enemy falls.
-        static void Win(GameHost game)
+        public static void Win(GameHost game)
         {
             for (int i = 0; i < 300; i++)
             {
