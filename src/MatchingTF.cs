@@ -99,6 +99,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
 	void OnRecvGameInUser(Pack_GameInUserInfo InUserInfo)
 	{
         stageTableID = InUserInfo.map * 100 + 1;
+        listUserInfo.Clear();
 
         // 나 자신
         listUserInfo.Add(new UserInfo()
@@ -129,7 +130,9 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
             battleGauntletInfo = InUserInfo.battleGauntletInfo
         });
 
-        UIMng.Instance.FindUI<MainMenu_searchUI>().BeginCountdown();
+        // 결과 화면의 재대결은 게임 씬에서 받는다 (찾기 UI 가 없다)
+        if (LobbyFrame.Instance != null)
+            UIMng.Instance.FindUI<MainMenu_searchUI>().BeginCountdown();
 	}
     //Test
     public void InitListUserInfo()
@@ -267,7 +270,10 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
     void OnRecvBattleStart()
     {
         matchingStatus = MatchingStatus.StartMatching;
-        LobbyFrame.Instance.StartCoroutine("StartGameScene");
+        if (LobbyFrame.Instance != null)
+            LobbyFrame.Instance.StartCoroutine("StartGameScene");
+        else
+            GameFrame.Instance.StartCoroutine("StartLoadScene", "GameScene");
     }
 
     public void RequestReadyEnter()

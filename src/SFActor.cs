@@ -793,6 +793,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                     }
 
                     SkillHitSignal skillHitSignal = signal.GetSignalStructure<SkillHitSignal>();
+                    SendSkillActive(skillHitSignal);
                     SkillHit(skillHitSignal);
                 }
                 break;
@@ -852,6 +853,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                     {
                         float pAttackDamage = (float)data[1];
                         OnPassiveSkillEvent((int)skillBase.passiveSkill, pAttackDamage, false);
+                        SendPassiveSkill((int)skillBase.passiveSkill, pAttackDamage);
                     }
                 }
                 break;
@@ -873,6 +875,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                 if (stateBase.hp <= stateBase.maxHp * 0.3f)
                 {
                     OnPassiveSkillEvent((int)skillBase.passiveSkill, 0, false);
+                    SendPassiveSkill((int)skillBase.passiveSkill, 0);
                 }
                 break;
 
@@ -881,6 +884,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                 {
                     float pAttackDamage = (float)data[1];
                     OnPassiveSkillEvent((int)skillBase.passiveSkill, pAttackDamage, false);
+                    SendPassiveSkill((int)skillBase.passiveSkill, pAttackDamage);
                 }
                 break;
         }
@@ -1437,14 +1441,14 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
             CheckStoneBlockSuccess();
         }
 
-        // 패시브 스킬 처리
-        if(targetActor.skillBase.passiveSkill != MASkillBase.PassiveSkill.Zantino)
+        // 패시브 스킬 처리 (대전에서는 자기 캐릭터의 화면에서만 정하고 상대 화면에는 OnPassiveSkill 로 보낸다)
+        if(targetActor.skillBase.passiveSkill != MASkillBase.PassiveSkill.Zantino && targetActor.isLocalActor)
         {
             targetActor.CheckPassiveSkill(localActionName, damage);
         }
 
         // 본인 패시브 스킬 처리 (이그르)
-        if(skillBase.passiveSkill == MASkillBase.PassiveSkill.Igrh)
+        if(skillBase.passiveSkill == MASkillBase.PassiveSkill.Igrh && isLocalActor)
         {
             CheckPassiveSkill(localActionName, damage);
         }
@@ -1689,6 +1693,15 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
 
     // 대전: 내 캐릭터의 타격을 상대 화면에도 같게 적용한다 (OnDamageEnter)
     protected virtual void SendDamageSync(string targetAction, string localAction, float damage)
+    {
+    }
+
+    // 대전: 내 캐릭터의 패시브와 스킬 타격을 상대 화면에도 (OnPassiveSkill, OnCmdSkillActive)
+    protected virtual void SendPassiveSkill(int skill, float damage)
+    {
+    }
+
+    protected virtual void SendSkillActive(SkillHitSignal skillHitSignal)
     {
     }
 

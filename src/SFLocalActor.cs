@@ -251,9 +251,21 @@ public class SFLocalActor : SFActor
             preCalculateDamageInfo.recoveryStamina, preCalculateDamageInfo.guardTimingRatio, targetActor.stateBase.hp, stateBase.hp);
     }
 
+    protected override void SendPassiveSkill(int skill, float damage)
+    {
+        Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketPassiveSkill, false, nId, skill, damage, false);
+    }
+
+    protected override void SendSkillActive(SkillHitSignal skillHitSignal)
+    {
+        Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketSkillActive, false, nId, skillHitSignal, skillBase.skillDamage);
+    }
+
     public override void CmdUseSkill()
     {
         base.CmdUseSkill();
+
+        Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketCmdUseSkill, false, nId, skillBase.skillDamage);
     }
 
     bool CanApplyInputSignal(ActionSignal signal)

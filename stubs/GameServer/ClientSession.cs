@@ -269,8 +269,7 @@ namespace GameServer
             Send(eCommand.AckGetPlayerInfo, pack);
         }
 
-        // Two players ready make a match: each hears of the other (GameInUser), and the battle starts
-        // once both have had the time to see the match.
+        // Two players ready make a match.
         [ProtocolMethod(eCommand.ReqReadyGame, eMethodSequence.First)]
         void OnReqReadyGame(Pack_ReqReadyGame pack)
         {
@@ -285,6 +284,12 @@ namespace GameServer
                 return;
             }
             world.waiting = null;
+            Match(other);
+        }
+
+        // Each hears of the other (GameInUser), and the battle starts once both have had the time to see the match.
+        void Match(ClientSession other)
+        {
             opponent = other;
             other.opponent = this;
             byte map = (byte)(world.random.Next(2) + 1);
@@ -334,6 +339,14 @@ namespace GameServer
                 user.info.gold += 1500;
             }
             Send(eCommand.AckGameResult, user.info.gold, user.point);
+        }
+
+        // The loser of a game asks for a rematch: while the opponent has not left, both are matched again.
+        [ProtocolMethod(eCommand.ReqRevengeMatch, eMethodSequence.First)]
+        void OnReqRevengeMatch(long nId, long revengeNId)
+        {
+            if (opponent != null)
+                Match(opponent);
         }
 
         // The player leaves the finished game: the opponent hears of it (GameOutUser).

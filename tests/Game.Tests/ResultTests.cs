@@ -18,14 +18,20 @@ namespace Game.Tests
             return game;
         }
 
+        // An attack on the beat.
+        public static string Tap(GameHost game)
+        {
+            game.Do("touch 100 300 down");
+            game.Do("touch 100 300 up");
+            return game.Do("wait 0.63");
+        }
+
         // Attacks on the beat until the enemy falls.
         public static void Win(GameHost game)
         {
             for (int i = 0; i < 300; i++)
             {
-                game.Do("touch 100 300 down");
-                game.Do("touch 100 300 up");
-                if (game.Do("wait 0.63").Contains("GameScene: WinResult"))
+                if (Tap(game).Contains("GameScene: WinResult"))
                     return;
             }
             Assert.Fail("no win");

@@ -51,12 +51,32 @@ namespace Game.Tests
                     Versus(b);
                     a.Do("click " + Ready + "readyButton");
                     b.Do("click " + Ready + "readyButton");
-                    Both(a, b, 34);
+                    Together(a, b, 17);
                     for (int i = 0; i < taps; i++)
                         Tap(a, b);
                     then(a, b);
                 }
             }
+        }
+
+        // Both games run at once (each wait lets real time pass while connected); the first does what is given meanwhile.
+        static void Together(GameHost a, GameHost b, int seconds, System.Action first = null)
+        {
+            System.Threading.Thread other = new System.Threading.Thread(() => b.Elapse(seconds));
+            other.Start();
+            if (first != null)
+                first();
+            else
+                a.Elapse(seconds);
+            other.Join();
+        }
+
+        // Both games run until each shows its result screen (the battle ends at its time limit).
+        static void UntilResult(GameHost a, GameHost b)
+        {
+            for (int i = 0; i < 15 && !(a.Show().Contains("Gameover_MultyWin_HudUI/WinNLose_text") && b.Show().Contains("Gameover_MultyWin_HudUI/WinNLose_text")); i++)
+                Together(a, b, 10);
+            Together(a, b, 3);
         }
 
         // A tap on the left of each screen: the attacker attacks, the defender guards.
@@ -164,6 +184,58 @@ namespace Game.Tests
                 Assert.Matches("ChatIcon/sendBubble/icon \\[image\\] \\S*chat_icon_3", a.Show());
                 Both(a, b, 1);
                 Assert.Matches("ChatIcon/receiveBubble/icon \\[image\\] \\S*chat_icon_3", b.Show());
+            });
+        }
+
+        [Fact]
+        public void WhenOnlyOnePlayerLandsHitsTheResultShowsWinAndLossGoesToTheServerAndThePlayersLeaveForTheLobby()
+        {
+            Fight("gus", "hal", 0, (a, b) =>
+            {
+                Together(a, b, 30, () => { for (int i = 0; i < 45; i++) ResultTests.Tap(a); });
+                UntilResult(a, b);
+                string winner = a.Show(), loser = b.Show();
+                Assert.Equal(Hp(winner, "Player1"), Hp(loser, "Player2"));
+                Assert.Equal(Hp(winner, "Player2"), Hp(loser, "Player1"));
+                Assert.Contains("Gameover_MultyWin_HudUI/WinNLose_text \"승리\"", winner);
+                Assert.Contains("Gameover_MultyWin_HudUI/Result_Gold/Text \"2000\"", winner);
+                Assert.Contains("Gameover_MultyWin_HudUI/RankPoint/ColletcPoint \"510\"", winner);
+                Assert.Matches("Gameover_MultyWin_HudUI/window/resultGrade/(SSS|SS|S|A|B|D) ", winner);
+                Assert.Contains("Gameover_MultyWin_HudUI/WinNLose_text \"패배\"", loser);
+                Assert.Contains("Gameover_MultyWin_HudUI/Result_Gold/Text \"1500\"", loser);
+                Assert.Contains("Gameover_MultyWin_HudUI/RankPoint/ColletcPoint \"495\"", loser);
+
+                // The loser goes home at once; the winner may pick a new match after 10 seconds.
+                b.Do("click Gameover_MultyWin_HudUI/Button_Lobby");
+                b.Do("wait 1");
+                Assert.Contains("MainMenu_TopCategoryUI/goldList/Text \"3500\"", b.Show());
+                a.Do("wait 10");
+                a.Do("click Gameover_MultyWin_HudUI/Button_Nextstage");
+                a.Do("wait 2");
+                string search = a.Show();
+                Assert.Contains("MainMenu_TopCategoryUI/goldList/Text \"4000\"", search);
+                Assert.Contains("MainMenu_searchUI/cancelButton", search);
+                Assert.Contains(Ready + "player_score/score \"510\"", search);
+            });
+        }
+
+        [Fact]
+        public void RematchAfterADrawStartsANewGameForBoth()
+        {
+            // No hits: a draw, which counts as a loss on both screens, so each may ask for a rematch.
+            Fight("ivy", "jon", 0, (a, b) =>
+            {
+                UntilResult(a, b);
+                a.Do("click Gameover_MultyWin_HudUI/Button_Continue");
+                a.Do("click Popup_CommonUI/AcceptButton");
+                Together(a, b, 12);
+                foreach (GameHost game in new[] { a, b })
+                {
+                    string screen = game.Show();
+                    Assert.DoesNotContain("Gameover_MultyWin_HudUI", screen);
+                    Assert.Contains("BattleMainHudUI/Player1/hpText \"6200\"", screen);
+                    Assert.Contains("OrderDecisionUI", screen);
+                }
             });
         }
     }
