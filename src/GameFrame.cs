@@ -92,7 +92,7 @@ public class GameFrame : MonoBehaviour
         singlePlay = matching.matchingStatus != MatchingTF.MatchingStatus.StartMatching;
         UserInfoTF userInfoTF = Singleton<TFMng>.Instance.GetTF<UserInfoTF>();
         defenceGuide = userInfoTF.showDefenceGuide;
-        // 튜토리얼은 싱글 플레이 전투에서만 (대전 상대는 튜토리얼을 따르지 않는다)
+        // 튜토리얼은 싱글 플레이에서만 (서버에는 튜토리얼 완료를 알리는 요청이 없고, 대전 상대는 튜토리얼을 따르지 않는다)
         tutorialClear = userInfoTF.userInfo.tutorialClear || !MainFrame.Instance.isSinglePlay;
         quality = QualitySettings.GetQualityLevel();
 
