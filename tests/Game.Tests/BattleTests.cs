@@ -25,11 +25,6 @@ namespace Game.Tests
             return game.Do("wait " + seconds);
         }
 
-        static int Hp(string screen)
-        {
-            return int.Parse(screen.Split(Hud + "Player1/hpText \"")[1].Split('"')[0]);
-        }
-
         [Fact]
         public void TheStageBuildsBothFightersWithTheirHudThenTheAttackPhaseBegins()
         {
@@ -115,7 +110,7 @@ namespace Game.Tests
                 Assert.Contains("Ally/Dovermann/Model [animation block_", blocked);
                 string hit = game.Guard("0", true);
                 Assert.Contains("Ally/Dovermann/Model [animation hit_", hit);
-                Assert.InRange(6200 - Hp(blocked), 1, Hp(blocked) - Hp(hit) - 1);
+                Assert.InRange(6200 - GameHost.Hp(blocked, "Player1"), 1, GameHost.Hp(blocked, "Player1") - GameHost.Hp(hit, "Player1") - 1);
             }
         }
     }

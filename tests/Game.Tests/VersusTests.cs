@@ -190,8 +190,8 @@ namespace Game.Tests
                 Together(a, b, 30, () => { for (int i = 0; i < 45; i++) ResultTests.Tap(a); });
                 UntilResult(a, b);
                 string winner = a.Show(), loser = b.Show();
-                Assert.Equal(Hp(winner, "Player1"), Hp(loser, "Player2"));
-                Assert.Equal(Hp(winner, "Player2"), Hp(loser, "Player1"));
+                Assert.Equal(GameHost.Hp(winner, "Player1"), GameHost.Hp(loser, "Player2"));
+                Assert.Equal(GameHost.Hp(winner, "Player2"), GameHost.Hp(loser, "Player1"));
                 Assert.Contains("Gameover_MultyWin_HudUI/WinNLose_text \"승리\"", winner);
                 Assert.Contains("Gameover_MultyWin_HudUI/Result_Gold/Text \"2000\"", winner);
                 Assert.Contains("Gameover_MultyWin_HudUI/RankPoint/ColletcPoint \"510\"", winner);
