@@ -6,6 +6,8 @@ namespace Game.Tests
     public class VersusTests
     {
         const string Ready = "Canvas/MainMenu_VersusPhase_ReadyUI/";
+        const string Top = "Canvas/MainMenu_TopCategoryUI/";
+        const string Skill = "Canvas/SkillMainHudUI/ignight_gage/";
 
         static void Versus(GameHost game)
         {
@@ -34,14 +36,16 @@ namespace Game.Tests
             }
         }
 
-        // Two new players matched, through the first-move decision, into the battle, where both tap a number of times.
-        static void Fight(string first, string second, int taps, System.Action<GameHost, GameHost> then)
+        // Two new players (the first prepared as given) matched, through the first-move decision, into the battle, where both tap a number of times.
+        static void Fight(string first, string second, int taps, System.Action<GameHost, GameHost> then, System.Action<GameHost> prepare = null)
         {
             using (new ServerProcess())
             {
                 using (GameHost a = NetworkTests.Login(first, "pw"))
                 using (GameHost b = NetworkTests.Login(second, "pw"))
                 {
+                    if (prepare != null)
+                        prepare(a);
                     Versus(a);
                     Versus(b);
                     a.Do("click " + Ready + "readyButton");
@@ -72,6 +76,30 @@ namespace Game.Tests
             for (int i = 0; i < 15 && !(a.Show().Contains("Gameover_MultyWin_HudUI/WinNLose_text") && b.Show().Contains("Gameover_MultyWin_HudUI/WinNLose_text")); i++)
                 Together(a, b, 10);
             Together(a, b, 3);
+        }
+
+        // The first three story stages won on the server (the lobby's draws give no I-stone), the third giving the stone of wrath
+        // (a hit with it armed takes four times the attack), which goes into the left I-stone slot; returns the gold the player has then.
+        static int TakeTheWrathStone(GameHost game)
+        {
+            game.Do("click " + Top + "storyButton");
+            foreach (string stage in new[] { "101", "102", "103" })
+            {
+                NetworkTests.WinStage(game, stage);
+                game.Do("wait 6");
+                game.Do("click Gameover_Single_HudUI/Button_Lobby");
+                game.Do("wait 2");
+            }
+            game.Do("click " + Top + "stoneButton");
+            game.Do("click Content/StoneListUIItem");
+            game.Do("click MainMenu_StonePhase_DetailUI/equipButton");
+            game.Do("wait 0.5");
+            game.Do("click MainMenu_EquipStonePhase_ListUI/Gauntlet_info/Left_Istone/Left_Istone_slot");
+            game.Do("click Popup_CommonUI/AcceptButton");
+            game.Do("wait 0.5");
+            game.Do("click MainMenu_StonePhase_ListUI/closeButton");
+            string screen = game.Show();
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, Top + "goldList/Text \"(\\d+)\"").Groups[1].Value);
         }
 
         // A tap on the left of each screen: the attacker attacks, the defender guards.
@@ -183,11 +211,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WhenOnlyOnePlayerLandsHitsTheResultShowsWinAndLossGoesToTheServerAndThePlayersLeaveForTheLobby()
+        public void WhenOnlyOnePlayerLandsHitsHisSkillStoneShowsOnBothScreensTheResultShowsWinAndLossGoesToTheServerAndThePlayersLeaveForTheLobby()
         {
+            // The winner's gauntlet holds the stone of wrath: a full gauge arms it, and the armed hit runs its cut-scene on both screens.
+            int gold = 0;
             Fight("gus", "hal", 0, (a, b) =>
             {
-                Together(a, b, 30, () => { for (int i = 0; i < 45; i++) ResultTests.Tap(a); });
+                Together(a, b, 30, () =>
+                {
+                    for (int i = 0; i < 45; i++)
+                    {
+                        if (a.Show().Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1"))
+                            a.Do("click " + Skill + "ignight_button_L/ignight_button");
+                        ResultTests.Tap(a);
+                    }
+                });
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"분노의 이그나이트\"", b.Show());
                 UntilResult(a, b);
                 string winner = a.Show(), loser = b.Show();
                 Assert.Equal(GameHost.Hp(winner, "Player1"), GameHost.Hp(loser, "Player2"));
@@ -208,10 +247,10 @@ namespace Game.Tests
                 a.Do("click Gameover_MultyWin_HudUI/Button_Nextstage");
                 a.Do("wait 2");
                 string search = a.Show();
-                Assert.Contains("MainMenu_TopCategoryUI/goldList/Text \"4000\"", search);
+                Assert.Contains("MainMenu_TopCategoryUI/goldList/Text \"" + (gold + 2000) + "\"", search);
                 Assert.Contains("MainMenu_searchUI/cancelButton", search);
                 Assert.Contains(Ready + "player_score/score \"510\"", search);
-            });
+            }, a => gold = TakeTheWrathStone(a));
         }
 
         [Fact]
