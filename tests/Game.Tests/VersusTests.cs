@@ -217,16 +217,25 @@ namespace Game.Tests
             int gold = 0;
             Fight("gus", "hal", 0, (a, b) =>
             {
+                // It is the last hit: after the cut-scene shows, the winner only waits, so no later hit's hp sync evens out the two screens.
                 Together(a, b, 30, () =>
                 {
                     for (int i = 0; i < 45; i++)
                     {
-                        if (a.Show().Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1"))
+                        string screen = a.Show();
+                        if (screen.Contains("SkillEffect/SkillName"))
+                        {
+                            a.Do("wait 0.63");
+                            continue;
+                        }
+                        if (screen.Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1"))
                             a.Do("click " + Skill + "ignight_button_L/ignight_button");
                         ResultTests.Tap(a);
                     }
                 });
-                Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"분노의 이그나이트\"", b.Show());
+                string skillA = a.Show(), skillB = b.Show();
+                Assert.Contains("SkillMainHudUI/SkillEffect/SkillName \"분노의 이그나이트\"", skillB);
+                Assert.Equal(GameHost.Hp(skillA, "Player2"), GameHost.Hp(skillB, "Player1"));
                 UntilResult(a, b);
                 string winner = a.Show(), loser = b.Show();
                 Assert.Equal(GameHost.Hp(winner, "Player1"), GameHost.Hp(loser, "Player2"));
