@@ -18,18 +18,6 @@ namespace Game.Tests
             return game;
         }
 
-        // A story stage of the first world won, its intro and outro skipped.
-        public static void WinStage(GameHost game, string stage)
-        {
-            game.Do("click Canvas/Worldmap_Board/world1/stage" + stage);
-            game.Do("wait 0.5");
-            game.Do("click MainMenu_ScenarioUI/SkipButton");
-            game.Do("wait 4");
-            ResultTests.Win(game);
-            game.Do("wait 2");
-            game.Do("click MainMenu_ScenarioUI/SkipButton");
-        }
-
         [Fact]
         public void WithoutAServerTheLoginFailsAndStaysOnTheLoginScreen()
         {
@@ -133,7 +121,7 @@ namespace Game.Tests
                 using (GameHost game = Login("cid", "pw"))
                 {
                     game.Do("click " + Top + "storyButton");
-                    WinStage(game, "101");
+                    SinglePlay.WinStage(game, "101");
                     Assert.Contains("Gameover_Single_HudUI/WinNLose_text \"승리\"", game.Show());
                 }
                 using (GameHost game = Login("cid", "pw"))

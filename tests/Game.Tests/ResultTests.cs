@@ -18,32 +18,13 @@ namespace Game.Tests
             return game;
         }
 
-        // An attack on the beat.
-        public static string Tap(GameHost game)
-        {
-            game.Do("touch 100 300 down");
-            game.Do("touch 100 300 up");
-            return game.Do("wait 0.63");
-        }
-
-        // Attacks on the beat until the enemy falls.
-        public static void Win(GameHost game)
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                if (Tap(game).Contains("GameScene: WinResult"))
-                    return;
-            }
-            Assert.Fail("no win");
-        }
-
         [Fact]
         public void AFirstClearShowsTheWinWithTheGradedRewardSavesTheGoldTheNextStageAndTheStoneThenLobbyOpensTheStoryMap()
         {
             string dataDir = GameHost.NewDataDir();
             using (GameHost game = EnterStage(dataDir, 101))
             {
-                Win(game);
+                SinglePlay.Win(game);
                 game.Do("wait 8");
                 string screen = game.Show();
                 Assert.Contains(Result + "WinNLose_text \"승리\"", screen);
@@ -71,7 +52,7 @@ namespace Game.Tests
             string dataDir = GameHost.NewDataDir();
             using (GameHost game = EnterStage(dataDir, 102))
             {
-                Win(game);
+                SinglePlay.Win(game);
                 game.Do("wait 5");
                 string user = SinglePlay.Load(dataDir, "userData.txt");
                 Assert.Contains("\"lastClearMap\":102", user);
@@ -134,7 +115,7 @@ namespace Game.Tests
             {
                 game.Do("click MainMenu_ScenarioUI/SkipButton");
                 game.Do("wait 4");
-                Win(game);
+                SinglePlay.Win(game);
                 game.Do("wait 2");
                 string screen = game.Show();
                 Assert.Contains("MainMenu_ScenarioUI/TextBox/Text_Message \"도망쳤군", screen);
@@ -150,7 +131,7 @@ namespace Game.Tests
             string dataDir = GameHost.NewDataDir();
             using (GameHost game = EnterStage(dataDir, 203, 1101))
             {
-                Win(game);
+                SinglePlay.Win(game);
                 game.Do("wait 2");
                 game.Do("click MainMenu_ScenarioUI/SkipButton");
                 string screen = game.Show();

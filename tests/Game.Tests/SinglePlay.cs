@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -52,6 +53,37 @@ namespace Game.Tests
             game.Do("click LoginUI/singlePlayButton");
             game.Do("wait 2");
             return game;
+        }
+
+        // An attack on the beat.
+        public static string Tap(GameHost game)
+        {
+            game.Do("touch 100 300 down");
+            game.Do("touch 100 300 up");
+            return game.Do("wait 0.63");
+        }
+
+        // Attacks on the beat until the enemy falls.
+        public static void Win(GameHost game)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                if (Tap(game).Contains("GameScene: WinResult"))
+                    return;
+            }
+            Assert.Fail("no win");
+        }
+
+        // A story stage of the first world won, its intro and outro skipped.
+        public static void WinStage(GameHost game, string stage)
+        {
+            game.Do("click Canvas/Worldmap_Board/world1/stage" + stage);
+            game.Do("wait 0.5");
+            game.Do("click MainMenu_ScenarioUI/SkipButton");
+            game.Do("wait 4");
+            Win(game);
+            game.Do("wait 2");
+            game.Do("click MainMenu_ScenarioUI/SkipButton");
         }
     }
 }

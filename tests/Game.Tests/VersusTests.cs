@@ -85,7 +85,7 @@ namespace Game.Tests
             game.Do("click " + Top + "storyButton");
             foreach (string stage in new[] { "101", "102", "103" })
             {
-                NetworkTests.WinStage(game, stage);
+                SinglePlay.WinStage(game, stage);
                 game.Do("wait 6");
                 game.Do("click Gameover_Single_HudUI/Button_Lobby");
                 game.Do("wait 2");
@@ -230,7 +230,7 @@ namespace Game.Tests
                         }
                         if (screen.Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1"))
                             a.Do("click " + Skill + "ignight_button_L/ignight_button");
-                        ResultTests.Tap(a);
+                        SinglePlay.Tap(a);
                     }
                 });
                 string skillA = a.Show(), skillB = b.Show();
