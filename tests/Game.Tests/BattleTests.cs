@@ -5,7 +5,6 @@ namespace Game.Tests
     public class BattleTests
     {
         const string Hud = "Canvas/BattleMainHudUI/";
-        const string Left = "touch 100 300 ";
 
         // Stage 102 has no intro: picked on the world map, the battle starts at once.
         static GameHost EnterStage()
@@ -16,13 +15,6 @@ namespace Game.Tests
             game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
             game.Do("click Canvas/Worldmap_Board/world1/stage102");
             return game;
-        }
-
-        static string TapLeft(GameHost game, string seconds)
-        {
-            game.Do(Left + "down");
-            game.Do(Left + "up");
-            return game.Do("wait " + seconds);
         }
 
         [Fact]
@@ -49,8 +41,8 @@ namespace Game.Tests
             using (GameHost game = EnterStage())
             {
                 game.Do("wait 4");
-                TapLeft(game, "0.63");
-                TapLeft(game, "0.5");
+                SinglePlay.Tap(game, "0.63");
+                SinglePlay.Tap(game, "0.5");
                 string screen = game.Show();
                 Assert.Contains(Hud + "combo/combo_normal_1slot/combo_left [image]", screen);
                 Assert.Contains(Hud + "combo/combo_normal_2slot/combo_left [image]", screen);
@@ -65,8 +57,8 @@ namespace Game.Tests
             using (GameHost game = EnterStage())
             {
                 game.Do("wait 4");
-                TapLeft(game, "0.45");
-                TapLeft(game, "0.3");
+                SinglePlay.Tap(game, "0.45");
+                SinglePlay.Tap(game, "0.3");
                 Assert.Contains("TimingResultUI/massege \"공격 배드\"", game.Show());
             }
         }

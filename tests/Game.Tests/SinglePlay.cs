@@ -55,12 +55,12 @@ namespace Game.Tests
             return game;
         }
 
-        // An attack on the beat.
-        public static string Tap(GameHost game)
+        // An attack on the left, then the seconds given (by default on the beat).
+        public static string Tap(GameHost game, string seconds = "0.63")
         {
             game.Do("touch 100 300 down");
             game.Do("touch 100 300 up");
-            return game.Do("wait 0.63");
+            return game.Do("wait " + seconds);
         }
 
         // Attacks on the beat until the enemy falls.

@@ -44,9 +44,7 @@ namespace Game.Tests
             game.Until("BattleStateAlarmUI/phaseLabel \"공격\"");
             game.Do("wait 2");
             bool full = game.Show().Contains(Skill + "Ignight_gage/ignight_bar_1/ignight_bar_0n_1");
-            game.Do("touch 100 300 down");
-            game.Do("touch 100 300 up");
-            game.Do("wait 0.63");
+            SinglePlay.Tap(game);
             if (full)
                 game.Do("click " + Skill + "ignight_button_L/ignight_button");
             return Attack(game, "100");
@@ -82,9 +80,7 @@ namespace Game.Tests
                 Assert.Contains(P1 + "Player_status/Player_DefStatus/status_back/Text \"75\"", hud);
 
                 // The dog guards at random: a blocked attack triggers nothing; then the next attack on time, which it cannot guard, triggers all three.
-                game.Do("touch 100 300 down");
-                game.Do("touch 100 300 up");
-                game.Do("wait 0.63");
+                SinglePlay.Tap(game);
                 hud = game.Show();
                 if (!hud.Contains(P1 + "stoneEffect \"\\n"))
                 {
