@@ -20,6 +20,8 @@ public class GameFrame : MonoBehaviour
         Dog_AI = 101,
         Ravera_AI = 102,
         Wolf_AI = 103,
+        Giant_AI = 104,
+        Igrh_AI = 119,
     }
 
     public enum BattleState

@@ -129,7 +129,7 @@ namespace Game.Tests
         public void TheLastStagesOutroEndsInTheEndingSlideshowWhoseLastPageOpensTheResult()
         {
             string dataDir = GameHost.NewDataDir();
-            using (GameHost game = EnterStage(dataDir, 203, 1101))
+            using (GameHost game = EnterStage(dataDir, 503, 1101))
             {
                 SinglePlay.Win(game);
                 game.Do("wait 2");

@@ -8,11 +8,11 @@ namespace Game.Tests
         const string P1 = "Canvas/BattleMainHudUI/Player1/";
         const string Skill = "Canvas/SkillMainHudUI/ignight_gage/";
 
-        // stones: "tableID:slot,..." (slot 99/100: the left/right I-stone); stage 102, the wild dog.
-        static GameHost EnterStage(string stones, int actor = 1)
+        // stones: "tableID:slot,..." (slot 99/100: the left/right I-stone); by default stage 102, the wild dog.
+        static GameHost EnterStage(string stones, int actor = 1, int stage = 102)
         {
             string dataDir = GameHost.NewDataDir();
-            SinglePlay.SaveUser(dataDir, 2000, 101, actor, true);
+            SinglePlay.SaveUser(dataDir, 2000, stage - 1, actor, true);
             SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":5,\"equipCharacter\":" + actor + "}]}");
             string json = "";
             string[] list = stones.Split(',');
@@ -24,7 +24,7 @@ namespace Game.Tests
             SinglePlay.Save(dataDir, "stoneData.txt", "{\"Stone\":[" + json + "]}");
             GameHost game = SinglePlay.Start(dataDir);
             game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
-            game.Do("click Canvas/Worldmap_Board/world1/stage102");
+            game.Do("click Canvas/Worldmap_Board/world" + stage / 100 + "/stage" + stage);
             game.Do("wait 4");
             return game;
         }
@@ -206,6 +206,36 @@ namespace Game.Tests
                 Assert.Contains(P1 + "Player_status/Player_AtkStatus/status_back/Text \"258\"", hud);
                 Assert.Contains(P1 + "Player_status/Player_DefStatus/status_back/Text \"71.5\"", hud);
                 Assert.Contains(P1 + "hpText \"6500\"", hud);
+            }
+        }
+
+        [Fact]
+        public void IgrhBelowThreeTenthsOfItsHpRegeneratesWithNoFurtherHit()
+        {
+            // stage 1101: Igrh, 4000 hp; Zantino with two attack stones
+            using (GameHost game = EnterStage("203:0,203:1", 2, 1101))
+            {
+                string hud = game.Show();
+                for (int i = 0; i < 600 && GameHost.Hp(hud, "Player2") > 1200; i++)
+                {
+                    SinglePlay.Tap(game);
+                    hud = game.Show();
+                }
+                game.Do("wait 1");
+                Assert.True(GameHost.Hp(game.Show(), "Player2") > GameHost.Hp(hud, "Player2"));
+            }
+        }
+
+        [Fact]
+        public void TheGiantsUnguardedHitDrainsThePlayersStamina()
+        {
+            // stage 503: the giant; the player's stamina runs out, then in the defence phase it is full until the giant's hit
+            using (GameHost game = EnterStage("101:1", 1, 503))
+            {
+                game.Until("BattleStateAlarmUI/phaseLabel \"방어\"");
+                game.Do("wait 1");
+                Assert.Contains(P1 + "staminaGauge [bar 1.00]", game.Show());
+                Assert.DoesNotContain(P1 + "staminaGauge [bar 1.00]", game.Until("Ally/Dovermann/Model [animation hit_"));
             }
         }
     }
