@@ -98,10 +98,19 @@ namespace UnityEngine.UI
 
     public class Shadow : Outline { }
 
+    // The tints of a Selectable's states and the time it fades between them.
+    public struct ColorBlock
+    {
+        public Color normalColor;
+        public Color disabledColor;
+        public float fadeDuration;
+    }
+
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
         public Graphic targetGraphic;
+        public ColorBlock colors = new ColorBlock { normalColor = Color.white, disabledColor = Color.gray, fadeDuration = 0.1f };
 
         // Unity's rule: interactable, and no CanvasGroup above that blocks it.
         public bool IsInteractable()
