@@ -229,13 +229,21 @@ namespace Game.Tests
         [Fact]
         public void TheGiantsUnguardedHitDrainsThePlayersStamina()
         {
-            // stage 503: the giant; the player's stamina runs out, then in the defence phase it is full until the giant's hit
+            // stage 503: the giant; the player's stamina runs out, then in the defence phase it is full until the giant's attack hits
+            // (its once-a-battle skill, igh_attack, hits without the passive)
             using (GameHost game = EnterStage("101:1", 1, 503))
             {
                 game.Until("BattleStateAlarmUI/phaseLabel \"방어\"");
                 game.Do("wait 1");
                 Assert.Contains(P1 + "staminaGauge [bar 1.00]", game.Show());
-                Assert.DoesNotContain(P1 + "staminaGauge [bar 1.00]", game.Until("Ally/Dovermann/Model [animation hit_"));
+                string screen = game.Until("Enemy/Giant/Model [animation attack_");
+                int hp = GameHost.Hp(screen, "Player1");
+                for (int i = 0; i < 100 && GameHost.Hp(screen, "Player1") == hp; i++)
+                {
+                    game.Do("wait 0.05");
+                    screen = game.Show();
+                }
+                Assert.DoesNotContain(P1 + "staminaGauge [bar 1.00]", screen);
             }
         }
     }
