@@ -6,6 +6,7 @@ namespace Game.Tests
     public class TutorialTests
     {
         const string Guide = "Canvas/TutorialGuide/";
+        const string Skill = "Canvas/SkillMainHudUI/ignight_gage/";
 
         // A new game (no save): the first stage from the world map, its intro skipped, the battle's intros played.
         static GameHost EnterFirstBattle(string dataDir = null)
@@ -102,30 +103,57 @@ namespace Game.Tests
             }
         }
 
+        // The guide's touch buttons take the finger that is on the screen.
+        static void TapGuide(GameHost game, string button)
+        {
+            game.Do("touch 100 300 down");
+            game.Do("click " + Guide + button);
+            game.Do("touch 100 300 up");
+        }
+
         [Fact]
-        public void TheLastStepClearsTheTutorialInTheSaveAndTheNextBattleHasNone()
+        public void TheSkillStepsPassByTheSkillsAndTheLastStepClearsTheTutorialInTheSaveAndTheNextBattleHasNone()
         {
             string dataDir = GameHost.NewDataDir();
             using (GameHost game = EnterFirstBattle(dataDir))
             {
                 StartSteps(game);
-                for (int i = 0; i < 7; i++) Skip(game);    // attacks, combos, perfect attack
+                for (int i = 0; i < 7; i++) Skip(game);    // attacks, combos, perfect attack: the turn change drains the stamina all the same
 
-                // Out of stamina, the phases change and the enemy attacks for the guard steps.
+                // Out of stamina, the phases change and the enemy attacks for the guard steps; the blocks give back the stamina the attack skill needs.
                 game.Until("BattleStateAlarmUI/phaseLabel \"방어\"");
-                for (int i = 0; i < 3; i++) Skip(game);
+                string screen = game.Show();
+                while (!screen.Contains("mission \"가운데 방어 3/3\""))
+                    screen = game.Guard("0.3", false);
 
                 // The first guard at the perfect moment stops time with a guide to touch.
                 game.Until(Guide + "guide6");
-                game.Do("touch 100 300 down");
-                game.Do("click " + Guide + "guide6/tapLeft");
-                game.Do("touch 100 300 up");
-                Skip(game);
+                TapGuide(game, "guide6/tapLeft");
+                while (!screen.Contains("mission \"퍼펙트 방어 3/3\""))
+                    screen = game.Guard("0.15", false);
 
+                // The attack skill: the blind off, the left skill button, then the guide's touch (time stops until it) attacks with the venom stone.
                 game.Until(Guide + "stap/title \"공격 스킬\"");
-                Skip(game);
-                game.Until(Guide + "stap/title \"방어 스킬\"");
-                Skip(game);
+                game.Do("wait 1");
+                game.Do("click " + Guide + "blind_bottom");
+                game.Do("click " + Skill + "ignight_button_L/ignight_button");
+                game.Do("wait 0.3");
+                TapGuide(game, "touchButton/tapLeft");
+                screen = game.Until(Guide + "stap/title \"방어 스킬\"");
+                Assert.Contains("SkillEffect/SkillName \"맹독의 이그나이트\"", screen);
+
+                // The guard skill: the right button armed while the ally reels from a hit, used by the next guard on the attack's side.
+                for (int i = 0; i < 600 && !screen.Contains("Ally/Dovermann/Model [animation hit_"); i++)
+                {
+                    game.Do("wait 0.016");
+                    screen = game.Show();
+                }
+                game.Do("click " + Skill + "ignight_button_R/ignight_button");
+                game.Do("wait 0.3");
+                TapGuide(game, "touchButton/tapLeft");
+                for (int i = 0; i < 5 && !screen.Contains("SkillEffect/SkillName \"수호의 이그나이트\""); i++)
+                    screen = game.Guard("0.15", false);
+                Assert.Contains("SkillDetailInfo \"방어력 회복!\"", screen);
                 game.Until(Guide + "stap/title \"튜토리얼 완료\"");
                 Assert.Contains("\"tutorialClear\":true", SinglePlay.Load(dataDir, "userData.txt"));
             }
