@@ -84,12 +84,20 @@ public class PatchFrame : MonoBehaviour
 			yield return new WaitForFixedUpdate();
 		}
 
-		AssetBundleManifest		manifest = (AssetBundleManifest)wwwManifest.assetBundle.LoadAsset("AssetBundleManifest");
-		wwwManifest.assetBundle.Unload(false);
+		AssetBundleManifest		manifest = null;
+		if(!string.IsNullOrEmpty(wwwManifest.error))
+		{
+			Debug.LogError("Download Error : " + baseBundleName + ", " + wwwManifest.error);
+		}
+		else
+		{
+			manifest = (AssetBundleManifest)wwwManifest.assetBundle.LoadAsset("AssetBundleManifest");
+			wwwManifest.assetBundle.Unload(false);
+		}
 
 		wwwManifest.Dispose();
 
-		foreach(string name in manifest.GetAllAssetBundles())
+		foreach(string name in (manifest == null) ? new string[0] : manifest.GetAllAssetBundles())
 		{
 			string		bundleName = string.Format("{0}/{1}/{2}", rootDropboxPath, GetPlatformName(), name);
 			{
@@ -116,9 +124,9 @@ public class PatchFrame : MonoBehaviour
 					Debug.LogWarning(string.Format("Complete Downloading {0}", name));
 
 					Singleton<ResMng>.Instance.AddAssetBundle(www.assetBundle);
-
-					www.Dispose();
 				}
+
+				www.Dispose();
 			}
 		}
 

@@ -59,7 +59,7 @@ public class ResMng : Singleton<ResMng>
 		if( string.IsNullOrEmpty( assetName ) )
 			return (T) null;
 		
-		assetName = assetName.ToLower().Replace( "assets/resources/", string.Empty ).Replace( "assets/resources_bundle", string.Empty );
+		assetName = assetName.ToLower().Replace( "assets/resources/", string.Empty ).Replace( "assets/resources_bundle/", string.Empty );
 		
 		T              assetReturn  = (T) null;
 		switch( resourceAccessType )

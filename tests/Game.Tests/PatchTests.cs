@@ -74,6 +74,18 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AManifestThatFailsToDownloadIsLoggedAndTheLoginFollows()
+        {
+            using (AssetHost assets = new AssetHost(GameHost.NewDataDir()))
+            using (GameHost game = new GameHost(null, "--patch " + assets.Url))
+            {
+                string log = UntilLogin(game);
+                Assert.Contains("Error: Download Error : " + assets.Url + "/Android/Android, Response status code does not indicate success: 404", log);
+                Assert.Contains("LoginUI/singlePlayButton", game.Show());
+            }
+        }
+
         // What PatchFrame does with a downloaded bundle, then a load as the game's code makes it.
         [Fact]
         public void AResourceMissingFromResourcesLoadsFromTheAddedBundle()
@@ -87,6 +99,7 @@ namespace Game.Tests
                 Singleton<ResMng>.Instance.Initialization(ResMng.ResourceAccessType.Dropbox, delegate { });
                 Singleton<ResMng>.Instance.AddAssetBundle(www.assetBundle);
                 Assert.Equal("patch_effect", SundriesFunc.LoadResource<GameObject>("Effect/patch_effect").name);
+                Assert.Equal("patch_effect", SundriesFunc.LoadResource<GameObject>("Assets/Resources_Bundle/Effect/patch_effect.prefab").name);
                 Assert.Equal("LoginUI", SundriesFunc.LoadResource<GameObject>("UI/LoginUI").name);
             }
         }
