@@ -89,9 +89,9 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + userFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = Decrypt(readStr.ReadToEnd());
+		string receiveInfo = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(receiveInfo);
+		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
 
 		NetworkCommon.UserInfo userInfo = new NetworkCommon.UserInfo();
 		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "name") && itemData2["UserInfo"][0]["name"] != null)
@@ -169,9 +169,9 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + gauntletFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = Decrypt(readStr.ReadToEnd());
+		string receiveInfo = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(receiveInfo);
+		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
 
 		NetworkCommon.GauntletInfo gauntletInfo = new NetworkCommon.GauntletInfo();
 

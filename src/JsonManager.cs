@@ -36,7 +36,7 @@ public class JsonManager : MonoBehaviour
 
     public JsonData AddChildNode(JsonData jParentData, JsonData jChildData)
     {
-        jParentData.Add(jChildData.ToJson());
+        jParentData.Add(jChildData);
         return jParentData;
     }
 

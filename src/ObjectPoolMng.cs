@@ -328,6 +328,7 @@ public class ObjectPoolMng : Singleton<ObjectPoolMng>
 			return;
 		
 		GameObject objInst = pool.stkObjects.Pop();
+		objInst.GetComponent<ObjectPoolComponent>().destroyCallPoolManager = true;
 		UnityEngine.Object.DestroyImmediate( objInst );
 		pool.capacity--;
 	}

@@ -58,6 +58,7 @@ public class TFMng : Singleton<TFMng>
 	{
 		Component component = dicTFs[typeof(T)] as Component;
 		Object.DestroyImmediate(component.gameObject);
+		dicTFs.Remove(typeof(T));
 	}
 
     private void AddTF<T>(ITFBase<T> tf) where T : class
