@@ -345,7 +345,7 @@ public class ActionBase : MonoBehaviourEx
             {
                 for (int j = 0; j < element.listSignal.Count; ++j)
                 {
-                    CheckPreSignalFunc(element, 0, element.listSignal[j], j, this);
+                    CheckPreSignalFunc(element, elementIndex, element.listSignal[j], j, this);
                 }
 
                 element.isUsing = true;
@@ -357,7 +357,7 @@ public class ActionBase : MonoBehaviourEx
             {
                 for (int j = 0; j < element.listSignal.Count; ++j)
                 {
-                    CheckPostSignalFunc(element, 0, element.listSignal[j], j, this);
+                    CheckPostSignalFunc(element, elementIndex, element.listSignal[j], j, this);
                 }
 
                 element.isUsing = false;

@@ -247,7 +247,7 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 	{
 		try
 		{
-			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(szFileName);
+			string fileNameWithoutExtension = this.m_DicContainer.ContainsKey(szFileName) ? szFileName : Path.GetFileNameWithoutExtension(szFileName);
 			if (!this.m_DicContainer.ContainsKey(fileNameWithoutExtension))
 			{
 				return;
@@ -269,7 +269,7 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 
 	public ActionCoreMng.ActionContainer GetContainer(string szFileName)
 	{
-		string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(szFileName);
+		string fileNameWithoutExtension = this.m_DicContainer.ContainsKey(szFileName) ? szFileName : Path.GetFileNameWithoutExtension(szFileName);
 		try
 		{
 			return this.m_DicContainer[fileNameWithoutExtension];
@@ -291,6 +291,7 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 			Container.listActionElement[i].listSignal.Clear();
 		}
 		Container.listActionElement.Clear();
+		UnityEngine.Object.Destroy(Container.rootHierarchy);
 	}
 
 	public void FlushWaitDelete()

@@ -205,7 +205,7 @@ public class ActionSignal : IComparable, ICloneable
 			return 1;
         }
 		
-        return (startFrame < item.startFrame) ? 1 : 0;
+        return (startFrame < item.startFrame) ? -1 : ((startFrame > item.startFrame) ? 1 : 0);
     }
 
     public bool LoadSignal(XmlElement SignalElement)
@@ -423,15 +423,15 @@ public class ActionSignal : IComparable, ICloneable
                                     ((GameObject[])v)[i] = SundriesFunc.LoadResource<GameObject>(vStrArray[i]);
                                 break;
                             case "textasset":
-                                v = new TextAsset[num];
+                                v = new object[num];
                                 for (int i = 0; i < num; i++)
                                 {
-                                    ((TextAsset[])v)[i] = SundriesFunc.LoadResource<TextAsset>(vStrArray[i]);
-                                    if (((TextAsset[])v)[i] == null)
+                                    ((object[])v)[i] = SundriesFunc.LoadResource<TextAsset>(vStrArray[i]);
+                                    if (((object[])v)[i] == null)
                                     {
-                                        if (szValue.IndexOf("Assets/Script/") == 0)
+                                        if (vStrArray[i].IndexOf("Assets/Script/") == 0)
                                         {
-                                            ((object[])v)[i] = Path.GetFileNameWithoutExtension(szValue);
+                                            ((object[])v)[i] = Path.GetFileNameWithoutExtension(vStrArray[i]);
                                         }
                                     }
                                 }
@@ -578,7 +578,7 @@ public class ActionSignal : IComparable, ICloneable
                 }
             }
 
-            m_DicValue.Add(szName, v);
+            m_DicValue[szName] = v;
 
             Type type = currentStructure.GetType();
 	        string szFieldName = szName.Replace("-", "_");
