@@ -125,7 +125,7 @@ public class MBActionBase : ActionBase
 
     public bool IsQueueAction()
     {
-        return curActionName != queueActionName;
+        return string.IsNullOrEmpty(queueActionName) == false;
     }
 
     public string GetMixedAction()
@@ -234,11 +234,13 @@ public class MBActionBase : ActionBase
 
         if (changeFps > 0)
         {
+            if (fps <= 0)
+                prevTime = Time.time;
             actionTime = prevTime - (curFrame / changeFps);
             if (IsMixedAction())
             {
                 float frame = (prevTime - mixedActionTime) * mixedFps;
-                mixedActionTime = prevTime - (frame / changeFps);
+                mixedActionTime = prevTime - (frame / mixedFps);
 
             }
         }
@@ -500,8 +502,10 @@ public class MBActionBase : ActionBase
 
             }
         }
-        catch (System.Exception)
+        catch (System.Exception e)
         {
+            isMixedProcessSignal = false;
+            Debug.LogException(e);
         }
     }
 
