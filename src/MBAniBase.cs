@@ -156,6 +156,12 @@ public class MBAniBase : MonoBehaviourEx {
 			float current = animationBase[animationName].time * rootmotionBase.fps;
 			prevFrame = current;
 
+			if (animationBase[animationName].wrapMode == WrapMode.Loop && length > 0f) {
+				float loopStart = Mathf.Floor(current / length) * length;
+				prev -= loopStart;
+				current -= loopStart;
+			}
+
 			prev = Mathf.Clamp(prev, 0f, length - 0.0001f);
 			current = Mathf.Clamp(current, 0f, length - 0.0001f);
 

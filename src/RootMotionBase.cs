@@ -94,6 +94,7 @@ public class RootMotionBase : MonoBehaviourEx
         
         RootMotionMng.Instance.FreeRootMotion( loadedFileName );
         loadedFileName = string.Empty;
+        dicMotionDatas = null;
     }
     
     public void OnDestroy()
@@ -137,7 +138,7 @@ public class RootMotionBase : MonoBehaviourEx
 		}
         catch
         {
-            return Vector3.zero;
+            return listPos[ listPos.Count - 1 ];
         }
     }
 }
