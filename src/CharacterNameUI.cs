@@ -61,6 +61,7 @@ public class CharacterNameUI : UIMultiBase
 			if (value <= 0f)
 			{
 				SundriesFunc.DestroyImmediate(base.gameObject);
+				yield break;
 			}
 			value -= deltaTime;
 			name.color = new Color(1f, 1f, 1f, value);

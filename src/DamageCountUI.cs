@@ -38,6 +38,7 @@ public class DamageCountUI : UIMultiBase
         if (GameFrame.Instance.battleState == GameFrame.BattleState.LoseResult || GameFrame.Instance.battleState == GameFrame.BattleState.WinResult)
         {
             SundriesFunc.DestroyImmediate(gameObject);
+            return;
         }
         if (null == GCamera.main || false == GCamera.main.IsActive()) 
             return;

@@ -94,7 +94,7 @@ public class LobbySelectCharacter : MonoBehaviour
             if(touch.phase == TouchPhase.Moved)
             {
                 Vector3 tempVec = Input.GetTouch(0).position;
-                transform.Rotate(new Vector3(0, transform.rotation.y + ((touchPos2.x - tempVec.x) * 0.15f), 0));
+                transform.Rotate(new Vector3(0, (touchPos2.x - tempVec.x) * 0.15f, 0));
 
                 touchPos2 = Input.GetTouch(0).position;
             }

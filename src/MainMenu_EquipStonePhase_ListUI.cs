@@ -337,7 +337,7 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
     }
     public void OnButtonEquip(int num)
     {
-        if(num < 99 && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.tableID < num)
+        if(num < 99 && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.grade + 1 < num)
         {
             return;
         }
@@ -398,13 +398,13 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
 
         for (int i = 0; i < MAX_EQUIP_NSTONE_SLOT; ++i)
         {
-            if (!this.nStoneSlotInfo[i].slot_equip.enabled)
+            if (!this.nStoneSlotInfo[i].slot_equip.enabled && i + 1 != this.selectSlot)
             {
                 return;
             }
         }
 
-        if (!this.leftIstoneInfo.slot_equip.enabled || !this.rightIstoneInfo.slot_equip.enabled)
+        if ((!this.leftIstoneInfo.slot_equip.enabled && this.selectSlot != UserInfoTF.LEFT_ISTONE_SLOT) || (!this.rightIstoneInfo.slot_equip.enabled && this.selectSlot != UserInfoTF.RIGHT_ISTONE_SLOT))
         {
             return;
         }

@@ -109,7 +109,6 @@ public class MainMenu_ScenarioUI : UISingleBase
             {
                 t.GetComponent<Camera>().enabled = true;
                 t.GetComponent<AudioListener>().enabled = true;
-                break;
             }
         }
 
@@ -125,7 +124,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
         if (str == null)
         {
-            GameStart();
+            OnSkipButton();
             return;
         }
 
@@ -269,7 +268,6 @@ public class MainMenu_ScenarioUI : UISingleBase
             {
                 t.GetComponent<Camera>().enabled = false;
                 t.GetComponent<AudioListener>().enabled = false;
-                break;
             }
         }
     }
@@ -280,7 +278,7 @@ public class MainMenu_ScenarioUI : UISingleBase
     /// </summary>
     private void ShowScenario()
     {
-        if (PageCount > 0 && PageCount <= MessageList.Length && string.IsNullOrEmpty(MessageList[PageCount]))
+        if (PageCount > 0 && (PageCount >= MessageList.Length || string.IsNullOrEmpty(MessageList[PageCount])))
         {
             GameStart();
             return; 

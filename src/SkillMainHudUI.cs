@@ -264,7 +264,7 @@ public class SkillMainHudUI : UISingleBase
             activeSkillLeft = true;
     }
 
-    // 버튼을 누른 손가락 (터치가 없으면 버튼 쪽 화면 아래 구석)
+    // 버튼을 누른 손가락 (터치가 없으면 새 터치), 위치는 버튼 쪽 화면 아래 구석
     Touch SkillButtonTouch(bool left)
     {
         Touch touch = Input.touchCount > 0 ? Input.GetTouch(0) : new Touch();

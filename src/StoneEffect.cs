@@ -64,7 +64,7 @@ public class StoneEffect : UIMultiBase
         lifeDelta = 1f;
     }
 
-    void Ondisable()
+    void OnDisable()
     {
         if (duration)
             textLabel.text = string.Empty;
