@@ -230,10 +230,7 @@ public class GBattleCamera : GCameraBase
             else
             {
                 trans.position = curTrans + offsetDist;
-                Quaternion vec = trans.rotation;
-
-                Vector3 vec2 = new Vector3(vec.x, trans.rotation.y, trans.rotation.z);
-                trans.Rotate(defaultAngle - vec2);
+                trans.rotation = offsetRot;
             }
 
         }

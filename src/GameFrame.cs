@@ -403,10 +403,10 @@ public class GameFrame : MonoBehaviour
         Singleton<UIMng>.Instance.FindUI<PauseUI>().OpenUI();
     }
 
-    // 싱글 플레이 스테이지의 승패: 이기면 클리어를 보내고(골드, 첫 클리어면 다음 스테이지와 보상 돌) 결과 연출로
+    // 싱글 플레이 스테이지의 승패: 이기면 클리어를 보내고(골드, 첫 클리어면 다음 스테이지와 보상 돌) 결과 연출로. 시간이 다 되어 비기면 진 것으로 (그만두기의 무승부는 결과 없이 로비로)
     private void FinishStage(BattleState state)
     {
-        if (!singlePlay || (state != BattleState.WinResult && state != BattleState.LoseResult))
+        if (!singlePlay || (state != BattleState.WinResult && state != BattleState.LoseResult && remainTime > 0f))
             return;
 
         Singleton<UIMng>.Instance.FindUI<PauseUI>().CloseUI(0f);

@@ -235,7 +235,7 @@ public class MAAIController : MAControllerBase {
 			nextInfo = null;
 		} else {
 			// 每個動作放置的時間(會扣掉前搖.當動作完成的一半時間+-亂數)
-			nextInfo = dicAttackInfo[info.actionName][Random.Range(1, dicAttackInfo[info.actionName].Count)];
+			nextInfo = dicAttackInfo[info.actionName][Random.Range(0, dicAttackInfo[info.actionName].Count)];
 			actionDelta = Random.Range(nextInfo.orgiDeltaMin, nextInfo.orgiDeltaMax);
 		}
 		

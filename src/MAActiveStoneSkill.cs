@@ -90,7 +90,7 @@ public class MAActiveStoneSkill : MASkillBase {
 	float CheckStoneSkillGauge(float value) {
 		// 石化值有刷新的話...強化與石化的屬性設定
 		if (actorBase.stoneSkillGaugeUp > 0) {
-			value += (value + (value * (actorBase.stoneSkillGaugeUp * 0.1f)));	
+			value += (value * (actorBase.stoneSkillGaugeUp * 0.1f));	
 		}
 
 		return value;

@@ -205,7 +205,7 @@ public class MAInputController : MAControllerBase {
 		TouchArea area = GetTouchArea(tap.pos);
 
 		// 雙碰時不作待機處理
-		if (Input.touchCount >= 1) {
+		if (Input.touchCount > 1) {
 			lastShortTapArea = area;
 			lastShortTabTime = Time.time;
 			return;

@@ -149,9 +149,9 @@ public class MAState : MBState
         if (hp > maxHp * 0.3f &&
             hp - value <= maxHp * 0.3f)
         {
-            if (attack + attack * actorBase.stoneWarningHpAttackPowerUp * 0.01f > GameFrame.Instance.maxAttackValue)
+            if (actorBase.stoneWarningHpAttackPowerUp > 0.0f)
                 tempAttack = attack;
-            if (defence + defence * actorBase.stoneWarningHpDefencePowerUp * 0.01f > GameFrame.Instance.maxDefenceValue)
+            if (actorBase.stoneWarningHpDefencePowerUp > 0.0f)
                 tempDefence = defence;
 
             SetAttackValue(attack * actorBase.stoneWarningHpAttackPowerUp * 0.01f);

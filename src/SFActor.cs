@@ -125,7 +125,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         
         if(stoneTouchTimingUp > 0f)
         {
-            defencePerfectRatio -= defencePerfectRatio - inputTouchValueRatio;
+            defencePerfectRatio -= stoneTouchTimingUp;
         }
 
         listRenderer.Clear();
@@ -1198,8 +1198,8 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         {
             float guardRatio = 1;
 
-            float power = (targetActor.stateBase.attack + targetActor.CheckStoneAttackPower(attackActionName, dicMartialArtInfo[attackActionName].tableItem.comboDepth))
-                        * targetActor.attackComboDamageRatio * dicMartialArtInfo[attackActionName].tableItem.damage;
+            float power = (targetActor.stateBase.attack + targetActor.CheckStoneAttackPower(attackActionName, targetActor.dicMartialArtInfo[attackActionName].tableItem.comboDepth))
+                        * targetActor.attackComboDamageRatio * targetActor.dicMartialArtInfo[attackActionName].tableItem.damage;
 
             float muchLow = power - ((stateBase.defence / (GameFrame.Instance.maxDefenceValue + (GameFrame.Instance.maxDefenceValue * 0.1f)))  * power);
 
@@ -1216,8 +1216,8 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                 {
                     timingRatio = inputTouchValueRatio - 1f / guardPerfectTime * guardTryTime;
                 }
-                guardRatio = dicMartialArtInfo[attackActionName].guardDamageRatio.Evaluate(1f - timingRatio);
-                staminaRecoveryRatio = dicMartialArtInfo[attackActionName].tableItem.blockStaminaRecoveryRatio * (1f - timingRatio);
+                guardRatio = targetActor.dicMartialArtInfo[attackActionName].guardDamageRatio.Evaluate(1f - timingRatio);
+                staminaRecoveryRatio = targetActor.dicMartialArtInfo[attackActionName].tableItem.blockStaminaRecoveryRatio * (1f - timingRatio);
                 guardTimingRatio = timingRatio;    // 미스해서 강제로 셋팅 처리(상대 방어 타이밍 퍼펙트 처리됨)
 
                 if(modeRage)
@@ -1295,9 +1295,9 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
                 }
             }
 
-            Singleton<UIMng>.Instance.FindUI<BattleMainHudUI>().ShowComboUI(dicMartialArtInfo[attackActionName].tableItem.comboDepth - 1, attackActionName, false);
+            Singleton<UIMng>.Instance.FindUI<BattleMainHudUI>().ShowComboUI(targetActor.dicMartialArtInfo[attackActionName].tableItem.comboDepth - 1, attackActionName, false);
 
-            if(dicMartialArtInfo[attackActionName].tableItem.comboDepth == 3 && localActionName.Contains("Hit_"))
+            if(targetActor.dicMartialArtInfo[attackActionName].tableItem.comboDepth == 3 && localActionName.Contains("Hit_"))
             {
                 showFreeze = true;
             }
@@ -1360,9 +1360,9 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
             skillBase.OnTriggerEvent(ev, damage, guardTimingRatio);
         }
 
-        float damageLowLimit = targetActor.stateBase.attack *targetActor.attackComboDamageRatio * dicMartialArtInfo[attackActionName].tableItem.damage - stateBase.defence;
+        float damageLowLimit = targetActor.stateBase.attack *targetActor.attackComboDamageRatio * targetActor.dicMartialArtInfo[attackActionName].tableItem.damage - stateBase.defence;
         float damageRatio = damage / damageLowLimit;
-        float slowFps = Mathf.Lerp(dicMartialArtInfo[attackActionName].tableItem.hitSlowMin, dicMartialArtInfo[attackActionName].tableItem.hitSlowMax, damageRatio);
+        float slowFps = Mathf.Lerp(targetActor.dicMartialArtInfo[attackActionName].tableItem.hitSlowMin, targetActor.dicMartialArtInfo[attackActionName].tableItem.hitSlowMax, damageRatio);
 
         if(GameFrame.Instance.tutorialClear == false)
         {
@@ -1374,7 +1374,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
             if (targetActor.stateBase.stamina < targetActor.stateBase.maxStamina * 0.7f)
                 targetActor.stateBase.stamina = targetActor.stateBase.maxStamina;
 
-            object[] param = new object[3] { _L, (dicMartialArtInfo[attackActionName].tableItem.comboDepth - 1), isHit }; 
+            object[] param = new object[3] { _L, (targetActor.dicMartialArtInfo[attackActionName].tableItem.comboDepth - 1), isHit }; 
             if(stap != TutorialGuide.Stap.stap6_1)
                 Singleton<UIMng>.Instance.FindUI<TutorialGuide>().CheckMission(param);
             return;
@@ -1847,7 +1847,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         if (GameFrame.Instance.quality == 0)
             return;
 
-        // 분노모드 해제시 이펙트 끄기
+        // 분노모드 해제시 이펙트 지우기
         if (!rage)
         {
             Transform[] effects = GetComponentsInChildren<Transform>();
@@ -1855,7 +1855,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
             {
                 if (trans.name.Contains("rage"))
                 {
-                    trans.gameObject.SetActive(false);
+                    Destroy(trans.gameObject);
                 }
             }
         }

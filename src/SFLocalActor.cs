@@ -156,7 +156,7 @@ public class SFLocalActor : SFActor
     }
     protected override IEnumerator ShowFreeze(float time, bool changeColor)
     {
-        base.ShowFreeze(time, changeColor);
+        yield return base.ShowFreeze(time, changeColor);
         yield break;
     }
 

@@ -105,5 +105,22 @@ namespace Game.Tests
                 Assert.InRange(6200 - GameHost.Hp(blocked, "Player1"), 1, GameHost.Hp(blocked, "Player1") - GameHost.Hp(hit, "Player1") - 1);
             }
         }
+
+        [Fact]
+        public void TheEnemysFollowUpAttacksComeOnEitherSide()
+        {
+            // unguarded, the wild dog attacks each defence phase in a combo whose second and third attacks take either side
+            using (GameHost game = EnterStage())
+            {
+                game.Do("wait 11");
+                string screen = game.Show();
+                for (int i = 0; i < 400 && !screen.Contains("WildDog/Model [animation attack_2_l") && !screen.Contains("WildDog/Model [animation attack_3_l"); i++)
+                {
+                    game.Do("wait 0.2");
+                    screen = game.Show();
+                }
+                Assert.True(screen.Contains("WildDog/Model [animation attack_2_l") || screen.Contains("WildDog/Model [animation attack_3_l"), "no follow-up on the left");
+            }
+        }
     }
 }

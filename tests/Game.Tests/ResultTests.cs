@@ -7,10 +7,10 @@ namespace Game.Tests
         const string Result = "Canvas/Gameover_Single_HudUI/";
 
         // A save at lastClearMap with the strongest gauntlet (Starfall, attack 100), into stage 102 (no intro, no outro).
-        static GameHost EnterStage(string dataDir, int lastClearMap, int stage = 102)
+        static GameHost EnterStage(string dataDir, int lastClearMap, int stage = 102, int actor = 1)
         {
-            SinglePlay.SaveUser(dataDir, 2000, lastClearMap, 1, true);
-            SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":10,\"equipCharacter\":1}]}");
+            SinglePlay.SaveUser(dataDir, 2000, lastClearMap, actor, true);
+            SinglePlay.Save(dataDir, "gauntletData.txt", "{\"Gauntlet\":[{\"uniqueID\":77,\"tableID\":10,\"equipCharacter\":" + actor + "}]}");
             GameHost game = SinglePlay.Start(dataDir);
             game.Do("click Canvas/MainMenu_TopCategoryUI/storyButton");
             game.Do("click Canvas/Worldmap_Board/world" + stage / 100 + "/stage" + stage);
@@ -81,6 +81,18 @@ namespace Game.Tests
 
                 game.Do("click " + Result + "Button_Continue");
                 Assert.Contains("GameScene: stage 102", game.Do("wait 1"));
+            }
+        }
+
+        [Fact]
+        public void ADrawByTimeShowsDefeatLikeALoss()
+        {
+            // Igrh with that gauntlet (defence 70 + 50) takes nothing from the wild dog's hits: both keep all their hp to the time limit
+            using (GameHost game = EnterStage(GameHost.NewDataDir(), 101, 102, 4))
+            {
+                Assert.Contains("GameScene: DrawResult", game.Elapse(100));
+                game.Do("wait 5");
+                Assert.Contains(Result + "WinNLose_text \"패배\"", game.Show());
             }
         }
 
