@@ -229,13 +229,14 @@ public class LoginUI : UISingleBase
                 {
                     Debug.Log("advertisingId " + advertisingId + " " + trackingEnabled + " " + error);
                     logRegister.ADID = advertisingId;
-                });
 
-                str = JsonUtility.ToJson(logRegister);
-                form.AddField("gameCd", "STARFALL");
-                form.AddField("collection", commonLog.common_register.ToString());
-                form.AddField("log", str);
-                break;
+                    str = JsonUtility.ToJson(logRegister);
+                    form.AddField("gameCd", "STARFALL");
+                    form.AddField("collection", commonLog.common_register.ToString());
+                    form.AddField("log", str);
+                    StartCoroutine(SendCommonFirst(form));
+                });
+                return;
 
             case commonLog.common_login:
                 LogType = commonLog.common_login;
@@ -320,7 +321,7 @@ public class LoginUI : UISingleBase
 
         PlayerPrefs.SetInt("serverIP", serverDropdown.value);
         PlayerPrefs.SetString("userName", userName);
-        PlayerPrefs.SetString("password", password);
+        PlayerPrefs.DeleteKey("password");
     }
 
     public bool GetCheckOBBFile()

@@ -8,7 +8,7 @@ namespace Game.Tests
         const string Policy = "Canvas/Policy_Popup/";
 
         [Fact]
-        public void LoginFormKeepsTheLastLoginAndEnablesLoginWithAName()
+        public void LoginFormKeepsTheLastUserNameButNotItsPasswordAndEnablesLoginWithAName()
         {
             string dataDir;
             using (GameHost game = new GameHost())
@@ -33,7 +33,8 @@ namespace Game.Tests
             {
                 string screen = game.Show();
                 Assert.Contains("LoginUI/userNameInput [input \"alice\"]", screen);
-                Assert.Contains("LoginUI/passwordInput [input \"secret\"]", screen);
+                Assert.Contains("LoginUI/passwordInput [input \"\"]", screen);
+                Assert.DoesNotContain("secret", System.IO.File.ReadAllText(System.IO.Path.Combine(dataDir, "PlayerPrefs.txt")));
                 Assert.Contains("LoginUI/loginButton \"Login\" [button]\n", screen);
                 Assert.DoesNotContain("Policy_Popup", screen);
             }
