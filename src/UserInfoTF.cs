@@ -401,10 +401,10 @@ public class UserInfoTF : MonoBehaviour, ITFBase<UserInfoTF>, IMessageListener
                 }
             }
 
+            Singleton<ItemManager>.Instance.UpdateStoneServer(clearStageMap.stone);
             if(isNew)
             {
                 AddNewStoneIcon(clearStageMap.stone.tableID);
-                Singleton<ItemManager>.Instance.UpdateStoneServer(clearStageMap.stone);
                 Singleton<TFMng>.Instance.GetTF<UserInfoTF>().getClearStone = clearStageMap.stone.tableID;
             }
         }

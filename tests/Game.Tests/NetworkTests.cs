@@ -114,21 +114,38 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AStoryStageWonWhileLoggedInIsClearedOnTheServer()
+        public void AStoryStageWonWhileLoggedInIsClearedOnTheServerAndItsStoneStacksOnTheOneHeld()
         {
             using (new ServerProcess())
             {
                 using (GameHost game = Login("cid", "pw"))
                 {
+                    // The server's second draw is the stone of strength, the reward of stage 101.
+                    game.Do("click " + Top + "stoneButton");
+                    for (int i = 0; i < 2; i++)
+                    {
+                        game.Do("click creat_stone_frame/createButton");
+                        game.Do("wait 0.5");
+                        game.Do("click MainMenu_StonePhase_GetUI/closeButton");
+                    }
+                    game.Do("click MainMenu_StonePhase_ListUI/closeButton");
+                    game.Do("wait 0.5");
                     game.Do("click " + Top + "storyButton");
                     SinglePlay.WinStage(game, "101");
                     Assert.Contains("Gameover_Single_HudUI/WinNLose_text \"승리\"", game.Show());
+                    game.Do("wait 6");
+                    game.Do("click Gameover_Single_HudUI/Button_Lobby");
+                    game.Do("wait 2");
+                    game.Do("click " + Top + "stoneButton");
+                    string stones = game.Show();
+                    Assert.Contains("StoneListUIItem/stoneName#2 \"힘의 돌\"", stones);
+                    Assert.Contains("StoneListUIItem/stackCount#2 \"x2\"", stones);
                 }
                 using (GameHost game = Login("cid", "pw"))
                 {
                     game.Do("click " + Top + "storyButton");
                     string screen = game.Show();
-                    Assert.Contains(Top + "goldList/Text \"2300\"", screen);
+                    Assert.Contains(Top + "goldList/Text \"1600\"", screen);
                     Assert.Contains("Worldmap_Board/world1/stage102", screen);
                 }
             }
