@@ -365,10 +365,15 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
 		if(!user.readyEnter)
 		{
 			user.readyEnter = true;
-			if(user.resultOrderValue == float.MinValue)
-			{
-				user.resultOrderValue = 0.0f;
-			}
+			if (listUserInfo.TrueForAll((p) => p.readyEnter))
+				UIMng.Instance.FindUI<OrderDecisionUI>().OpenUI();
+		}
+
+		if(user.resultOrderValue == float.MinValue)
+		{
+			user.resultOrderValue = 0.0f;
+			if (listUserInfo.TrueForAll((p) => p.resultOrderValue != float.MinValue))
+				GameFrame.Instance.BeginVersusBattle(IsAllyFirst());
 		}
 
 		user.connect = false;

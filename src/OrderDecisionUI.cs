@@ -62,11 +62,12 @@ public class OrderDecisionUI : UISingleBase
             scrollBarAlly[i] = new ScrollbarInfo();
             scrollBarAlly[i].scrollBar = GetUIComponent<Scrollbar>(strName);
             scrollBarAlly[i].userName = GetUIComponent<Text>(strName + "/userName");
+            scrollBarAlly[i].chrTunm = GetUIComponent<Image>(strName + "/chr_thum/chr_icon");
 
             listScrollbar.Add(scrollBarAlly[i]);
         }
 
-        for (int i = 0; i < 1; ++i )
+        for (int i = 0; i < 3; ++i )
         {
             string strName = string.Format("scrollBarEnemy{0}", i+1);
             scrollBarEnemy[i] = new ScrollbarInfo();
@@ -97,11 +98,11 @@ public class OrderDecisionUI : UISingleBase
         int postIndex = tf.GetUserInfo(NetworkFrame.Instance.nId).posIndex;
         Sprite[]    spritelist = Resources.LoadAll<Sprite>("-UITexture/starfall_ui_atlas");
 
-        userName.text = tf.listUserInfo[0].userName;
+        userName.text = tf.GetUserInfo(NetworkFrame.Instance.nId).userName;
 
         foreach (var s in spritelist)
         {
-            if (s.name.Contains("thum") && s.name.Contains(tf.listUserInfo[0].actorTableID.ToString()) == true)
+            if (s.name.Contains("thum") && s.name.Contains(tf.GetUserInfo(NetworkFrame.Instance.nId).actorTableID.ToString()) == true)
             {
                 chrTunm.sprite = s;
 
@@ -113,6 +114,8 @@ public class OrderDecisionUI : UISingleBase
         foreach (var n in listScrollbar)
         {
             n.scrollBar.gameObject.SetActive(false);
+            n.userInfo = null;
+            n.point = 0;
         }
 
         foreach (var n in tf.listUserInfo)

@@ -281,5 +281,23 @@ namespace Game.Tests
                 }
             });
         }
+
+        [Fact]
+        public void WhenTheOtherLeavesAsTheRematchStartsTheFirstMoveIsStillDecidedAndTheBattleBegins()
+        {
+            // After a draw the first asks for a rematch and is in the new game when the other's tap on Lobby (his game busy until then) comes.
+            Fight("kim", "lee", 0, (a, b) =>
+            {
+                UntilResult(a, b);
+                a.Do("click Gameover_MultyWin_HudUI/Button_Continue");
+                a.Do("click Popup_CommonUI/AcceptButton");
+                a.Elapse(12);
+                b.Do("click Gameover_MultyWin_HudUI/Button_Lobby");
+                a.Do("wait 1");
+                Assert.Contains("OrderDecisionUI/scrollBarEnemy1/userName \"lee\"", a.Show());
+                a.Elapse(10);
+                Assert.DoesNotContain("OrderDecisionUI", a.Show());
+            });
+        }
     }
 }
