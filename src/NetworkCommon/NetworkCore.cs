@@ -124,7 +124,7 @@ namespace NetworkCommon
 
 				Debug.LogWarning(string.Format("HttpInvoke [Cmd:{2}][{1}][{0}]", method.Method.ToString(), _Listener.ToString(), (eCommand)header.Cmd));
 				// NULL 이거나 인수가 있는 케이스 처리
-				if(_MethodParam == null || (_MethodParam != null && _MethodParam.ArgumentType == ePackableArgumentType.Parameter))
+				if((_MethodParam == null || (_MethodParam != null && _MethodParam.ArgumentType == ePackableArgumentType.Parameter)) && method.ParamTypes.Length > 0)
 				{
 					// Json Text 파라미터 처리
 					object __Result = JsonUtility.FromJson(data, method.ParamTypes[0]);
@@ -135,11 +135,13 @@ namespace NetworkCommon
 					method.Method.Invoke(_Listener, null);
 				}
 			}
-			catch (TargetInvocationException)
+			catch (TargetInvocationException _TargetException)
 			{
+                Debug.LogError("cmd :" + (eCommand)header.Cmd + "\n" + _TargetException.InnerException.ToString());
 			}
-			catch (Exception)
+			catch (Exception _Exception)
 			{
+                Debug.LogError("cmd :" + (eCommand)header.Cmd + "\n" + _Exception.ToString());
 			}
 		}
 

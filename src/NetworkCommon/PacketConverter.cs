@@ -198,11 +198,17 @@ namespace NetworkCommon
             if (null == obj)
                 throw new System.ArgumentNullException();
 
+            if (obj.GetType().IsEnum)
+                return ConvertToBytes(Convert.ChangeType(obj, Enum.GetUnderlyingType(obj.GetType())));
+
             return m_ConvertToBytesFuncs[obj.GetType()](obj);
         }
 
         static object ConvertToPacket(Type type, byte[] data, int index, ref int readsize)
         {
+            if (type.IsEnum)
+                return Enum.ToObject(type, ConvertToPacket(Enum.GetUnderlyingType(type), data, index, ref readsize));
+
             if (m_ConvertToPacketFuncs.ContainsKey(type) == false)
                 throw new NotSupportedException(string.Format("[BytesToValue] Not Supported Type : {0}", type.ToString()));
 
@@ -232,8 +238,12 @@ namespace NetworkCommon
             return eType.Value;
         }
 
-        public static void ToBytes(object obj, List<byte> bytes)
+        public static void ToBytes(object obj, List<byte> bytes, Type type = null)
         {
+            // 비어 있는 필드도 디코더가 읽는 만큼 쓴다 (빈 문자열, 빈 배열, 필드가 기본값인 객체)
+            if (null == obj && null != type)
+                obj = type == typeof(string) ? string.Empty : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : FormatterServices.GetUninitializedObject(type);
+
             if (null == obj)
                 return;
 
@@ -339,7 +349,7 @@ namespace NetworkCommon
                 if (false == innerBool)
                 {
                     innerObject = field.GetValue(obj);
-                    ToBytes(innerObject, bytes);
+                    ToBytes(innerObject, bytes, field.FieldType);
                 }
             }
         }
@@ -457,6 +467,13 @@ namespace NetworkCommon
                     {
                         BytesBuffer tempBytesBuffer = new BytesBuffer(data, index);
                         retValue = ClassOrStructToPacket(type, ref tempBytesBuffer);
+                        readsize = tempBytesBuffer.Read;
+                        break;
+                    }
+                case eType.Array:
+                    {
+                        BytesBuffer tempBytesBuffer = new BytesBuffer(data, index);
+                        retValue = ArrayToPacket(type.GetElementType(), ref tempBytesBuffer);
                         readsize = tempBytesBuffer.Read;
                         break;
                     }
@@ -585,6 +602,9 @@ namespace NetworkCommon
                     case eType.Value:
                         value = ConvertToPacket(type, buffer.Buffer, buffer.Current, ref readSize);
                         buffer.AddReadSize(readSize);
+                        break;
+                    case eType.String:
+                        value = BytesToString(ref buffer);
                         break;
                 }
                 array.SetValue(value, i);

@@ -88,7 +88,7 @@ namespace NetworkCommon
                     continue;
 
                 innerObject = field.GetValue(val);
-                PacketConverter.ToBytes(innerObject, bytes);
+                PacketConverter.ToBytes(innerObject, bytes, field.FieldType);
             }
 
             return bytes.ToArray();

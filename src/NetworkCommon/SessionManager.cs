@@ -21,6 +21,7 @@ namespace NetworkCommon
         private TcpClient _Client = null;
         private NetworkStream _Stream = null;
         private Queue<PacketMessage> _Received = new Queue<PacketMessage>();
+        private object _ClientLock = new object();
 
         private SessionManager()
         {
@@ -67,23 +68,30 @@ namespace NetworkCommon
                     return;
                 }
 
-                if (_Client != client)
-                    return;
+                NetworkStream stream;
+                lock (_ClientLock)
+                {
+                    if (_Client != client)
+                        return;
 
-                _Stream = client.GetStream();
-                sessionStatue = eSessionStatus.Connected;
-                Receive(client, _Stream);
+                    stream = _Stream = client.GetStream();
+                    sessionStatue = eSessionStatus.Connected;
+                }
+                Receive(client, stream);
             }) { IsBackground = true }.Start();
         }
 
         public void Disconnect()
         {
-            if (_Client != null)
-                _Client.Close();
+            lock (_ClientLock)
+            {
+                if (_Client != null)
+                    _Client.Close();
 
-            _Client = null;
-            _Stream = null;
-            sessionStatue = eSessionStatus.Disconnected;
+                _Client = null;
+                _Stream = null;
+                sessionStatue = eSessionStatus.Disconnected;
+            }
         }
 
         private void Receive(TcpClient client, NetworkStream stream)
