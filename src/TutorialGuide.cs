@@ -191,7 +191,7 @@ public class TutorialGuide : UISingleBase
                 float delay = 1.0f;
                 while (true)
                 {
-                    delay -= Time.deltaTime;
+                    delay -= Time.unscaledDeltaTime;
                     if (delay < 0.0f)
                     {
                         ShowTouchButton();

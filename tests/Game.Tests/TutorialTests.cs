@@ -103,6 +103,26 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void APerfectAttackStopsTimeWithItsGuideAndTheTouchButtonShowsASecondLater()
+        {
+            using (GameHost game = EnterFirstBattle())
+            {
+                StartSteps(game);
+                for (int i = 0; i < 6; i++) Skip(game);    // to the perfect attack step
+                string screen = game.Show();
+                for (int i = 0; i < 20 && !screen.Contains(Guide + "guide5"); i++)
+                {
+                    SinglePlay.Tap(game);
+                    screen = game.Show();
+                }
+                Assert.Contains(Guide + "guide5 \"지금 터치하면 퍼펙트 공격입니다!\"", screen);
+                Assert.DoesNotContain("touchButton", screen);
+                game.Do("wait 1.1");
+                Assert.Contains(Guide + "touchButton/tapLeft [button]", game.Show());
+            }
+        }
+
         // The guide's touch buttons take the finger that is on the screen.
         static void TapGuide(GameHost game, string button)
         {
