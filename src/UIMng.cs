@@ -123,9 +123,9 @@ public class UIMng : Singleton<UIMng>
         if (canvas == null)
             return;
 
-        for (int i = 0; i < canvas.transform.childCount; i++)
+        while (canvas.transform.childCount > 0)
         {
-            GameObject child = canvas.transform.GetChild(i).gameObject;
+            GameObject child = canvas.transform.GetChild(0).gameObject;
             if (child.GetComponent<UISingleBase>() != null)
             {
                 UISingleBase uiSingle = child.GetComponent<UISingleBase>();
@@ -201,24 +201,28 @@ public class UIMng : Singleton<UIMng>
                     {
                         if (!ui.gameObject.name.Contains(dontCloseList[j]))
                         {
+                            if (j < dontCloseList.Length - 1)
+                                continue;
                             for (int k = 0; k < refreshCategoryList.Length; k++)
                             {
                                 if (ui.gameObject.name.Contains(refreshCategoryList[k]))
                                 {
-                                    FindUI<MainMenu_TopCategoryUI>().RefreshButtonState();
+                                    MainMenu_TopCategoryUI topCategoryUI = FindUI<MainMenu_TopCategoryUI>();
+                                    if (topCategoryUI != null)
+                                        topCategoryUI.RefreshButtonState();
                                     refresh = true;
                                     break;
                                 }
                             }
                             if (listOpenClose.Count > 0)
                             {
-                                listOpenClose[0].CloseUI();
+                                ui.CloseUI();
                                 return;
                             }
                         }
                         else
                         {
-                            continue;
+                            break;
                         }
                     }
                 }
@@ -316,7 +320,7 @@ public class UIMng : Singleton<UIMng>
 
     public T CreateUI<T>(string assetName, bool show = false, int defaultPoolSize = 0) where T : Component
     {
-        GameObject uiObj = CreateUI(assetName, show);
+        GameObject uiObj = CreateUI(assetName, show, defaultPoolSize);
         if (uiObj == null)
             return null;
 

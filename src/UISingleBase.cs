@@ -100,7 +100,7 @@ public class UISingleBase : MonoBehaviourEx
 
 
         if (Singleton<UIMng>.Instance.GetListOpenClose.Count > 0 )
-            Singleton<UIMng>.Instance.GetListOpenClose.RemoveAt(0);
+            Singleton<UIMng>.Instance.GetListOpenClose.Remove(this);
     }
 
     protected override void Update()

@@ -26,6 +26,7 @@ public class UISingletonBase<T> : UISingleBase where T : Component
 
     protected virtual void OnDestroy()
     {
+        base.OnDestroy();
         Instance = null;
     }
 }

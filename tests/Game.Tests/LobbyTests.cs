@@ -73,6 +73,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBackKeyClosesTheDetailStillOpenAfterTheCharacterButtonClosedTheList()
+        {
+            using (GameHost game = SinglePlay.Start())
+            {
+                game.Do("click " + Top + "charButton");
+                game.Do("click CharListUIItem/nomal_button");
+                game.Do("wait 0.5");
+                game.Do("click " + Top + "charButton");
+                game.Do("wait 0.5");
+                Assert.Contains("MainMenu_CharPhase_DetailUI/profile/name", game.Show());
+
+                game.Do("key Escape");
+                game.Do("wait 0.5");
+                string screen = game.Show();
+                Assert.DoesNotContain("MainMenu_CharPhase_DetailUI", screen);
+                Assert.DoesNotContain("MainMenu_ExitGame", screen);
+            }
+        }
+
+        [Fact]
         public void CharacterListDetailsAndSelection()
         {
             string dataDir = GameHost.NewDataDir();
