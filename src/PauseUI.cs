@@ -32,6 +32,7 @@ public class PauseUI : UISingleBase
             {
                 pause = !pause;
                 background.gameObject.SetActive(pause);
+                Time.timeScale = 1.0f;
             }
 
             return;
