@@ -41,6 +41,8 @@ public class Policy_Popup : UISingleBase
 
         Singleton<UIMng>.Instance.dontClose = true;
 
+        terms = PlayerPrefs.GetInt(TERMS,0);
+        privacy = PlayerPrefs.GetInt(PRIVACY,0);
         button_Terms.isOn = !(terms == 0);
         button_Privacy.isOn = !(privacy == 0);
         

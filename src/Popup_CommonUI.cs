@@ -49,8 +49,6 @@ public class Popup_CommonUI : UISingleBase {
 
     public void OpenUI(string cautionString, bool cancel, string okString, string cancelString)
     {
-		base.OpenUI();
-
         this.OpenUI(cautionString, cancel);
 
         if (okString != null)
