@@ -238,7 +238,7 @@ namespace Game.Tests
                 Assert.Contains(P1 + "staminaGauge [bar 1.00]", game.Show());
                 string screen = game.Until("Enemy/Giant/Model [animation attack_");
                 int hp = GameHost.Hp(screen, "Player1");
-                for (int i = 0; i < 100 && GameHost.Hp(screen, "Player1") == hp; i++)
+                for (int i = 0; i < 100 && GameHost.Hp(screen, "Player1") >= hp; i++)
                 {
                     game.Do("wait 0.05");
                     screen = game.Show();
