@@ -238,12 +238,14 @@ namespace Game.Tests
                 Assert.Contains(P1 + "staminaGauge [bar 1.00]", game.Show());
                 string screen = game.Until("Enemy/Giant/Model [animation attack_");
                 int hp = GameHost.Hp(screen, "Player1");
-                for (int i = 0; i < 100 && GameHost.Hp(screen, "Player1") >= hp; i++)
+                for (int i = 0; i < 200 && !(GameHost.Hp(screen, "Player1") < hp && screen.Contains("Enemy/Giant/Model [animation attack_")); i++)
                 {
+                    hp = System.Math.Min(hp, GameHost.Hp(screen, "Player1")); // a hit of the skill takes hp without the passive
                     game.Do("wait 0.05");
                     screen = game.Show();
                 }
-                Assert.DoesNotContain(P1 + "staminaGauge [bar 1.00]", screen);
+                game.Do("wait 0.5"); // the gauge follows the stamina over half a second
+                Assert.DoesNotContain(P1 + "staminaGauge [bar 1.00]", game.Show());
             }
         }
     }
