@@ -94,31 +94,31 @@ public class BattleMainHudUI : UISingleBase
 		for (int i = 0; i < 2; i++)
 		{
 			this.playerInfo[i] = new BattleMainHudUI.PlayerInfo();
-			string text = string.Format("Player{0}/", i + 1);
-			this.playerInfo[i].hpGauge = base.GetUIComponent<Scrollbar>(text + "hpGauge", true);
-			this.playerInfo[i].staminaGauge = base.GetUIComponent<Scrollbar>(text + "staminaGauge", true);
-			this.playerInfo[i].userName = base.GetUIComponent<Text>(text + "userName", true);
-			this.playerInfo[i].charThum = base.GetUIComponent<Image>(text + "chr_thum/chr_icon", true);
-			this.playerInfo[i].staminaRecovery = base.GetUIComponent<Text>(text + "staminaRecovery", true);
+			string playerPath = string.Format("Player{0}/", i + 1);
+			this.playerInfo[i].hpGauge = base.GetUIComponent<Scrollbar>(playerPath + "hpGauge", true);
+			this.playerInfo[i].staminaGauge = base.GetUIComponent<Scrollbar>(playerPath + "staminaGauge", true);
+			this.playerInfo[i].userName = base.GetUIComponent<Text>(playerPath + "userName", true);
+			this.playerInfo[i].charThum = base.GetUIComponent<Image>(playerPath + "chr_thum/chr_icon", true);
+			this.playerInfo[i].staminaRecovery = base.GetUIComponent<Text>(playerPath + "staminaRecovery", true);
 			this.playerInfo[i].origStaminaTextHeight = this.playerInfo[i].staminaRecovery.rectTransform.localPosition.y;
 			this.playerInfo[i].staminaRecovery.gameObject.SetActive(false);
-			this.playerInfo[i].hpGaugeImage = base.GetUIComponent<Image>(text + "hpGauge/Mask", true);
-			this.playerInfo[i].staminaGaugeImage = base.GetUIComponent<Image>(text + "staminaGauge/Mask", true);
-			this.playerInfo[i].hpGaugeGrid = base.GetUIComponent<Image>(text + "hpGauge_red/Mask", true);
-			this.playerInfo[i].stoneEffect = base.GetUIComponent<Text>(text + "stoneEffect", true);
-			this.playerInfo[i].stoneEffectDuration = base.GetUIComponent<Text>(text + "stoneEffectDuration", true);
-			this.playerInfo[i].stoneEffectDuration2 = base.GetUIComponent<Text>(text + "stoneEffectDuration2", true);
-			this.playerInfo[i].hpText = base.GetUIComponent<Text>(text + "hpText", true);
-			this.playerInfo[i].attackGauge = base.GetUIComponent<Image>(text + "Player_status/Player_AtkStatus/status_back/bar", true);
-			this.playerInfo[i].defenceGauge = base.GetUIComponent<Image>(text + "Player_status/Player_DefStatus/status_back/bar", true);
-			this.playerInfo[i].attack = base.GetUIComponent<Text>(text + "Player_status/Player_AtkStatus/status_back/Text", true);
-			this.playerInfo[i].defence = base.GetUIComponent<Text>(text + "Player_status/Player_DefStatus/status_back/Text", true);
+			this.playerInfo[i].hpGaugeImage = base.GetUIComponent<Image>(playerPath + "hpGauge/Mask", true);
+			this.playerInfo[i].staminaGaugeImage = base.GetUIComponent<Image>(playerPath + "staminaGauge/Mask", true);
+			this.playerInfo[i].hpGaugeGrid = base.GetUIComponent<Image>(playerPath + "hpGauge_red/Mask", true);
+			this.playerInfo[i].stoneEffect = base.GetUIComponent<Text>(playerPath + "stoneEffect", true);
+			this.playerInfo[i].stoneEffectDuration = base.GetUIComponent<Text>(playerPath + "stoneEffectDuration", true);
+			this.playerInfo[i].stoneEffectDuration2 = base.GetUIComponent<Text>(playerPath + "stoneEffectDuration2", true);
+			this.playerInfo[i].hpText = base.GetUIComponent<Text>(playerPath + "hpText", true);
+			this.playerInfo[i].attackGauge = base.GetUIComponent<Image>(playerPath + "Player_status/Player_AtkStatus/status_back/bar", true);
+			this.playerInfo[i].defenceGauge = base.GetUIComponent<Image>(playerPath + "Player_status/Player_DefStatus/status_back/bar", true);
+			this.playerInfo[i].attack = base.GetUIComponent<Text>(playerPath + "Player_status/Player_AtkStatus/status_back/Text", true);
+			this.playerInfo[i].defence = base.GetUIComponent<Text>(playerPath + "Player_status/Player_DefStatus/status_back/Text", true);
 			this.playerInfo[i].quakeHp = base.GetUIComponent<Animation>(string.Format("Player{0}", i + 1), true);
 			this.comboSlot01[i] = base.GetUIComponent<Image>("combo/combo_normal_1slot/" + this.comboName[i], true);
 			this.comboSlot02[i] = base.GetUIComponent<Image>("combo/combo_normal_2slot/" + this.comboName[i], true);
 			this.comboSlot03[i] = base.GetUIComponent<Image>("combo/combo_normal_3slot/" + this.comboName[i], true);
-			string text2 = string.Format("combo/combo_normal_{0}slot/", i + 1);
-			this.comboAni[i] = base.GetUIComponent<Animation>(text2 + "circle_light", true);
+			string comboPath = string.Format("combo/combo_normal_{0}slot/", i + 1);
+			this.comboAni[i] = base.GetUIComponent<Animation>(comboPath + "circle_light", true);
 		}
 		this.comboSlot01[2] = base.GetUIComponent<Image>("combo/combo_normal_1slot/" + this.comboName[2], true);
 		this.comboAni[2] = base.GetUIComponent<Animation>("combo/combo_normal_3slot/circle_light", true);
@@ -173,64 +173,63 @@ public class BattleMainHudUI : UISingleBase
 
 	public void ShowQuakeHp(bool ally)
 	{
-		BattleMainHudUI.PlayerInfo[] array = this.playerInfo;
-		int num;
+		int index;
 		if (ally)
 		{
-			num = 0;
+			index = 0;
 		}
 		else
 		{
-			num = 1;
+			index = 1;
 		}
-		array[num].quakeHp.Play();
+		this.playerInfo[index].quakeHp.Play();
 	}
 
 	public void ShowComboUI(int combo, string actionName, bool ally = false)
 	{
-		int num = this.ATTACK_LEFT;
-		string text;
+		int slot = this.ATTACK_LEFT;
+		string side;
 		if (actionName.Contains("Far"))
 		{
-			text = actionName.Substring(actionName.Length - 5, 1);
+			side = actionName.Substring(actionName.Length - 5, 1);
 		}
 		else
 		{
-			text = actionName.Substring(actionName.Length - 1);
+			side = actionName.Substring(actionName.Length - 1);
 		}
-		if (text.Contains("L"))
+		if (side.Contains("L"))
 		{
-			num = this.ATTACK_LEFT;
+			slot = this.ATTACK_LEFT;
 			if (ally)
 			{
-				num = this.ATTACK_RIGHT;
+				slot = this.ATTACK_RIGHT;
 			}
 		}
-		else if (text.Contains("R"))
+		else if (side.Contains("R"))
 		{
-			num = this.ATTACK_RIGHT;
+			slot = this.ATTACK_RIGHT;
 			if (ally)
 			{
-				num = this.ATTACK_LEFT;
+				slot = this.ATTACK_LEFT;
 			}
 		}
-		else if (text.Contains("M"))
+		else if (side.Contains("M"))
 		{
-			num = this.ATTACK_MIDDLE;
+			slot = this.ATTACK_MIDDLE;
 			this.ResetComboUI();
 		}
 		switch (combo)
 		{
 		case 0:
-			this.comboSlot01[num].enabled = true;
+			this.comboSlot01[slot].enabled = true;
 			this.comboAni[0].Play();
 			break;
 		case 1:
-			this.comboSlot02[num].enabled = true;
+			this.comboSlot02[slot].enabled = true;
 			this.comboAni[1].Play();
 			break;
 		case 2:
-			this.comboSlot03[num].enabled = true;
+			this.comboSlot03[slot].enabled = true;
 			this.comboAni[2].Play();
 			base.StartCoroutine("ResetCombo");
 			break;
@@ -246,23 +245,17 @@ public class BattleMainHudUI : UISingleBase
 
 	public void ResetComboUI()
 	{
-		Image[] array = this.comboSlot01;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.comboSlot01.Length; i++)
 		{
-			Image image = array[i];
-			image.enabled = false;
+			this.comboSlot01[i].enabled = false;
 		}
-		Image[] array2 = this.comboSlot02;
-		for (int j = 0; j < array2.Length; j++)
+		for (int j = 0; j < this.comboSlot02.Length; j++)
 		{
-			Image image2 = array2[j];
-			image2.enabled = false;
+			this.comboSlot02[j].enabled = false;
 		}
-		Image[] array3 = this.comboSlot03;
-		for (int k = 0; k < array3.Length; k++)
+		for (int k = 0; k < this.comboSlot03.Length; k++)
 		{
-			Image image3 = array3[k];
-			image3.enabled = false;
+			this.comboSlot03[k].enabled = false;
 		}
 	}
 
@@ -358,14 +351,14 @@ public class BattleMainHudUI : UISingleBase
 			{
 				info.userName.text = Singleton<StringMng>.Instance.GetString(Singleton<GTableMng>.Instance.Key2Item<int, THStageTable>(Singleton<TFMng>.Instance.GetTF<MatchingTF>().stageTableID).name);
 			}
-			Sprite[] array = Resources.LoadAll<Sprite>("-UITexture/starfall_ui_atlas");
+			Sprite[] sprites = Resources.LoadAll<Sprite>("-UITexture/starfall_ui_atlas");
 			int thumID = this.GetThumID(info.actorBase.stateBase.actorStateTableID);
-			string b = string.Format("chr_thum_{0:D2}", thumID);
-			foreach (Sprite sprite in array)
+			string thumName = string.Format("chr_thum_{0:D2}", thumID);
+			foreach (Sprite sprite in sprites)
 			{
 				if (info.actorBase.isAlly)
 				{
-					if (sprite.name == b)
+					if (sprite.name == thumName)
 					{
 						info.charThum.sprite = sprite;
 						break;
@@ -379,11 +372,11 @@ public class BattleMainHudUI : UISingleBase
 			}
 		}
 		info.hpText.text = info.actorBase.stateBase.hp.ToString();
-		float num = info.actorBase.stateBase.hp / info.actorBase.stateBase.maxHp;
-		info.hpGauge.size = Mathf.Clamp01(info.hpDelta.Update(num));
+		float ratio = info.actorBase.stateBase.hp / info.actorBase.stateBase.maxHp;
+		info.hpGauge.size = Mathf.Clamp01(info.hpDelta.Update(ratio));
 		info.hpGaugeGrid.fillAmount = info.actorBase.stateBase.hpGrid / info.actorBase.stateBase.maxHp;
-		num = info.actorBase.stateBase.stamina / info.actorBase.stateBase.maxStamina;
-		info.staminaGauge.size = Mathf.Clamp01(info.staminaDelta.Update(num));
+		ratio = info.actorBase.stateBase.stamina / info.actorBase.stateBase.maxStamina;
+		info.staminaGauge.size = Mathf.Clamp01(info.staminaDelta.Update(ratio));
 		info.attack.text = info.actorBase.stateBase.attack.ToString();
 		info.defence.text = info.actorBase.stateBase.defence.ToString();
 		info.attackGauge.fillAmount = info.actorBase.stateBase.attack / GameFrame.Instance.maxAttackValue;
