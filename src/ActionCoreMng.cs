@@ -125,7 +125,7 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 		{
 			return action;
 		}
-		bool flag = false;
+		bool isActionList = false;
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.XmlResolver = null;
 		MemoryStream inStream = new MemoryStream(textAsset.bytes, false);
@@ -136,9 +136,9 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 		}
 		if (xmlDocument.DocumentElement.Name == "ActionList")
 		{
-			flag = true;
+			isActionList = true;
 		}
-		if (flag)
+		if (isActionList)
 		{
 			return this.LoadActionMulti(textAsset.name, xmlDocument.DocumentElement, ActionBase);
 		}
@@ -161,14 +161,14 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 		actionContainer.fileName = szFileName;
 		actionContainer.listUsingElement = ActionBase.GetUsingElementList();
 		ActionBase.GetUsingElementList().Clear();
-		XmlNodeList elementsByTagName = RootElement.GetElementsByTagName("Action");
-		for (int i = 0; i < elementsByTagName.Count; i++)
+		XmlNodeList actionNodes = RootElement.GetElementsByTagName("Action");
+		for (int i = 0; i < actionNodes.Count; i++)
 		{
 			ActionBase.ActionElement actionElement = new ActionBase.ActionElement();
 			actionElement.listSignal = new List<ActionSignal>();
 			actionElement.dicSearch = new Dictionary<string, List<ActionSignal>>();
 			actionElement.dicSearchByArrayIndex = new Dictionary<int, ActionSignal>();
-			XmlElement xmlElement = elementsByTagName[i] as XmlElement;
+			XmlElement xmlElement = actionNodes[i] as XmlElement;
 			actionElement.usingGroup = xmlElement.Attributes["UsingGroup"].Value;
 			actionElement.name = xmlElement.Attributes["Name"].Value;
 			actionElement.linkAniName = xmlElement.Attributes["LinkAni"].Value;
@@ -180,13 +180,13 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 			{
 				actionElement.nextActionName = null;
 			}
-			XmlNodeList elementsByTagName2 = xmlElement.GetElementsByTagName("Signal");
-			int count = elementsByTagName2.Count;
+			XmlNodeList signalNodes = xmlElement.GetElementsByTagName("Signal");
+			int count = signalNodes.Count;
 			for (int j = 0; j < count; j++)
 			{
 				ActionSignal actionSignal = new ActionSignal();
 				actionSignal.signalListArrayIndex = (short)j;
-				if (actionSignal.LoadSignal(elementsByTagName2[j] as XmlElement))
+				if (actionSignal.LoadSignal(signalNodes[j] as XmlElement))
 				{
 					if (!ActionBase.IsIgnoreSignal(actionSignal.signalName))
 					{
@@ -207,8 +207,7 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 			for (int k = 0; k < actionElement.listSignal.Count; k++)
 			{
 				ActionSignal actionSignal2 = actionElement.listSignal[k];
-				int signalListArrayIndex = (int)actionSignal2.signalListArrayIndex;
-				actionElement.dicSearchByArrayIndex.Add(signalListArrayIndex, actionSignal2);
+				actionElement.dicSearchByArrayIndex.Add(actionSignal2.signalListArrayIndex, actionSignal2);
 			}
 			actionContainer.listActionElement.Add(actionElement);
 		}
@@ -221,16 +220,16 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 		for (int m = 0; m < actionContainer.listActionElement.Count; m++)
 		{
 			ActionBase.ActionElement Element = actionContainer.listActionElement[m];
-			bool flag = true;
+			bool isUsing = true;
 			if (actionContainer.listUsingElement.Count > 0 && !actionContainer.listUsingElement.Exists((string p) => p == Element.usingGroup))
 			{
-				flag = false;
+				isUsing = false;
 			}
-			Element.isUsing = flag;
+			Element.isUsing = isUsing;
 			for (int n = 0; n < Element.listSignal.Count; n++)
 			{
 				actionContainer.CheckInitSignalFunc(Element, m, Element.listSignal[n], n, ActionBase);
-				if (flag)
+				if (isUsing)
 				{
 					actionContainer.CheckPreSignalFunc(Element, m, Element.listSignal[n], n, ActionBase);
 				}
