@@ -30,14 +30,13 @@ public class CircleTapToTimingSkillUI : SkillUIBase
 		base.Awake();
 		base.MatchingUIComponent<Text>("remainTime", true);
 		base.MatchingUIComponent<Scrollbar>("scrollBar", true);
-		GameObject gameObject = SundriesFunc.FindChildObject(base.gameObject, "TapPosition");
-		for (int i = 0; i < gameObject.transform.childCount; i++)
+		GameObject tapPosition = SundriesFunc.FindChildObject(base.gameObject, "TapPosition");
+		for (int i = 0; i < tapPosition.transform.childCount; i++)
 		{
-			RectTransform rectTransform = gameObject.transform.GetChild(i) as RectTransform;
-			List<CircleTapToTimingSkillUI.GenPosInfo> list = this.listGenInfo;
+			RectTransform rectTransform = tapPosition.transform.GetChild(i) as RectTransform;
 			CircleTapToTimingSkillUI.GenPosInfo genPosInfo = new CircleTapToTimingSkillUI.GenPosInfo();
 			genPosInfo.pos = rectTransform.localPosition;
-			list.Add(genPosInfo);
+			this.listGenInfo.Add(genPosInfo);
 		}
 		Singleton<UIMng>.Instance.CreateUI<CircleTapUI>(false, 10);
 	}
@@ -79,9 +78,9 @@ public class CircleTapToTimingSkillUI : SkillUIBase
 				}
 			}
 		}
-		float num = 0.5f + (this.currentSkill.allyGaugeRatio - this.currentSkill.enemyGaugeRatio) * 0.5f;
-		num = this.scrollDelta.Update(num);
-		this.scrollBar.value = num;
+		float gaugeRatio = 0.5f + (this.currentSkill.allyGaugeRatio - this.currentSkill.enemyGaugeRatio) * 0.5f;
+		gaugeRatio = this.scrollDelta.Update(gaugeRatio);
+		this.scrollBar.value = gaugeRatio;
 	}
 
 	private void CreateCircleTap()
@@ -96,16 +95,16 @@ public class CircleTapToTimingSkillUI : SkillUIBase
 
 	private bool GetGenPos(ref CircleTapUI tapUI)
 	{
-		List<CircleTapToTimingSkillUI.GenPosInfo> list = this.listGenInfo.FindAll((CircleTapToTimingSkillUI.GenPosInfo p) => p.tapUI == null && p.delay == 0f);
-		if (list.Count == 0)
+		List<CircleTapToTimingSkillUI.GenPosInfo> freePositions = this.listGenInfo.FindAll((CircleTapToTimingSkillUI.GenPosInfo p) => p.tapUI == null && p.delay == 0f);
+		if (freePositions.Count == 0)
 		{
 			return false;
 		}
-		int index = UnityEngine.Random.Range(0, list.Count);
+		int index = UnityEngine.Random.Range(0, freePositions.Count);
 		tapUI = Singleton<UIMng>.Instance.CreateUI<CircleTapUI>(false, 0);
-		tapUI.trans.localPosition = list[index].pos;
-		list[index].tapUI = tapUI;
-		list[index].delay = 1f;
+		tapUI.trans.localPosition = freePositions[index].pos;
+		freePositions[index].tapUI = tapUI;
+		freePositions[index].delay = 1f;
 		return true;
 	}
 
