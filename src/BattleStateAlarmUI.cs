@@ -51,9 +51,8 @@ public class BattleStateAlarmUI : UISingleBase
 		}
 		else
 		{
-			Sprite sprite2 = this.missionClear;
-			this.phaseImage2.sprite = sprite2;
-			this.phaseImage.sprite = sprite2;
+			this.phaseImage2.sprite = this.missionClear;
+			this.phaseImage.sprite = this.missionClear;
 			this.phaseLabel.text = Singleton<StringMng>.Instance.GetString(100066);
 		}
 		CloseUI(autoCloseDelta);

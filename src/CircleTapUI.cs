@@ -61,8 +61,8 @@ public class CircleTapUI : UIMultiBase
 				Color color = this.backImage.color;
 				color.a = this.delta.ratio;
 				this.backImage.color = color;
-				Vector3 localScale2 = Vector3.one + Vector3.one * this.circleMaxScale * (1f - this.delta.ratio);
-				this.backImage.transform.localScale = localScale2;
+				Vector3 localScale = Vector3.one + Vector3.one * this.circleMaxScale * (1f - this.delta.ratio);
+				this.backImage.transform.localScale = localScale;
 			}
 			else
 			{
@@ -72,9 +72,9 @@ public class CircleTapUI : UIMultiBase
 		case CircleTapUI.State.Fail:
 			if (this.delta.Update())
 			{
-				Color white = Color.red;
-				white.a = this.delta.ratio;
-				this.backImage.color = white;
+				Color color = Color.red;
+				color.a = this.delta.ratio;
+				this.backImage.color = color;
 			}
 			else
 			{
