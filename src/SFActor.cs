@@ -206,8 +206,8 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         List<int> equipStone = new List<int>();     // 능력치 설정을 완료한 스톤 리스트
         for (int i = 0; i < battleGauntletInfo.stoneIDs.Length; i++)
         {
-            int num = stonePriority[i];
-            int stone = battleGauntletInfo.stoneIDs[num];        // 스톤 번호
+            int priorityIndex = stonePriority[i];
+            int stone = battleGauntletInfo.stoneIDs[priorityIndex];        // 스톤 번호
             if (stone == 0)
                 continue;
  
@@ -257,7 +257,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         inputTouchValueRatio = 1f;
         if (stoneTouchTimingUp > 0f)
         {
-            inputTouchValueRatio -= (float)stoneTouchTimingUp;
+            inputTouchValueRatio -= stoneTouchTimingUp;
         }
 
         #region 낮은 공격력 증가처리
@@ -975,7 +975,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         showIgrhPassive = true;
 
         int count = 0;
-        float recorvery = (float)stateBase.maxHp * 0.02f;
+        float recorvery = stateBase.maxHp * 0.02f;
         while(true)
         {
             if (count >= 10 || conditionPosion)
@@ -1125,7 +1125,7 @@ public class SFActor : MonoBehaviourEx, NetworkCommon.IMessageListener
         {
             int getGold = (int)stateBase.attack * stoneHuntingGold / 100;
             Singleton<TFMng>.Instance.GetTF< UserInfoTF >().huntingGold += getGold;
-            Singleton<UIMng>.Instance.CreateUI<DamageCountUI>().OpenUI(gameObject, (int)getGold, null, true, DamageCountUI.CountColor.Gold);
+            Singleton<UIMng>.Instance.CreateUI<DamageCountUI>().OpenUI(gameObject, getGold, null, true, DamageCountUI.CountColor.Gold);
             ShowStoneEffect(string.Format(Singleton<StringMng>.Instance.GetString(800068), getGold), true);
         }
         showStoneEffect = true;
