@@ -74,14 +74,14 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 			}
 			for (int i = 0; i < this.m_ListWaitDelete.Count; i++)
 			{
-				ActionCoreMng.ActionContainer actionContainer2 = this.m_ListWaitDelete[i];
-				if (string.Compare(actionContainer2.fileName, szFileName, true) == 0)
+				ActionCoreMng.ActionContainer waitingContainer = this.m_ListWaitDelete[i];
+				if (string.Compare(waitingContainer.fileName, szFileName, true) == 0)
 				{
-					this.m_ListWaitDelete.Remove(actionContainer2);
-					actionContainer2.refCount++;
-					this.m_DicContainer.Add(szFileName, actionContainer2);
-					ActionBase.SetSearchMap(actionContainer2.dicSearch);
-					result = actionContainer2.listActionElement;
+					this.m_ListWaitDelete.Remove(waitingContainer);
+					waitingContainer.refCount++;
+					this.m_DicContainer.Add(szFileName, waitingContainer);
+					ActionBase.SetSearchMap(waitingContainer.dicSearch);
+					result = waitingContainer.listActionElement;
 					return result;
 				}
 			}
@@ -206,8 +206,8 @@ public class ActionCoreMng : Singleton<ActionCoreMng>
 			}
 			for (int k = 0; k < actionElement.listSignal.Count; k++)
 			{
-				ActionSignal actionSignal2 = actionElement.listSignal[k];
-				actionElement.dicSearchByArrayIndex.Add(actionSignal2.signalListArrayIndex, actionSignal2);
+				ActionSignal loadedSignal = actionElement.listSignal[k];
+				actionElement.dicSearchByArrayIndex.Add(loadedSignal.signalListArrayIndex, loadedSignal);
 			}
 			actionContainer.listActionElement.Add(actionElement);
 		}
