@@ -296,46 +296,46 @@ public class ActionSignal : IComparable, ICloneable
         
         try
         {
-            int num = 0;
+            int arrayLength = 0;
             if (!string.IsNullOrEmpty(szArray) && m_DicValue.ContainsKey(szArray))
             {
-                num = (int)m_DicValue[szArray];
+                arrayLength = (int)m_DicValue[szArray];
                 string[] vStrArray = szValue.Split('|');
                 switch (szType.ToLower())
                 {
                     case "int":
-                        v = new int[num];
-                        for (int i = 0; i < num; i++)
+                        v = new int[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((int[])v)[i] = Convert.ToInt32(vStrArray[i]);
                         break;
                     case "intminmax":
-                        v = new int[num];
-                        for (int i = 0; i < num; i++)
+                        v = new int[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((int[])v)[i] = Convert.ToInt32(vStrArray[i]);
                         break;
                     case "float":
-                        v = new float[num];
-                        for (int i = 0; i < num; i++)
+                        v = new float[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((float[])v)[i] = Convert.ToSingle(vStrArray[i]);
                         break;
                     case "floatminmax":
-                        v = new float[num];
-                        for (int i = 0; i < num; i++)
+                        v = new float[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((float[])v)[i] = Convert.ToSingle(vStrArray[i]);
                         break;
                     case "bool":
-                        v = new bool[num];
-                        for (int i = 0; i < num; i++)
+                        v = new bool[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((bool[])v)[i] = Convert.ToBoolean(vStrArray[i]);
                         break;
                     case "boolean":
-                        v = new bool[num];
-                        for (int i = 0; i < num; i++)
+                        v = new bool[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((bool[])v)[i] = Convert.ToBoolean(vStrArray[i]);
                         break;
                     case "string":
-                        v = new string[num];
-                        for (int i = 0; i < num; i++)
+                        v = new string[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                         {
                             ((string[])v)[i] = vStrArray[i];
                             switch (szCustomValue.ToLower())
@@ -358,14 +358,14 @@ public class ActionSignal : IComparable, ICloneable
                             dic.Add(pair[0], Convert.ToInt32(pair[1]));
                         }
 
-                        v = new int[num];
-                        for (int i = 0; i < num; i++)
+                        v = new int[arrayLength];
+                        for (int i = 0; i < arrayLength; i++)
                             ((int[])v)[i] = dic[vStrArray[i]];
                         break;
 	                case "vector2":
-                        v = new Vector2[num];
+                        v = new Vector2[arrayLength];
                         Vector2 vector2 = Vector2.zero;
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < arrayLength; i++)
                         {
                             string[] curVersorStrArray = vStrArray[i].Split(',');
                             if (curVersorStrArray.Length == 2)
@@ -376,9 +376,9 @@ public class ActionSignal : IComparable, ICloneable
                         }
                         break;
 	                case "vector3":
-                        v = new Vector3[num];
+                        v = new Vector3[arrayLength];
                         Vector3 vector3 = Vector3.zero;
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < arrayLength; i++)
                         {
                             string[] curVersorStrArray = vStrArray[i].Split(',');
                             if (curVersorStrArray.Length == 3)
@@ -389,9 +389,9 @@ public class ActionSignal : IComparable, ICloneable
                         }
                         break;
                     case "vector4":
-                        v = new Vector4[num];
+                        v = new Vector4[arrayLength];
                         Vector4 vector4 = Vector4.zero;
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < arrayLength; i++)
                         {
                             string[] curVersorStrArray = vStrArray[i].Split(',');
                             if (curVersorStrArray.Length == 4)
@@ -402,9 +402,9 @@ public class ActionSignal : IComparable, ICloneable
                         }
                         break;
 	                case "color":
-                        v = new Color[num];
+                        v = new Color[arrayLength];
                         Color color = Color.white;
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < arrayLength; i++)
                         {
                             string[] curVersorStrArray = vStrArray[i].Split(',');
                             if (curVersorStrArray.Length == 4)
@@ -418,13 +418,13 @@ public class ActionSignal : IComparable, ICloneable
                         switch (szCustomValue.ToLower())
                         {
                             case "gameobject":
-                                v = new GameObject[num];
-                                for (int i = 0; i < num; i++)
+                                v = new GameObject[arrayLength];
+                                for (int i = 0; i < arrayLength; i++)
                                     ((GameObject[])v)[i] = SundriesFunc.LoadResource<GameObject>(vStrArray[i]);
                                 break;
                             case "textasset":
-                                v = new object[num];
-                                for (int i = 0; i < num; i++)
+                                v = new object[arrayLength];
+                                for (int i = 0; i < arrayLength; i++)
                                 {
                                     ((object[])v)[i] = SundriesFunc.LoadResource<TextAsset>(vStrArray[i]);
                                     if (((object[])v)[i] == null)
@@ -437,23 +437,23 @@ public class ActionSignal : IComparable, ICloneable
                                 }
                                 break;
                             case "texture":
-                                v = new Texture[num];
-                                for (int i = 0; i < num; i++)
+                                v = new Texture[arrayLength];
+                                for (int i = 0; i < arrayLength; i++)
                                     ((Texture[])v)[i] = SundriesFunc.LoadResource<Texture>(vStrArray[i]);
                                 break;
                             case "audioclip":
-                                v = new AudioClip[num];
-                                for (int i = 0; i < num; i++)
+                                v = new AudioClip[arrayLength];
+                                for (int i = 0; i < arrayLength; i++)
                                     ((AudioClip[])v)[i] = SundriesFunc.LoadResource<AudioClip>(vStrArray[i]);
                                 break;
                             case "mesh":
-                                v = new Mesh[num];
-                                for (int i = 0; i < num; i++)
+                                v = new Mesh[arrayLength];
+                                for (int i = 0; i < arrayLength; i++)
                                     ((Mesh[])v)[i] = SundriesFunc.LoadResource<Mesh>(vStrArray[i]);
                                 break;
                             case "material":
-                                v = new Material[num];
-                                for (int i = 0; i < num; i++)
+                                v = new Material[arrayLength];
+                                for (int i = 0; i < arrayLength; i++)
                                     ((Material[])v)[i] = SundriesFunc.LoadResource<Material>(vStrArray[i]);
                                 break;
                         }
