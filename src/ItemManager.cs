@@ -91,37 +91,37 @@ public class ItemManager : Singleton<ItemManager>
 			return;
 		string receiveInfo = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
 
 		NetworkCommon.UserInfo userInfo = new NetworkCommon.UserInfo();
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "name") && itemData2["UserInfo"][0]["name"] != null)
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "name") && savedData["UserInfo"][0]["name"] != null)
 		{
-			userInfo.name = itemData2["UserInfo"][0]["name"].ToString();
+			userInfo.name = savedData["UserInfo"][0]["name"].ToString();
 		}
 		else
 		{
 			userInfo.name = "singleTEST";
 		}
 		
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "nId"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "nId"))
 		{
-			userInfo.nId = Int64.Parse(itemData2["UserInfo"][0]["nId"].ToString());
+			userInfo.nId = Int64.Parse(savedData["UserInfo"][0]["nId"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "gold"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "gold"))
 		{
-			userInfo.gold = Int32.Parse(itemData2["UserInfo"][0]["gold"].ToString());
+			userInfo.gold = Int32.Parse(savedData["UserInfo"][0]["gold"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "lastClearMap"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "lastClearMap"))
 		{
-			userInfo.lastClearMap = Int32.Parse(itemData2["UserInfo"][0]["lastClearMap"].ToString());
+			userInfo.lastClearMap = Int32.Parse(savedData["UserInfo"][0]["lastClearMap"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "tutorialClear"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "tutorialClear"))
 		{
-			userInfo.tutorialClear = System.Boolean.Parse(itemData2["UserInfo"][0]["tutorialClear"].ToString());
+			userInfo.tutorialClear = System.Boolean.Parse(savedData["UserInfo"][0]["tutorialClear"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "actorTableID"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "actorTableID"))
 		{
-			userInfo.actorTableID = Int32.Parse(itemData2["UserInfo"][0]["actorTableID"].ToString());
+			userInfo.actorTableID = Int32.Parse(savedData["UserInfo"][0]["actorTableID"].ToString());
 		}
 		else
 		{
@@ -171,21 +171,21 @@ public class ItemManager : Singleton<ItemManager>
 			return;
 		string receiveInfo = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
 
 		NetworkCommon.GauntletInfo gauntletInfo = new NetworkCommon.GauntletInfo();
 
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "uniqueID"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["Gauntlet"][0], "uniqueID"))
 		{
-			gauntletInfo.uniqueID = Int64.Parse(itemData2["Gauntlet"][0]["uniqueID"].ToString());
+			gauntletInfo.uniqueID = Int64.Parse(savedData["Gauntlet"][0]["uniqueID"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "tableID"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["Gauntlet"][0], "tableID"))
 		{
-			gauntletInfo.tableID = Int32.Parse(itemData2["Gauntlet"][0]["tableID"].ToString());
+			gauntletInfo.tableID = Int32.Parse(savedData["Gauntlet"][0]["tableID"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "equipCharacter"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["Gauntlet"][0], "equipCharacter"))
 		{
-			gauntletInfo.equipCharacter = Int64.Parse(itemData2["Gauntlet"][0]["equipCharacter"].ToString());
+			gauntletInfo.equipCharacter = Int64.Parse(savedData["Gauntlet"][0]["equipCharacter"].ToString());
 		}
 		
 		
@@ -254,30 +254,30 @@ public class ItemManager : Singleton<ItemManager>
 			return;
 		string receiveInfo = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
 
-		for (int i = 0; i < itemData2["Stone"].Count; i++)
+		for (int i = 0; i < savedData["Stone"].Count; i++)
 		{
 			NetworkCommon.StoneInfo stoneInfo = new NetworkCommon.StoneInfo();
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "uniqueID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "uniqueID"))
 			{
-				stoneInfo.uniqueID = Int64.Parse(itemData2["Stone"][i]["uniqueID"].ToString());
+				stoneInfo.uniqueID = Int64.Parse(savedData["Stone"][i]["uniqueID"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "tableID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "tableID"))
 			{
-				stoneInfo.tableID = Int32.Parse(itemData2["Stone"][i]["tableID"].ToString());
+				stoneInfo.tableID = Int32.Parse(savedData["Stone"][i]["tableID"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "equipGauntletID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "equipGauntletID"))
 			{
-				stoneInfo.equipGauntletID = Int64.Parse(itemData2["Stone"][i]["equipGauntletID"].ToString());
+				stoneInfo.equipGauntletID = Int64.Parse(savedData["Stone"][i]["equipGauntletID"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "slot"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "slot"))
 			{
-				stoneInfo.slot = Int32.Parse(itemData2["Stone"][i]["slot"].ToString());
+				stoneInfo.slot = Int32.Parse(savedData["Stone"][i]["slot"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "stack"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "stack"))
 			{
-				stoneInfo.stack = Int32.Parse(itemData2["Stone"][i]["stack"].ToString());
+				stoneInfo.stack = Int32.Parse(savedData["Stone"][i]["stack"].ToString());
 			}
 
 			Stone stone = loadStoneInfo(stoneInfo);
@@ -402,13 +402,13 @@ public class ItemManager : Singleton<ItemManager>
 			return;
 		string receiveInfo = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
 		
-		for (int i = 0; i < itemData2["Char"].Count; i++)
+		for (int i = 0; i < savedData["Char"].Count; i++)
 		{			
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Char"][i], "tableID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Char"][i], "tableID"))
 			{
-				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddOpenChar(Int32.Parse(itemData2["Char"][i]["tableID"].ToString()));
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddOpenChar(Int32.Parse(savedData["Char"][i]["tableID"].ToString()));
 			}
 		}
 		
