@@ -197,8 +197,7 @@ public class ItemManager : Singleton<ItemManager>
 	public Gauntlet loadGauntletInfo(NetworkCommon.GauntletInfo gauntletInfo)
 	{
 		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(gauntletInfo.tableID);
-		Gauntlet loadedGauntlet = new Gauntlet(table, gauntletInfo);
-		return loadedGauntlet;
+		return new Gauntlet(table, gauntletInfo);
 	}
 
 
@@ -220,7 +219,7 @@ public class ItemManager : Singleton<ItemManager>
 	#endregion
 	#region Gauntlet - upgrade
 
-	public void UpgreadeGauntlet(int tableID)
+	public void UpgradeGauntlet(int tableID)
 	{
 		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(tableID);
 		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.UpgradeGauntlet(table, tableID);
@@ -298,8 +297,7 @@ public class ItemManager : Singleton<ItemManager>
 
 		if(table != null)
 		{
-			Stone loadedStone = new Stone(table,stoneInfo);
-			return loadedStone;
+			return new Stone(table,stoneInfo);
 		}
 
 		return null;
@@ -307,12 +305,12 @@ public class ItemManager : Singleton<ItemManager>
 	
 	public long CreateStone(int tableID, bool Equip)
 	{
-		Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
+		Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
 		
-		if (isStone != null && !Equip)
+		if (stone != null && !Equip)
 		{
-			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStoneStack(isStone.uniqueID);
-			return isStone.uniqueID;
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStoneStack(stone.uniqueID);
+			return stone.uniqueID;
 		}
 
 		THStoneListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(tableID);
@@ -335,9 +333,9 @@ public class ItemManager : Singleton<ItemManager>
 		stoneInfo.tableID = tableID;
 		stoneInfo.stack = 1;
 		
-		isStone = new Stone(table,stoneInfo);
+		stone = new Stone(table,stoneInfo);
 		
-		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(isStone);
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(stone);
 
 		return uniqueID;
 	}
@@ -429,32 +427,32 @@ public class ItemManager : Singleton<ItemManager>
 
 	public void RemoveUniqueStone()
 	{
-		long stone = 0;
-		List<KeyValuePair<long, Stone>> StoneList = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
-		foreach (KeyValuePair<long, Stone> stName in StoneList)
+		long stoneID = 0;
+		List<KeyValuePair<long, Stone>> stoneList = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
+		foreach (KeyValuePair<long, Stone> pair in stoneList)
 		{
-			if (stName.Value.tableID == 1007)
+			if (pair.Value.tableID == 1007)
 			{
-				stone = stName.Value.uniqueID;
+				stoneID = pair.Value.uniqueID;
 				break;
 			}
 		}
 
-		if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone == stone)
+		if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone == stoneID)
 		{
 			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone = 0;
 		}
-		else if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone == stone)
+		else if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone == stoneID)
 		{
 			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone = 0;
 		}
 
 		{
-			Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stone);
+			Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stoneID);
 			
-			if (isStone != null)
+			if (stone != null)
 			{
-				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().DeleteStone(stone);
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().DeleteStone(stoneID);
 			}
 			
 			SaveEquipGauntletData();
