@@ -37,7 +37,7 @@ public class ObjectPoolComponent : MonoBehaviour
     #region Update Function
     private void Update()
     {
-        if ((bool)particleSystem)
+        if (particleSystem)
         {
             foreach (var ps in particleSystems)
             {
@@ -46,11 +46,11 @@ public class ObjectPoolComponent : MonoBehaviour
             }
             Destroy(gameObject);
         }
-        if ((bool)audio && !audio.isPlaying)
+        if (audio && !audio.isPlaying)
         {
             Destroy(gameObject);
         }
-        if ((bool)sound && sound.isPlay == true && sound.audioBGM == PlayAudioSound.enumType.Play3DSound)
+        if (sound && sound.isPlay == true && sound.audioBGM == PlayAudioSound.enumType.Play3DSound)
         {
             Destroy(gameObject);
         }
@@ -90,7 +90,6 @@ public class ObjectPoolComponent : MonoBehaviour
     #region Private Func
     private void OnDestroy()
     {
-        string name = this.name;
         if (destroyCallPoolManager == false)
             Singleton<ObjectPoolMng>.Instance.MarkLossPool(poolInfo);
     }
