@@ -181,12 +181,12 @@ public class ObjectPoolMng : Singleton<ObjectPoolMng>
 		objReturn.transform.localEulerAngles 	= poolInfo.loadedRotation;
 		objReturn.transform.localScale		= poolInfo.loadedScale;
 
-		MonoBehaviourEx moultBehaviour = objReturn.GetComponent<MonoBehaviourEx>();
-		if( moultBehaviour )
+		MonoBehaviourEx behaviourEx = objReturn.GetComponent<MonoBehaviourEx>();
+		if( behaviourEx )
 		{
 			objReturn.SendMessage( "Awake", SendMessageOptions.DontRequireReceiver );
 
-			moultBehaviour.recycleFirstFrame = true;
+			behaviourEx.recycleFirstFrame = true;
 		}
 		
 		poolInfo.usingCount++;
@@ -299,7 +299,7 @@ public class ObjectPoolMng : Singleton<ObjectPoolMng>
 	
 	private GameObject CreateStackObject( PoolInfo pool )
 	{
-		GameObject objReturn = GameObject.Instantiate( pool.objLoaded ) as GameObject;
+		GameObject objReturn = GameObject.Instantiate( pool.objLoaded );
 		if( objReturn == null )
 			return null;
 		

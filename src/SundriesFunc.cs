@@ -204,7 +204,7 @@ public static class SundriesFunc
         if (original == null)
             return null;
 
-        return Object.Instantiate(original) as GameObject;
+        return Object.Instantiate(original);
     }
 
     /// <summary>
