@@ -57,11 +57,11 @@ public class ResMng : Singleton<ResMng>
 	public T Load<T>( string assetName ) where T : Object
 	{
 		if( string.IsNullOrEmpty( assetName ) )
-			return (T) null;
+			return null;
 		
 		assetName = assetName.ToLower().Replace( "assets/resources/", string.Empty ).Replace( "assets/resources_bundle/", string.Empty );
 		
-		T              assetReturn  = (T) null;
+		T              assetReturn  = null;
 		switch( resourceAccessType )
 		{
 		case ResourceAccessType.Editor:
@@ -74,23 +74,23 @@ public class ResMng : Singleton<ResMng>
 			
 		case ResourceAccessType.Dropbox:
 		case ResourceAccessType.Release:
-			string AssetPath = assetName;
-			if( !string.IsNullOrEmpty( Path.GetExtension( AssetPath ) ) )
-				AssetPath = AssetPath.Replace( Path.GetExtension( AssetPath ), string.Empty );
+			string resourcePath = assetName;
+			if( !string.IsNullOrEmpty( Path.GetExtension( resourcePath ) ) )
+				resourcePath = resourcePath.Replace( Path.GetExtension( resourcePath ), string.Empty );
 			
-			assetReturn = (T) Resources.Load( AssetPath, typeof( T ) );
+			assetReturn = (T) Resources.Load( resourcePath, typeof( T ) );
 			
 			if( assetReturn == null )
 			{
-				AssetPath = "assets/resources_bundle/" + AssetPath;
+				resourcePath = "assets/resources_bundle/" + resourcePath;
 				try
 				{
-					Debug.LogWarning("Load : " + AssetPath + GetBundleExtension<T>( AssetPath ));
-					assetReturn = dicAssetBundleName[ AssetPath ].LoadAsset<T>( AssetPath + GetBundleExtension<T>( AssetPath ) );
+					Debug.LogWarning("Load : " + resourcePath + GetBundleExtension<T>( resourcePath ));
+					assetReturn = dicAssetBundleName[ resourcePath ].LoadAsset<T>( resourcePath + GetBundleExtension<T>( resourcePath ) );
 				}
 				catch
 				{
-					Debug.LogError( "Can't find Resource " + AssetPath );
+					Debug.LogError( "Can't find Resource " + resourcePath );
 				}
 			}
             break;
