@@ -17,11 +17,11 @@ public class JsonManager : MonoBehaviour
         {
             if (singleton == null)
             {
-                GameObject JM = new GameObject();
-                JM.AddComponent<JsonManager>();
-                JM.name = "JsonManager";
+                GameObject go = new GameObject();
+                go.AddComponent<JsonManager>();
+                go.name = "JsonManager";
 
-                singleton = JM.GetComponent<JsonManager>();
+                singleton = go.GetComponent<JsonManager>();
             }
             return singleton;
         }
@@ -51,9 +51,7 @@ public class JsonManager : MonoBehaviour
             jsonWriter.WriteArrayEnd();
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
 
@@ -71,9 +69,7 @@ public class JsonManager : MonoBehaviour
             }
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
     public JsonData MakeJsonArrayNode(List<string> sName, List<string> sKey, List<string> sVal)
@@ -96,9 +92,7 @@ public class JsonManager : MonoBehaviour
             }
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
     public JsonData MakeJsonArrayNode(string sName, List<string> sKey, List<string> sVal)
@@ -119,9 +113,7 @@ public class JsonManager : MonoBehaviour
             
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
 
@@ -223,9 +215,7 @@ public class JsonManager : MonoBehaviour
             jsonWriter.WriteArrayEnd();
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
     /// <summary>
@@ -251,8 +241,7 @@ public class JsonManager : MonoBehaviour
             jsonWriter.WriteArrayEnd(); //配列終わり
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
     public JsonData MakeJsonNodeGauntlet(List<Gauntlet> gauntletList)
@@ -280,8 +269,7 @@ public class JsonManager : MonoBehaviour
             jsonWriter.WriteArrayEnd(); //配列終わり
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
     public JsonData MakeJsonNodeStone()
@@ -312,8 +300,7 @@ public class JsonManager : MonoBehaviour
             jsonWriter.WriteArrayEnd(); //配列終わり
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
 
@@ -337,9 +324,7 @@ public class JsonManager : MonoBehaviour
             jsonWriter.WriteArrayEnd();
         }
         jsonWriter.WriteObjectEnd();
-        JsonData jdList = JsonMapper.ToObject(jsonWriter.ToString());
-
-        return jdList;
+        return JsonMapper.ToObject(jsonWriter.ToString());
     }
 
     /// <summary>
