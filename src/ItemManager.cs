@@ -89,9 +89,9 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + userFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 
 		NetworkCommon.UserInfo userInfo = new NetworkCommon.UserInfo();
 		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "name") && savedData["UserInfo"][0]["name"] != null)
@@ -169,9 +169,9 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + gauntletFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 
 		NetworkCommon.GauntletInfo gauntletInfo = new NetworkCommon.GauntletInfo();
 
@@ -210,8 +210,8 @@ public class ItemManager : Singleton<ItemManager>
 		gauntletInfo.uniqueID = UnityEngine.Random.Range(1, 499999);
 		gauntletInfo.tableID = tableID;
 		
-		Gauntlet createGauntlet = new Gauntlet(table, gauntletInfo);
-		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = createGauntlet;
+		Gauntlet gauntlet = new Gauntlet(table, gauntletInfo);
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = gauntlet;
 
 		SaveEquipGauntletData();
 	}
@@ -251,9 +251,9 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + stoneFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 
 		for (int i = 0; i < savedData["Stone"].Count; i++)
 		{
@@ -303,11 +303,11 @@ public class ItemManager : Singleton<ItemManager>
 		return null;
 	}
 	
-	public long CreateStone(int tableID, bool Equip)
+	public long CreateStone(int tableID, bool equip)
 	{
 		Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
 		
-		if (stone != null && !Equip)
+		if (stone != null && !equip)
 		{
 			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStoneStack(stone.uniqueID);
 			return stone.uniqueID;
@@ -398,9 +398,9 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + charFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData savedData = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 		
 		for (int i = 0; i < savedData["Char"].Count; i++)
 		{			
