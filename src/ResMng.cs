@@ -157,17 +157,17 @@ public class ResMng : Singleton<ResMng>
 				dicAssetBundleName.Add( nameExceptExtension, assetBundle );
 			}
             
-			List<string> listTemp;
+			List<string> listExtension;
 			if( !dicExtension.ContainsKey( nameExceptExtension ) )
 			{
-				listTemp = new List<string>();
-				dicExtension.Add( nameExceptExtension, listTemp );
+				listExtension = new List<string>();
+				dicExtension.Add( nameExceptExtension, listExtension );
 			}
 			else
 			{
-				listTemp = dicExtension[ nameExceptExtension ];
+				listExtension = dicExtension[ nameExceptExtension ];
 			}
-			listTemp.Add( extensionName );
+			listExtension.Add( extensionName );
 		}
 		
 		listAssetBundle.Add( assetBundle );
