@@ -89,39 +89,39 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + userFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 
 		NetworkCommon.UserInfo userInfo = new NetworkCommon.UserInfo();
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "name") && itemData2["UserInfo"][0]["name"] != null)
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "name") && savedData["UserInfo"][0]["name"] != null)
 		{
-			userInfo.name = itemData2["UserInfo"][0]["name"].ToString();
+			userInfo.name = savedData["UserInfo"][0]["name"].ToString();
 		}
 		else
 		{
 			userInfo.name = "singleTEST";
 		}
 		
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "nId"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "nId"))
 		{
-			userInfo.nId = Int64.Parse(itemData2["UserInfo"][0]["nId"].ToString());
+			userInfo.nId = Int64.Parse(savedData["UserInfo"][0]["nId"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "gold"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "gold"))
 		{
-			userInfo.gold = Int32.Parse(itemData2["UserInfo"][0]["gold"].ToString());
+			userInfo.gold = Int32.Parse(savedData["UserInfo"][0]["gold"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "lastClearMap"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "lastClearMap"))
 		{
-			userInfo.lastClearMap = Int32.Parse(itemData2["UserInfo"][0]["lastClearMap"].ToString());
+			userInfo.lastClearMap = Int32.Parse(savedData["UserInfo"][0]["lastClearMap"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "tutorialClear"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "tutorialClear"))
 		{
-			userInfo.tutorialClear = System.Boolean.Parse(itemData2["UserInfo"][0]["tutorialClear"].ToString());
+			userInfo.tutorialClear = System.Boolean.Parse(savedData["UserInfo"][0]["tutorialClear"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["UserInfo"][0], "actorTableID"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["UserInfo"][0], "actorTableID"))
 		{
-			userInfo.actorTableID = Int32.Parse(itemData2["UserInfo"][0]["actorTableID"].ToString());
+			userInfo.actorTableID = Int32.Parse(savedData["UserInfo"][0]["actorTableID"].ToString());
 		}
 		else
 		{
@@ -169,23 +169,23 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + gauntletFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 
 		NetworkCommon.GauntletInfo gauntletInfo = new NetworkCommon.GauntletInfo();
 
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "uniqueID"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["Gauntlet"][0], "uniqueID"))
 		{
-			gauntletInfo.uniqueID = Int64.Parse(itemData2["Gauntlet"][0]["uniqueID"].ToString());
+			gauntletInfo.uniqueID = Int64.Parse(savedData["Gauntlet"][0]["uniqueID"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "tableID"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["Gauntlet"][0], "tableID"))
 		{
-			gauntletInfo.tableID = Int32.Parse(itemData2["Gauntlet"][0]["tableID"].ToString());
+			gauntletInfo.tableID = Int32.Parse(savedData["Gauntlet"][0]["tableID"].ToString());
 		}
-		if (JsonManager.instance.JsonDataContainsKey(itemData2["Gauntlet"][0], "equipCharacter"))
+		if (JsonManager.instance.JsonDataContainsKey(savedData["Gauntlet"][0], "equipCharacter"))
 		{
-			gauntletInfo.equipCharacter = Int64.Parse(itemData2["Gauntlet"][0]["equipCharacter"].ToString());
+			gauntletInfo.equipCharacter = Int64.Parse(savedData["Gauntlet"][0]["equipCharacter"].ToString());
 		}
 		
 		
@@ -197,8 +197,7 @@ public class ItemManager : Singleton<ItemManager>
 	public Gauntlet loadGauntletInfo(NetworkCommon.GauntletInfo gauntletInfo)
 	{
 		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(gauntletInfo.tableID);
-		Gauntlet loadedGauntlet = new Gauntlet(table, gauntletInfo);
-		return loadedGauntlet;
+		return new Gauntlet(table, gauntletInfo);
 	}
 
 
@@ -211,8 +210,8 @@ public class ItemManager : Singleton<ItemManager>
 		gauntletInfo.uniqueID = UnityEngine.Random.Range(1, 499999);
 		gauntletInfo.tableID = tableID;
 		
-		Gauntlet createGauntlet = new Gauntlet(table, gauntletInfo);
-		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = createGauntlet;
+		Gauntlet gauntlet = new Gauntlet(table, gauntletInfo);
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet = gauntlet;
 
 		SaveEquipGauntletData();
 	}
@@ -220,7 +219,7 @@ public class ItemManager : Singleton<ItemManager>
 	#endregion
 	#region Gauntlet - upgrade
 
-	public void UpgreadeGauntlet(int tableID)
+	public void UpgradeGauntlet(int tableID)
 	{
 		THGauntletListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THGauntletListTable>(tableID);
 		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.UpgradeGauntlet(table, tableID);
@@ -252,32 +251,32 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + stoneFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 
-		for (int i = 0; i < itemData2["Stone"].Count; i++)
+		for (int i = 0; i < savedData["Stone"].Count; i++)
 		{
 			NetworkCommon.StoneInfo stoneInfo = new NetworkCommon.StoneInfo();
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "uniqueID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "uniqueID"))
 			{
-				stoneInfo.uniqueID = Int64.Parse(itemData2["Stone"][i]["uniqueID"].ToString());
+				stoneInfo.uniqueID = Int64.Parse(savedData["Stone"][i]["uniqueID"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "tableID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "tableID"))
 			{
-				stoneInfo.tableID = Int32.Parse(itemData2["Stone"][i]["tableID"].ToString());
+				stoneInfo.tableID = Int32.Parse(savedData["Stone"][i]["tableID"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "equipGauntletID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "equipGauntletID"))
 			{
-				stoneInfo.equipGauntletID = Int64.Parse(itemData2["Stone"][i]["equipGauntletID"].ToString());
+				stoneInfo.equipGauntletID = Int64.Parse(savedData["Stone"][i]["equipGauntletID"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "slot"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "slot"))
 			{
-				stoneInfo.slot = Int32.Parse(itemData2["Stone"][i]["slot"].ToString());
+				stoneInfo.slot = Int32.Parse(savedData["Stone"][i]["slot"].ToString());
 			}
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Stone"][i], "stack"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Stone"][i], "stack"))
 			{
-				stoneInfo.stack = Int32.Parse(itemData2["Stone"][i]["stack"].ToString());
+				stoneInfo.stack = Int32.Parse(savedData["Stone"][i]["stack"].ToString());
 			}
 
 			Stone stone = loadStoneInfo(stoneInfo);
@@ -298,21 +297,20 @@ public class ItemManager : Singleton<ItemManager>
 
 		if(table != null)
 		{
-			Stone loadedStone = new Stone(table,stoneInfo);
-			return loadedStone;
+			return new Stone(table,stoneInfo);
 		}
 
 		return null;
 	}
 	
-	public long CreateStone(int tableID, bool Equip)
+	public long CreateStone(int tableID, bool equip)
 	{
-		Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
+		Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
 		
-		if (isStone != null && !Equip)
+		if (stone != null && !equip)
 		{
-			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStoneStack(isStone.uniqueID);
-			return isStone.uniqueID;
+			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStoneStack(stone.uniqueID);
+			return stone.uniqueID;
 		}
 
 		THStoneListTable table = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(tableID);
@@ -335,9 +333,9 @@ public class ItemManager : Singleton<ItemManager>
 		stoneInfo.tableID = tableID;
 		stoneInfo.stack = 1;
 		
-		isStone = new Stone(table,stoneInfo);
+		stone = new Stone(table,stoneInfo);
 		
-		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(isStone);
+		Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddStone(stone);
 
 		return uniqueID;
 	}
@@ -400,15 +398,15 @@ public class ItemManager : Singleton<ItemManager>
 		StreamReader readStr = new StreamReader(Application.persistentDataPath + charFileName + ".txt", System.Text.Encoding.UTF8);
 		if (readStr == null)
 			return;
-		string receiveInfo = readStr.ReadToEnd();
+		string savedText = readStr.ReadToEnd();
 		readStr.Close();
-		JsonData itemData2 = JsonMapper.ToObject(Decrypt(receiveInfo));
+		JsonData savedData = JsonMapper.ToObject(Decrypt(savedText));
 		
-		for (int i = 0; i < itemData2["Char"].Count; i++)
+		for (int i = 0; i < savedData["Char"].Count; i++)
 		{			
-			if (JsonManager.instance.JsonDataContainsKey(itemData2["Char"][i], "tableID"))
+			if (JsonManager.instance.JsonDataContainsKey(savedData["Char"][i], "tableID"))
 			{
-				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddOpenChar(Int32.Parse(itemData2["Char"][i]["tableID"].ToString()));
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().AddOpenChar(Int32.Parse(savedData["Char"][i]["tableID"].ToString()));
 			}
 		}
 		
@@ -429,32 +427,32 @@ public class ItemManager : Singleton<ItemManager>
 
 	public void RemoveUniqueStone()
 	{
-		long stone = 0;
-		List<KeyValuePair<long, Stone>> StoneList = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
-		foreach (KeyValuePair<long, Stone> stName in StoneList)
+		long stoneID = 0;
+		List<KeyValuePair<long, Stone>> stoneList = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
+		foreach (KeyValuePair<long, Stone> pair in stoneList)
 		{
-			if (stName.Value.tableID == 1007)
+			if (pair.Value.tableID == 1007)
 			{
-				stone = stName.Value.uniqueID;
+				stoneID = pair.Value.uniqueID;
 				break;
 			}
 		}
 
-		if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone == stone)
+		if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone == stoneID)
 		{
 			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.leftIstone = 0;
 		}
-		else if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone == stone)
+		else if(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone == stoneID)
 		{
 			Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.rightIstone = 0;
 		}
 
 		{
-			Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stone);
+			Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stoneID);
 			
-			if (isStone != null)
+			if (stone != null)
 			{
-				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().DeleteStone(stone);
+				Singleton<TFMng>.Instance.GetTF<UserInfoTF>().DeleteStone(stoneID);
 			}
 			
 			SaveEquipGauntletData();
