@@ -6,20 +6,20 @@ using UnityEngine.UI;
 [RequireComponent(typeof(RectTransform))]
 public class UISingleBase : MonoBehaviourEx
 {
-    protected float vt = 0f;
+    protected float closeDelay = 0f;
     protected float additiveCloseDelta = 0f;
 
     protected override void Awake()
     {
         base.Awake();
 
-        vt = additiveCloseDelta = 0f;
+        closeDelay = additiveCloseDelta = 0f;
     }
 
     public virtual void OpenUI()
     {
         gameObject.SetActive(true);
-        vt = additiveCloseDelta = 0f;
+        closeDelay = additiveCloseDelta = 0f;
 
         {
             MUSmoothOpenClose mu = SundriesFunc.GetComponent<MUSmoothOpenClose>(gameObject);
@@ -40,20 +40,20 @@ public class UISingleBase : MonoBehaviourEx
 
     private IEnumerator ShowDealy()
     {
-        var btn = GetComponents<Button>();
-        foreach (var s in btn)
+        var buttons = GetComponents<Button>();
+        foreach (var button in buttons)
         {
-            s.interactable = false;
+            button.interactable = false;
 
         }
 
         yield return new WaitForSeconds(1);
 
 
-        foreach (var s in btn)
+        foreach (var button in buttons)
         {
 
-            s.interactable = true;
+            button.interactable = true;
         }
     }
 
@@ -95,7 +95,7 @@ public class UISingleBase : MonoBehaviourEx
         }
         else
         {
-            vt = t;
+            closeDelay = t;
         }
 
 
@@ -107,11 +107,11 @@ public class UISingleBase : MonoBehaviourEx
     {
         base.Update();
 
-        if (vt > 0f)
+        if (closeDelay > 0f)
         {
-            vt -= Time.deltaTime;
+            closeDelay -= Time.deltaTime;
 
-            if (vt <= 0f)
+            if (closeDelay <= 0f)
             {
                 CloseUI();
             }
