@@ -190,36 +190,36 @@ public class Gameover_Single_HudUI : UISingleBase
 
     public string GetRank()
     {
-        float b = GameFrame.Instance.battleTimingClass[3] * 4 +
+        float scoreSum = GameFrame.Instance.battleTimingClass[3] * 4 +
                     GameFrame.Instance.battleTimingClass[2] * 3 +
                     GameFrame.Instance.battleTimingClass[1] * 2 +
                     GameFrame.Instance.battleTimingClass[0] * 1;
-        float c =
+        float timingCount =
         GameFrame.Instance.battleTimingClass[3] +
         GameFrame.Instance.battleTimingClass[2] +
         GameFrame.Instance.battleTimingClass[1] +
         GameFrame.Instance.battleTimingClass[0];
-        float d = b / c;
+        float averageScore = scoreSum / timingCount;
 
-        if (d > 3.6f)
+        if (averageScore > 3.6f)
         {
 
             return "<color=#FEA700ff>4</color><color=#D0D0D0ff>(SSS)</color>";
         }
-        else if (d > 3.3f)
+        else if (averageScore > 3.3f)
         {
 
             return "<color=#FEA700ff>3</color><color=#D0D0D0ff>(SS)</color>";
         }
-        else if (d >= 3.0f)
+        else if (averageScore >= 3.0f)
         {
             return "<color=#FEA700ff>2.5</color><color=#D0D0D0ff>(S)</color>";
         }
-        else if (d >= 2.0f)
+        else if (averageScore >= 2.0f)
         {
             return "<color=#FEA700ff>2</color><color=#D0D0D0ff>(A)</color>";
         }
-        else if (d >= 1.0f)
+        else if (averageScore >= 1.0f)
         {
             return "<color=#FEA700ff>1.5</color><color=#D0D0D0ff>(B)</color>";
         }
@@ -232,7 +232,7 @@ public class Gameover_Single_HudUI : UISingleBase
 
     IEnumerator SetAverage()
     {
-        int cnt = 0;
+        int aniIndex = 0;
 
         float time = 0.0f;
         bool countEnd = false;
@@ -271,37 +271,37 @@ public class Gameover_Single_HudUI : UISingleBase
                     resultAni[i].SetActive(false);
                 }
 
-                float b = GameFrame.Instance.battleTimingClass[3] * 4 +
+                float scoreSum = GameFrame.Instance.battleTimingClass[3] * 4 +
                             GameFrame.Instance.battleTimingClass[2] * 3 +
                             GameFrame.Instance.battleTimingClass[1] * 2 +
                             GameFrame.Instance.battleTimingClass[0] * 1;
-                float c =
+                float timingCount =
                 GameFrame.Instance.battleTimingClass[3] +
                 GameFrame.Instance.battleTimingClass[2] +
                 GameFrame.Instance.battleTimingClass[1] +
                 GameFrame.Instance.battleTimingClass[0];
-                float d = b / c;
+                float averageScore = scoreSum / timingCount;
 
 
                 string rank;
 
-                if (d > 3.6f)
+                if (averageScore > 3.6f)
                 {
                     rank = "SSS";
                 }
-                else if (d > 3.3f)
+                else if (averageScore > 3.3f)
                 {
                     rank = "SS";
                 }
-                else if (d >= 3.0f)
+                else if (averageScore >= 3.0f)
                 {
                     rank = "S";
                 }
-                else if (d >= 2.0f)
+                else if (averageScore >= 2.0f)
                 {
                     rank = "A";
                 }
-                else if (d >= 1.0f)
+                else if (averageScore >= 1.0f)
                 {
                     rank = "B";
                 }
@@ -323,7 +323,7 @@ public class Gameover_Single_HudUI : UISingleBase
             {
                 for (int i = 0; i < 4; ++i)
                 {
-                    if (cnt == i)
+                    if (aniIndex == i)
                     {
                         resultAni[i].SetActive(true);
                     }
@@ -334,10 +334,10 @@ public class Gameover_Single_HudUI : UISingleBase
                 }
             }
 
-            ++cnt;
-            if (cnt == 4)
+            ++aniIndex;
+            if (aniIndex == 4)
             {
-                cnt = 0;
+                aniIndex = 0;
             }
 
             time += 0.1f;
