@@ -112,17 +112,17 @@ public class MainMenu_ScenarioUI : UISingleBase
             }
         }
 
-        string str = null;
+        string scriptName = null;
         if (resultScenaro)
         {
-            str = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioOutro(stageNum);
+            scriptName = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioOutro(stageNum);
         }
         else
         {
-            str = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioIntro(stageNum);
+            scriptName = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioIntro(stageNum);
         }
 
-        if (str == null)
+        if (scriptName == null)
         {
             OnSkipButton();
             return;
@@ -139,12 +139,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable>(i);
-                    if (GetStage(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable>(i);
+                    if (GetStage(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStage(temp, str);
+                    MessageList[i - 1] = GetStage(row, scriptName);
                 }
             }
             else
@@ -153,12 +153,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2>(i);
-                    if (GetStage2(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2>(i);
+                    if (GetStage2(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStage2(temp, str);
+                    MessageList[i - 1] = GetStage2(row, scriptName);
                 }
             }
         }
@@ -170,12 +170,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTableEnglish>(i);
-                    if (GetStageEnglist(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTableEnglish>(i);
+                    if (GetStageEnglist(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStageEnglist(temp, str);
+                    MessageList[i - 1] = GetStageEnglist(row, scriptName);
                 }
             }
             else
@@ -184,12 +184,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2English>(i);
-                    if (GetStage2English(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2English>(i);
+                    if (GetStage2English(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStage2English(temp, str);
+                    MessageList[i - 1] = GetStage2English(row, scriptName);
                 }
             }
         }
