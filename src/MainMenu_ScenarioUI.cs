@@ -94,10 +94,7 @@ public class MainMenu_ScenarioUI : UISingleBase
             GameFrame.Instance.SetRenderSetting(stageNum);
         }
 
-        var obj = new List<GameObject>();
-
-        Transform[] trans = FindObjectsOfType<Transform>();
-        foreach (Transform t in trans)
+        foreach (Transform t in FindObjectsOfType<Transform>())
         {
             if (t.name.Contains("Main Camera"))
             {
@@ -253,10 +250,7 @@ public class MainMenu_ScenarioUI : UISingleBase
     /// </summary>
     private void CloseScenarioInGame()
     {
-        var obj = new List<GameObject>();
-
-        Transform[] trans = FindObjectsOfType<Transform>();
-        foreach (Transform t in trans)
+        foreach (Transform t in FindObjectsOfType<Transform>())
         {
             if (t.name.Contains("Main Camera"))
             {
@@ -720,8 +714,7 @@ public class MainMenu_ScenarioUI : UISingleBase
     /// <param name="stage"> 스테이지 </param>
     private string GetStage(THScenarioTable scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
 
@@ -730,8 +723,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
     private string GetStage2(THScenarioTable2 scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
 
@@ -740,8 +732,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
     private string GetStageEnglist(THScenarioTableEnglish scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
 
@@ -750,8 +741,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
     private string GetStage2English(THScenarioTable2English scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
         
