@@ -517,17 +517,17 @@ public class TutorialGuide : UISingleBase
 
     public void CheckMission(object[] data)
     {
-        string Str = string.Empty;
-        int idx = 0;
+        string actionName = string.Empty;
+        int comboDepth = 0;
 
         bool isCinema = true;
 
         switch (tutorialStap)
         {
             case Stap.stap1_1:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
 
-                if (Str.Contains("R"))
+                if (actionName.Contains("R"))
                 {
                     if (missionCount < missionClearCount)
                     {
@@ -541,9 +541,9 @@ public class TutorialGuide : UISingleBase
                 }
                 break;
             case Stap.stap1_2:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
 
-                if (Str.Contains("L"))
+                if (actionName.Contains("L"))
                 {
                     if (missionCount < missionClearCount)
                     {
@@ -557,9 +557,9 @@ public class TutorialGuide : UISingleBase
                 }
                 break;
             case Stap.stap1_3:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
 
-                if (Str.Contains("M"))
+                if (actionName.Contains("M"))
                 {
                     if (missionCount < missionClearCount)
                     {
@@ -573,22 +573,22 @@ public class TutorialGuide : UISingleBase
                 }
                 break;
             case Stap.stap2_1:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
                 
                 if(data.Length > 1)
                 {
-                    idx = (int)data[1];
+                    comboDepth = (int)data[1];
                 }
 
-                if(missionCount == 0 && idx == 0 && Str.Contains("L"))
+                if(missionCount == 0 && comboDepth == 0 && actionName.Contains("L"))
                 {
                     SetTextColor(0);
                 }
-                else if (missionCount == 1 && idx == 1 && Str.Contains("R"))
+                else if (missionCount == 1 && comboDepth == 1 && actionName.Contains("R"))
                 {
                     SetTextColor(1);
                 }
-                else if (missionCount == 2 && idx == 2 && Str.Contains("R"))
+                else if (missionCount == 2 && comboDepth == 2 && actionName.Contains("R"))
                 {
                     SetTextColor(2);
                 }
@@ -603,22 +603,22 @@ public class TutorialGuide : UISingleBase
                 }
                 break;
             case Stap.stap2_2:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
 
                 if (data.Length > 1)
                 {
-                    idx = (int)data[1];
+                    comboDepth = (int)data[1];
                 }
                 
-                if (missionCount == 0 && idx == 0 && Str.Contains("R"))
+                if (missionCount == 0 && comboDepth == 0 && actionName.Contains("R"))
                 {
                     SetTextColor(3);
                 }
-                else if (missionCount == 1 && idx == 1 && Str.Contains("L"))
+                else if (missionCount == 1 && comboDepth == 1 && actionName.Contains("L"))
                 {
                     SetTextColor(4);
                 }
-                else if (missionCount == 2 && idx == 2 && Str.Contains("R"))
+                else if (missionCount == 2 && comboDepth == 2 && actionName.Contains("R"))
                 {
                     SetTextColor(5);
                 }
@@ -633,22 +633,22 @@ public class TutorialGuide : UISingleBase
                 }
                 break;
             case Stap.stap2_3:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
                 
                 if (data.Length > 1)
                 {
-                    idx = (int)data[1];
+                    comboDepth = (int)data[1];
                 }
 
-                if (missionCount == 0 && idx == 0 && Str.Contains("R"))
+                if (missionCount == 0 && comboDepth == 0 && actionName.Contains("R"))
                 {
                     SetTextColor(6);
                 }
-                else if (missionCount == 1 && idx == 1 && Str.Contains("L"))
+                else if (missionCount == 1 && comboDepth == 1 && actionName.Contains("L"))
                 {
                     SetTextColor(7);
                 }
-                else if (missionCount == 2 && idx == 2 && Str.Contains("L"))
+                else if (missionCount == 2 && comboDepth == 2 && actionName.Contains("L"))
                 {
                     SetTextColor(8);
                 }
@@ -706,17 +706,17 @@ public class TutorialGuide : UISingleBase
                 
                 break;
             case Stap.stap8_1:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
 
-                if (Str.Contains("skillTutorial"))
+                if (actionName.Contains("skillTutorial"))
                 {
                     StartCoroutine(NextStap());
                 }
                 break;
             case Stap.stap9_1:
-                Str = data[0].ToString();
+                actionName = data[0].ToString();
 
-                if(Str.Contains("skillTutorial"))
+                if(actionName.Contains("skillTutorial"))
                 {
                     StartCoroutine(NextStap());
                 }
