@@ -54,7 +54,7 @@ public class MainMenu_StonePhase_Change_trade : UISingleBase
         afterStone.Cate_Igh = GetUIComponent<Image>("after/StoneCate/Cate_Igh");
     }
 
-    public void OpenUI(long beforeStoneUniqueID, long atferStoneUniqueID, int equipSlot)
+    public void OpenUI(long beforeStoneUniqueID, long afterStoneUniqueID, int equipSlot)
     {
         beforeStone.Cate_Atk.gameObject.SetActive(false);
         beforeStone.Cate_Def.gameObject.SetActive(false);
@@ -67,30 +67,30 @@ public class MainMenu_StonePhase_Change_trade : UISingleBase
         base.OpenUI();
 
         beforeStone.stoneUniqueID = beforeStoneUniqueID;
-        afterStone.stoneUniqueID = atferStoneUniqueID;
+        afterStone.stoneUniqueID = afterStoneUniqueID;
         this.equipSlot = equipSlot;
 
         // before
-        Stone stoneTable = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(beforeStoneUniqueID);
-        if (stoneTable != null)
+        Stone oldStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(beforeStoneUniqueID);
+        if (oldStone != null)
         {
-            THStoneListTable stoneListTable = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(stoneTable.tableID);
+            THStoneListTable stoneListTable = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(oldStone.tableID);
             beforeStone.backImage.texture = SundriesFunc.LoadResource<UnityEngine.Texture>(stoneListTable.backImageName);
             beforeStone.stoneName.text = Singleton<StringMng>.Instance.GetString(stoneListTable.name);
             beforeStone.stoneDesc.text = Singleton<StringMng>.Instance.GetString(stoneListTable.skillDesc);
         }
 
         // after
-        Stone afterStoneUniqueID = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(atferStoneUniqueID);
-        if (afterStoneUniqueID != null)
+        Stone newStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(afterStoneUniqueID);
+        if (newStone != null)
         {
-            THStoneListTable stonePropertyListTable = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(afterStoneUniqueID.tableID);
+            THStoneListTable stonePropertyListTable = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(newStone.tableID);
             afterStone.backImage.texture = SundriesFunc.LoadResource<UnityEngine.Texture>(stonePropertyListTable.backImageName);
             afterStone.stoneName.text = Singleton<StringMng>.Instance.GetString(stonePropertyListTable.name);
             afterStone.stoneDesc.text = Singleton<StringMng>.Instance.GetString(stonePropertyListTable.skillDesc);
         }
 
-        if (afterStoneUniqueID.type != 4)
+        if (newStone.type != 4)
         {
             beforeStone.backImageNstone.enabled = false;
             beforeStone.backImageNstone_rare.enabled = false;
@@ -100,44 +100,44 @@ public class MainMenu_StonePhase_Change_trade : UISingleBase
             afterStone.backImageNstone_rare.enabled = false;
             afterStone.backImageNstone_epic.enabled = false;
             afterStone.backImageIstone.enabled = false;
-            if (stoneTable.rank == 1)
+            if (oldStone.rank == 1)
             {
                 beforeStone.backImageNstone.enabled = true;
             }
-            else if (stoneTable.rank == 2)
+            else if (oldStone.rank == 2)
             {
                 beforeStone.backImageNstone_rare.enabled = true;
             }
-            else if (stoneTable.rank == 3)
+            else if (oldStone.rank == 3)
             {
                 beforeStone.backImageNstone_epic.enabled = true;
             }
 
-            if (afterStoneUniqueID.rank == 1)
+            if (newStone.rank == 1)
             {
                 afterStone.backImageNstone.enabled = true;
             }
-            else if (afterStoneUniqueID.rank == 2)
+            else if (newStone.rank == 2)
             {
                 afterStone.backImageNstone_rare.enabled = true;
             }
-            else if (afterStoneUniqueID.rank == 3)
+            else if (newStone.rank == 3)
             {
                 afterStone.backImageNstone_epic.enabled = true;
             }
 
-            if (afterStoneUniqueID.type == 1)
+            if (newStone.type == 1)
             {
                 beforeStone.Cate_Atk.gameObject.SetActive(true);
                 afterStone.Cate_Atk.gameObject.SetActive(true);
             }
-            else if (afterStoneUniqueID.type == 2)
+            else if (newStone.type == 2)
             {
                 beforeStone.Cate_Def.gameObject.SetActive(true);
                 afterStone.Cate_Def.gameObject.SetActive(true);
             }
 
-            else if (afterStoneUniqueID.type == 3)
+            else if (newStone.type == 3)
             {
                 beforeStone.Cate_Util.gameObject.SetActive(true);
                 afterStone.Cate_Util.gameObject.SetActive(true);

@@ -54,11 +54,11 @@ public class MainMenu_StonePhase_DetailUI : UISingleBase
 
         this.stoneUniqueID = stoneUniqueID;
 		this.equipSlot = equipSlot;
-        Stone stoneTable = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stoneUniqueID);
+        Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(stoneUniqueID);
         
-        if (stoneTable != null)
+        if (stone != null)
         {
-            THStoneListTable stoneListTable = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(stoneTable.tableID);
+            THStoneListTable stoneListTable = Singleton<GTableMng>.Instance.Key2Item<int, THStoneListTable>(stone.tableID);
             backImage.texture = SundriesFunc.LoadResource<UnityEngine.Texture>(stoneListTable.backImageName);
             stoneName.text = Singleton<StringMng>.Instance.GetString(stoneListTable.name);
             stonExplain.text = Singleton<StringMng>.Instance.GetString(stoneListTable.skillDesc);
@@ -81,7 +81,7 @@ public class MainMenu_StonePhase_DetailUI : UISingleBase
 			
 			else
 			{
-                if (stoneTable.type == 4)
+                if (stone.type == 4)
                     sellButton.gameObject.SetActive(false);
                 else
                     sellButton.gameObject.SetActive(true);
@@ -94,31 +94,31 @@ public class MainMenu_StonePhase_DetailUI : UISingleBase
                 backImageNstone_rare.enabled = false;
                 backImageNstone_epic.enabled = false;
                 backImageIstone.enabled = false;
-                if (stoneTable.rank == 1)
+                if (stone.rank == 1)
                 {
                     backImageNstone.enabled = true;
                 }
-                else if (stoneTable.rank == 2)
+                else if (stone.rank == 2)
                 {
                     backImageNstone_rare.enabled = true;
                 }
-                else if (stoneTable.rank == 3)
+                else if (stone.rank == 3)
                 {
                     backImageNstone_epic.enabled = true;
                 }
 
-                if (stoneTable.type == 1)
+                if (stone.type == 1)
                 {
                     Cate_Atk.gameObject.SetActive(true);
                     stoneCateText.text = Singleton<StringMng>.Instance.GetString(100023);
                 }
-                else if (stoneTable.type == 2)
+                else if (stone.type == 2)
                 {
                     Cate_Def.gameObject.SetActive(true);
                     stoneCateText.text = Singleton<StringMng>.Instance.GetString(100024);
                 }
 
-                else if (stoneTable.type == 3)
+                else if (stone.type == 3)
                 {
                     Cate_Util.gameObject.SetActive(true);
                     stoneCateText.text = Singleton<StringMng>.Instance.GetString(100025);
