@@ -335,37 +335,37 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
             Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_ListUI>().OpenUI(0);
         }
     }
-    public void OnButtonEquip(int num)
+    public void OnButtonEquip(int slot)
     {
-        if(num < 99 && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.grade + 1 < num)
+        if(slot < 99 && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.grade + 1 < slot)
         {
             return;
         }
-        this.selectSlot = num;
+        this.selectSlot = slot;
         if (this.openType == 1)
         {
             Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(this.stoneUniqueID);
-            bool result = true;
-            if( num >= 99 )
+            bool canEquip = true;
+            if( slot >= 99 )
             {
                 if(stone.type != 4)
                 {
-                    result = false;
+                    canEquip = false;
                 }
             }
-            else if( this.nStoneSlotInfo[num-1].slot_notice.enabled == false )
+            else if( this.nStoneSlotInfo[slot-1].slot_notice.enabled == false )
             {
-                result = false;
+                canEquip = false;
             }
 
-            if( result == false)
+            if( canEquip == false)
             {
                 Popup_CommonUI popup = Singleton<UIMng>.Instance.FindUI<Popup_CommonUI>();
                 popup.OpenUI(Singleton<StringMng>.Instance.GetString(700043), false);
             }
             else
             {
-                Stone equipStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneInfo(num);
+                Stone equipStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneInfo(slot);
                 if (equipStone == null)
                 {
                     Popup_CommonUI popup = Singleton<UIMng>.Instance.FindUI<Popup_CommonUI>();
@@ -374,20 +374,20 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
                 }
                 else
                 {
-                    Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_Change_trade>().OpenUI(equipStone.uniqueID, this.stoneUniqueID, num);
+                    Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_Change_trade>().OpenUI(equipStone.uniqueID, this.stoneUniqueID, slot);
                 }
             }
         }
         else if (this.openType == 2)
         {
-            Stone equipStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneInfo(num);
+            Stone equipStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneInfo(slot);
             if (equipStone == null)
             {
-                Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_ListUI>().OpenUI(num);
+                Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_ListUI>().OpenUI(slot);
             }
             else
             {
-                Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_DetailUI>().OpenUI(equipStone.uniqueID, num);
+                Singleton<UIMng>.Instance.FindUI<MainMenu_StonePhase_DetailUI>().OpenUI(equipStone.uniqueID, slot);
             }
         }
     }
