@@ -337,7 +337,7 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
     }
     public void OnButtonEquip(int slot)
     {
-        if(slot < 99 && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.grade + 1 < slot)
+        if(slot < UserInfoTF.LEFT_ISTONE_SLOT && Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.grade + 1 < slot)
         {
             return;
         }
@@ -346,7 +346,7 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
         {
             Stone stone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStone(this.stoneUniqueID);
             bool canEquip = true;
-            if( slot >= 99 )
+            if( slot >= UserInfoTF.LEFT_ISTONE_SLOT )
             {
                 if(stone.type != 4)
                 {
@@ -422,7 +422,7 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
 
         if (equipStone.overwriteUniqueID > 0)
         {
-            if (equipStone.stone.slot >= 99)
+            if (equipStone.stone.slot >= UserInfoTF.LEFT_ISTONE_SLOT)
             {
                 Singleton<TFMng>.Instance.GetTF<UserInfoTF>().MoveToInven(equipStone.overwriteUniqueID);
             }

@@ -93,7 +93,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
         }
 
 		ShowType type = ShowType.All;
-		if (equipStoneSlot > 0 && equipStoneSlot >= 99)
+		if (equipStoneSlot > 0 && equipStoneSlot >= UserInfoTF.LEFT_ISTONE_SLOT)
 		{
 			type = ShowType.Istone;
 		}
@@ -109,7 +109,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
 		{
 			type = ShowType.utilStone;
 		}
-        else if(equipStoneSlot == 10)
+        else if(equipStoneSlot == MainMenu_EquipStonePhase_ListUI.MAX_EQUIP_NSTONE_SLOT)
         {
             type = ShowType.allStone;
         }
