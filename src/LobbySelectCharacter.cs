@@ -16,8 +16,7 @@ public class LobbySelectCharacter : MonoBehaviour
 
 	void Start ()
     {
-        int userInfoTableID = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID;
-        SetSelectedCharacter(userInfoTableID);		
+        SetSelectedCharacter(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID);		
 	}
 
     public void SetSelectedCharacter(int tableID)

@@ -202,8 +202,7 @@ public class MainMenu_EquipStonePhase_ListUI : UISingleBase, NetworkCommon.IMess
     }
     private string SetStoneUIInfomation(int slot, float value)
     {
-        string infomation = string.Format(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneUIInfomation(slot + 1), value);
-        return infomation;
+        return string.Format(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetEquipStoneUIInfomation(slot + 1), value);
     }
 
     public void SetStoneIcon()

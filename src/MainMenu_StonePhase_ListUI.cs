@@ -116,8 +116,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
 
         var query = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
 
-        var sortList = query;
-        sortList.Sort((pair1, pair2) => pair2.Value.rank.CompareTo(pair1.Value.rank));
+        query.Sort((pair1, pair2) => pair2.Value.rank.CompareTo(pair1.Value.rank));
 
         if (type == ShowType.All)
         {
