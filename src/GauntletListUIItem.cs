@@ -62,10 +62,10 @@ public class GauntletListUIItem : UIItemBase
         stoneCount.text = "0" + " / " + (tableItem.grade + 1);
 
         Sprite[] imgs = UnityEngine.Resources.LoadAll<Sprite>("-UITexture/guntlet_atlas");
-        string str = string.Format("guntlet_image_{0:D2}", tableItem.grade + 1);
+        string imageName = string.Format("guntlet_image_{0:D2}", tableItem.grade + 1);
         foreach (Sprite img in imgs)
         {
-            if (img.name == str)
+            if (img.name == imageName)
             {
                 gauntletImage.sprite = img;
                 break;
@@ -143,10 +143,10 @@ public class GauntletListUIItem : UIItemBase
         }
 
         Sprite[] imgs = UnityEngine.Resources.LoadAll<Sprite>("-UITexture/guntlet_atlas");
-        string str = string.Format("guntlet_image_{0:D2}", tableItem.grade + 1);
+        string imageName = string.Format("guntlet_image_{0:D2}", tableItem.grade + 1);
         foreach (Sprite img in imgs)
         {
-            if (img.name == str)
+            if (img.name == imageName)
             {
                 gauntletImage.sprite = img;
                 break;
@@ -164,9 +164,9 @@ public class GauntletListUIItem : UIItemBase
         }
         else
         {
-            int userTableID = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.tableID;
+            int gauntletTableID = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.tableID;
 
-            Singleton<UIMng>.Instance.FindUI<MainMenu_EquipStonePhase_ListUI>().OpenUI(userTableID, 0L, 2);
+            Singleton<UIMng>.Instance.FindUI<MainMenu_EquipStonePhase_ListUI>().OpenUI(gauntletTableID, 0L, 2);
         }
     }
 }

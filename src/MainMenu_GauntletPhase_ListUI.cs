@@ -26,22 +26,22 @@ public class MainMenu_GauntletPhase_ListUI : UISingleBase
     {
         this.contentBase.RemoveAll();
 
-        GTable tableMng = Singleton<GTableMng>.Instance.GetTable<THGauntletListTable>();
+        GTable gauntletTable = Singleton<GTableMng>.Instance.GetTable<THGauntletListTable>();
         int curGrade = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().equipGauntlet.grade;
         //장착중
         GauntletListUIItem listEquipItem = this.contentBase.AddItem<GauntletListUIItem>();
-        listEquipItem.SetEquipItem(tableMng.Index2Key<int>(curGrade), true);
+        listEquipItem.SetEquipItem(gauntletTable.Index2Key<int>(curGrade), true);
         int count = 1;        
-        if (curGrade < tableMng.itemCount - 1)//최고 등급이 아니라면
+        if (curGrade < gauntletTable.itemCount - 1)//최고 등급이 아니라면
         {
             //장착하기
             GauntletListUIItem listInstallItem = this.contentBase.AddItem<GauntletListUIItem>();
-            listInstallItem.SetEquipItem(tableMng.Index2Key<int>(curGrade + 1), false);
+            listInstallItem.SetEquipItem(gauntletTable.Index2Key<int>(curGrade + 1), false);
             count++;
-            for (int i = curGrade + 2; i < tableMng.itemCount; ++i)
+            for (int i = curGrade + 2; i < gauntletTable.itemCount; ++i)
             {
                 GauntletListUIItem listItem = this.contentBase.AddItem<GauntletListUIItem>();
-                listItem.SetItem(tableMng.Index2Key<int>(i));
+                listItem.SetItem(gauntletTable.Index2Key<int>(i));
                 count++;
             }            
         }
