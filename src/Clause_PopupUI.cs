@@ -33,9 +33,9 @@ public class Clause_PopupUI : UISingleBase
 	
 	void  SetClauseText () 
     {
-		THClauseTable constValue = Singleton<GTableMng>.Instance.Key2Item<int,THClauseTable>(pageNum);
-		text_Clause.text = constValue.ClauseText;
-		text_Page.text = SetPageNumber (pageNum);
+		THClauseTable clause = Singleton<GTableMng>.Instance.Key2Item<int,THClauseTable>(pageNum);
+		text_Clause.text = clause.ClauseText;
+		text_Page.text = GetPageText (pageNum);
 		SetClauseRectSize ();
 	}
 	
@@ -55,9 +55,9 @@ public class Clause_PopupUI : UISingleBase
 		SetClauseText ();
 	}
 	
-    private string SetPageNumber (int num)
+    private string GetPageText (int page)
     {
-		return string.Format ("{0}/3",num);
+		return string.Format ("{0}/3",page);
 	}
       
     public void EnterClause()
