@@ -65,15 +65,15 @@ public class MainMenu_Option : UISingleBase
     {
 		base.OpenUI();
 
-        int gr = PlayerPrefs.GetInt(Graphics, GRAPHIC_HIGH);
+        int graphicLevel = PlayerPrefs.GetInt(Graphics, GRAPHIC_HIGH);
 
         // 언어 설정
         ResetLanguage();
 
         // 화질 설정
-		GraphicButton_1.isOn = (gr == GRAPHIC_HIGH ? true : false);
-        GraphicButton_2.isOn = (gr == GRAPHIC_MIDDLE ? true : false);
-		GraphicButton_3.isOn = (gr == GRAPHIC_LOW ? true : false);
+		GraphicButton_1.isOn = (graphicLevel == GRAPHIC_HIGH ? true : false);
+        GraphicButton_2.isOn = (graphicLevel == GRAPHIC_MIDDLE ? true : false);
+		GraphicButton_3.isOn = (graphicLevel == GRAPHIC_LOW ? true : false);
 
         // 사운드 설정
         bool bgm = (PlayerPrefs.GetInt(SoundManager.Instance.isMuteBGM, 0) == 0 ? true : false);   // 음소거 여부
@@ -101,10 +101,10 @@ public class MainMenu_Option : UISingleBase
     }
 
     // 화질 설정
-    public void SetGraphics(int grap)
+    public void SetGraphics(int level)
     {
-        PlayerPrefs.SetInt(Graphics, grap);
-        QualitySettings.SetQualityLevel(grap);
+        PlayerPrefs.SetInt(Graphics, level);
+        QualitySettings.SetQualityLevel(level);
     }
 
     // 배경음 끄고/ 켜기
