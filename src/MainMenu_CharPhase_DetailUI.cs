@@ -65,14 +65,14 @@ public class MainMenu_CharPhase_DetailUI : UISingleBase, IMessageListener
         base.OpenUI();
         this.characterListTableID = characterListTableID;
 
-        THCharacterListTable t = GTableMng.Instance.Key2Item<int, THCharacterListTable>(characterListTableID);
-        backImage.texture = SundriesFunc.LoadResource<Texture>(t.backImageName);
-        charName.text = StringMng.Instance.GetString(t.name);
-        subName.text = StringMng.Instance.GetString(t.subNameString);
-        scriptText.text = StringMng.Instance.GetString(t.scriptString);
-        passiveText.text = StringMng.Instance.GetString(t.passiveString);
+        THCharacterListTable charInfo = GTableMng.Instance.Key2Item<int, THCharacterListTable>(characterListTableID);
+        backImage.texture = SundriesFunc.LoadResource<Texture>(charInfo.backImageName);
+        charName.text = StringMng.Instance.GetString(charInfo.name);
+        subName.text = StringMng.Instance.GetString(charInfo.subNameString);
+        scriptText.text = StringMng.Instance.GetString(charInfo.scriptString);
+        passiveText.text = StringMng.Instance.GetString(charInfo.passiveString);
 
-        THStateTable state = GTableMng.Instance.Key2Item<int, THStateTable>(t.actorTableID);
+        THStateTable state = GTableMng.Instance.Key2Item<int, THStateTable>(charInfo.actorTableID);
         if (state != null)
         {
             attackState.text = state.attackAbs.ToString();
@@ -87,7 +87,7 @@ public class MainMenu_CharPhase_DetailUI : UISingleBase, IMessageListener
             hpGauge.fillAmount = Mathf.Clamp(hpGaugeFill, 0, 1);
         }
 
-        if (TFMng.Instance.GetTF<UserInfoTF>().userInfo.actorTableID == t.actorTableID)
+        if (TFMng.Instance.GetTF<UserInfoTF>().userInfo.actorTableID == charInfo.actorTableID)
         {
             selectCharButton.enabled = false;
         }
@@ -106,12 +106,12 @@ public class MainMenu_CharPhase_DetailUI : UISingleBase, IMessageListener
 
     public void OnClickSelectChar()
     {
-        THCharacterListTable t =
+        THCharacterListTable charInfo =
             GTableMng.Instance.Key2Item<int, THCharacterListTable>(characterListTableID);
 
-        if (t != null)
+        if (charInfo != null)
         {
-            if (t.enable == false)
+            if (charInfo.enable == false)
             {
                 Popup_CommonUI popupUI = UIMng.Instance.FindUI<Popup_CommonUI>();
                 popupUI.OpenUI(StringMng.Instance.GetString(700072));
@@ -119,8 +119,8 @@ public class MainMenu_CharPhase_DetailUI : UISingleBase, IMessageListener
             else if
             (
                  MainFrame.Instance.isSinglePlay
-                 && t.actorTableID > 1
-                 && !TFMng.Instance.GetTF<UserInfoTF>().isOpenChar(t.actorTableID)
+                 && charInfo.actorTableID > 1
+                 && !TFMng.Instance.GetTF<UserInfoTF>().isOpenChar(charInfo.actorTableID)
             )
             {
                 Popup_CommonUI popupUI = UIMng.Instance.FindUI<Popup_CommonUI>();
@@ -128,8 +128,8 @@ public class MainMenu_CharPhase_DetailUI : UISingleBase, IMessageListener
             }
             else
             {
-                DivisionManager.Instance.SetSelectChar(this, t.actorTableID);
-                LobbyFrame.Instance.selectChatacter.SetSelectedCharacter(t.actorTableID);
+                DivisionManager.Instance.SetSelectChar(this, charInfo.actorTableID);
+                LobbyFrame.Instance.selectChatacter.SetSelectedCharacter(charInfo.actorTableID);
             }
         }
     }
