@@ -10,7 +10,7 @@ public class LobbySelectCharacter : MonoBehaviour
 
     bool bTouch;
     Vector3 touchPos;
-    Vector2 touchPos2;
+    Vector2 lastTouchPos;
 
     List<Renderer> listRenderer = new List<Renderer>();
 
@@ -79,7 +79,7 @@ public class LobbySelectCharacter : MonoBehaviour
         if (false == bTouch && Input.touchCount > 0)
         {
             bTouch = true;
-            touchPos2 = Input.GetTouch(0).position;
+            lastTouchPos = Input.GetTouch(0).position;
         }
         else if (Input.touchCount < 1)
         {
@@ -92,10 +92,10 @@ public class LobbySelectCharacter : MonoBehaviour
 
             if(touch.phase == TouchPhase.Moved)
             {
-                Vector3 tempVec = Input.GetTouch(0).position;
-                transform.Rotate(new Vector3(0, (touchPos2.x - tempVec.x) * 0.15f, 0));
+                Vector3 currentTouchPos = Input.GetTouch(0).position;
+                transform.Rotate(new Vector3(0, (lastTouchPos.x - currentTouchPos.x) * 0.15f, 0));
 
-                touchPos2 = Input.GetTouch(0).position;
+                lastTouchPos = Input.GetTouch(0).position;
             }
         }
     }
