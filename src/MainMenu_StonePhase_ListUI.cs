@@ -114,13 +114,13 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
             type = ShowType.allStone;
         }
 
-        var query = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
+        var stones = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
 
-        query.Sort((pair1, pair2) => pair2.Value.rank.CompareTo(pair1.Value.rank));
+        stones.Sort((pair1, pair2) => pair2.Value.rank.CompareTo(pair1.Value.rank));
 
         if (type == ShowType.All)
         {
-            foreach (var pair in query)
+            foreach (var pair in stones)
             {
                 if (pair.Value.type != 4)
                 {
@@ -134,7 +134,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
                 }
             }
 
-            foreach (var pair in query)
+            foreach (var pair in stones)
             {
                 if (pair.Value.type == 4)
                 {
@@ -150,7 +150,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
         }
         else
         {
-            foreach (var pair in query)
+            foreach (var pair in stones)
             {
                 if (type == ShowType.allStone && pair.Value.type == 4)
                 {
