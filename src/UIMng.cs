@@ -28,7 +28,7 @@ public class UIMng : Singleton<UIMng>
     private List<UISingleBase>                          listSinglebaseUI = new List<UISingleBase>();
     private List<UISingleBase> listOpenClose = new List<UISingleBase>();
 
-    private bool                                        escape = false;
+    private bool                                        dontCloseOnEscape = false;
     private string[] dontCloseList = new string[] { "LoginUI", "OBBDownloadUI", "MainMenu_TopCategoryUI", "FadeInOutUI", "MainMenu_ScenarioUI" };
     private string[] refreshCategoryList = new string[] { "MainMenu_CharPhase_ListUI", "MainMenu_GauntletPhase_ListUI", "Worldmap_Board", "MainMenu_StonePhase_ListUI", "MainMenu_VersusPhase_ReadyUI" };
 
@@ -49,8 +49,8 @@ public class UIMng : Singleton<UIMng>
     }
     public bool dontClose
     {
-        get { return escape;  }
-        set { escape = value; }
+        get { return dontCloseOnEscape;  }
+        set { dontCloseOnEscape = value; }
     }
     public override void Initialization()
     {
@@ -277,13 +277,13 @@ public class UIMng : Singleton<UIMng>
             uiObj = ObjectPoolMng.Instance.Instantiate(uiAssetObj, 1);
             if (uiObj == null)
                 return null;
-            Vector3 _localPos = uiObj.transform.localPosition;
-            Vector3 _localScale = uiObj.transform.localScale;
+            Vector3 localPos = uiObj.transform.localPosition;
+            Vector3 localScale = uiObj.transform.localScale;
 
             uiObj.name = assetName;
             uiObj.transform.SetParent(FindRoot(uiObj), false);
-            uiObj.transform.localPosition = _localPos;
-            uiObj.transform.localScale = _localScale;
+            uiObj.transform.localPosition = localPos;
+            uiObj.transform.localScale = localScale;
             uiObj.SetActive(show);
 
             UISingleBase uiSingle = uiObj.GetComponent<UISingleBase>();
