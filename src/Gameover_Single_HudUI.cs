@@ -355,35 +355,35 @@ public class Gameover_Single_HudUI : UISingleBase
 
         int reward = GameFrame.Instance.GetRewardGold(stageGold);
 
-        float count = 0.0f;
+        float progress = 0.0f;
 
 
         while (true)
         {
-            rewardGold.text = ((int)Mathf.Lerp(stageGold, reward, count)).ToString();
+            rewardGold.text = ((int)Mathf.Lerp(stageGold, reward, progress)).ToString();
 
             yield return new WaitForSeconds(0.04f);
 
-            if (count >= 1.0f)
+            if (progress >= 1.0f)
             {
-                count = 0.0f;
+                progress = 0.0f;
                 break;
             }
-            count += 0.1f;
+            progress += 0.1f;
         }
 
         while (true)
         {
-            totalGold.text = ((int)Mathf.Lerp(userGold, userGold + reward, count)).ToString();
+            totalGold.text = ((int)Mathf.Lerp(userGold, userGold + reward, progress)).ToString();
 
             yield return new WaitForSeconds(0.04f);
 
-            if (count >= 1.0f)
+            if (progress >= 1.0f)
             {
-                count = 0.0f;
+                progress = 0.0f;
                 break;
             }
-            count += 0.1f;
+            progress += 0.1f;
         }
 
         yield break;
