@@ -380,8 +380,7 @@ public class UIMng : Singleton<UIMng>
             if (names.Length > 1)
             {
                 StringBuilder sb = new StringBuilder();
-                int i;
-                for (i = 1; i < names.Length; i++)
+                for (int i = 1; i < names.Length; i++)
                 {
                     sb.Append(names[i]);
                     if (i != names.Length-1)
