@@ -94,10 +94,7 @@ public class MainMenu_ScenarioUI : UISingleBase
             GameFrame.Instance.SetRenderSetting(stageNum);
         }
 
-        var obj = new List<GameObject>();
-
-        Transform[] trans = FindObjectsOfType<Transform>();
-        foreach (Transform t in trans)
+        foreach (Transform t in FindObjectsOfType<Transform>())
         {
             if (t.name.Contains("Main Camera"))
             {
@@ -112,17 +109,17 @@ public class MainMenu_ScenarioUI : UISingleBase
             }
         }
 
-        string str = null;
+        string scriptName = null;
         if (resultScenaro)
         {
-            str = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioOutro(stageNum);
+            scriptName = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioOutro(stageNum);
         }
         else
         {
-            str = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioIntro(stageNum);
+            scriptName = Singleton<TFMng>.Instance.GetTF<MatchingTF>().GetScenarioIntro(stageNum);
         }
 
-        if (str == null)
+        if (scriptName == null)
         {
             OnSkipButton();
             return;
@@ -139,12 +136,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable>(i);
-                    if (GetStage(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable>(i);
+                    if (GetStage(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStage(temp, str);
+                    MessageList[i - 1] = GetStage(row, scriptName);
                 }
             }
             else
@@ -153,12 +150,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2>(i);
-                    if (GetStage2(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2>(i);
+                    if (GetStage2(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStage2(temp, str);
+                    MessageList[i - 1] = GetStage2(row, scriptName);
                 }
             }
         }
@@ -170,12 +167,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTableEnglish>(i);
-                    if (GetStageEnglist(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTableEnglish>(i);
+                    if (GetStageEnglist(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStageEnglist(temp, str);
+                    MessageList[i - 1] = GetStageEnglist(row, scriptName);
                 }
             }
             else
@@ -184,12 +181,12 @@ public class MainMenu_ScenarioUI : UISingleBase
                 MessageList = new string[scenario.itemCount];
                 for (int i = 1; i < scenario.itemCount; i++)
                 {
-                    var temp = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2English>(i);
-                    if (GetStage2English(temp, str).Length < 1)
+                    var row = Singleton<GTableMng>.Instance.Key2Item<int, THScenarioTable2English>(i);
+                    if (GetStage2English(row, scriptName).Length < 1)
                     {
                         break;
                     }
-                    MessageList[i - 1] = GetStage2English(temp, str);
+                    MessageList[i - 1] = GetStage2English(row, scriptName);
                 }
             }
         }
@@ -253,10 +250,7 @@ public class MainMenu_ScenarioUI : UISingleBase
     /// </summary>
     private void CloseScenarioInGame()
     {
-        var obj = new List<GameObject>();
-
-        Transform[] trans = FindObjectsOfType<Transform>();
-        foreach (Transform t in trans)
+        foreach (Transform t in FindObjectsOfType<Transform>())
         {
             if (t.name.Contains("Main Camera"))
             {
@@ -720,8 +714,7 @@ public class MainMenu_ScenarioUI : UISingleBase
     /// <param name="stage"> 스테이지 </param>
     private string GetStage(THScenarioTable scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
 
@@ -730,8 +723,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
     private string GetStage2(THScenarioTable2 scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
 
@@ -740,8 +732,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
     private string GetStageEnglist(THScenarioTableEnglish scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
 
@@ -750,8 +741,7 @@ public class MainMenu_ScenarioUI : UISingleBase
 
     private string GetStage2English(THScenarioTable2English scenario, string stage)
     {
-        Type t = scenario.GetType();
-        var field = t.GetField(stage);
+        var field = scenario.GetType().GetField(stage);
         if (field == null)
             return null;
         

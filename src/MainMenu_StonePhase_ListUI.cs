@@ -93,7 +93,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
         }
 
 		ShowType type = ShowType.All;
-		if (equipStoneSlot > 0 && equipStoneSlot >= 99)
+		if (equipStoneSlot > 0 && equipStoneSlot >= UserInfoTF.LEFT_ISTONE_SLOT)
 		{
 			type = ShowType.Istone;
 		}
@@ -109,19 +109,18 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
 		{
 			type = ShowType.utilStone;
 		}
-        else if(equipStoneSlot == 10)
+        else if(equipStoneSlot == MainMenu_EquipStonePhase_ListUI.MAX_EQUIP_NSTONE_SLOT)
         {
             type = ShowType.allStone;
         }
 
-        var query = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
+        var stones = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneList().ToList();
 
-        var sortList = query;
-        sortList.Sort((pair1, pair2) => pair2.Value.rank.CompareTo(pair1.Value.rank));
+        stones.Sort((pair1, pair2) => pair2.Value.rank.CompareTo(pair1.Value.rank));
 
         if (type == ShowType.All)
         {
-            foreach (var pair in query)
+            foreach (var pair in stones)
             {
                 if (pair.Value.type != 4)
                 {
@@ -135,7 +134,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
                 }
             }
 
-            foreach (var pair in query)
+            foreach (var pair in stones)
             {
                 if (pair.Value.type == 4)
                 {
@@ -151,7 +150,7 @@ public class MainMenu_StonePhase_ListUI : UISingleBase, NetworkCommon.IMessageLi
         }
         else
         {
-            foreach (var pair in query)
+            foreach (var pair in stones)
             {
                 if (type == ShowType.allStone && pair.Value.type == 4)
                 {
