@@ -20,12 +20,12 @@ public class FakeServer : Singleton<FakeServer> {
 		NetworkCommon.StoneInfo stoneInfo = new NetworkCommon.StoneInfo();
 		stoneInfo.tableID = tableID;
 
-		Stone isStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
+		Stone ownedStone = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().GetStoneByTableID(tableID);
 
-		if (isStone != null && !Equip)
+		if (ownedStone != null && !Equip)
 		{
-			stoneInfo.uniqueID = isStone.uniqueID;
-			stoneInfo.stack = isStone.stack;
+			stoneInfo.uniqueID = ownedStone.uniqueID;
+			stoneInfo.stack = ownedStone.stack;
 			stoneInfo.stack++;
 			return stoneInfo;
 		}
@@ -129,20 +129,20 @@ public class FakeServer : Singleton<FakeServer> {
 	//스테이지 클리어 
 	public NetworkCommon.Pack_ClearStage SendClearStage(int lastClearMap)
 	{
-		THStageTable STtable = Singleton<GTableMng>.Instance.Key2Item<int, THStageTable>(lastClearMap);
+		THStageTable stageTable = Singleton<GTableMng>.Instance.Key2Item<int, THStageTable>(lastClearMap);
 
-		if(STtable == null)
+		if(stageTable == null)
 		{
 			return null;
 		}
 		
 		NetworkCommon.Pack_ClearStage pack = new NetworkCommon.Pack_ClearStage();
-		pack.gold = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.gold + GameFrame.Instance.GetRewardGold(STtable.rewardGold) + Singleton<TFMng>.Instance.GetTF<UserInfoTF>().huntingGold;
+		pack.gold = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.gold + GameFrame.Instance.GetRewardGold(stageTable.rewardGold) + Singleton<TFMng>.Instance.GetTF<UserInfoTF>().huntingGold;
 
 		if (Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.lastClearMap < lastClearMap)
 		{
 			pack.lastClearMap = lastClearMap;
-			if(STtable.rewardStone > 0)		pack.stone = CreateStone(STtable.rewardStone, false);
+			if(stageTable.rewardStone > 0)		pack.stone = CreateStone(stageTable.rewardStone, false);
 		}
 		else
 		{
