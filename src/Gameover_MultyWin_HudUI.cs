@@ -79,7 +79,7 @@ public class Gameover_MultyWin_HudUI : UISingleBase
 			rankPoint = 500;
 		}
 		if (!IsWin) {
-			userGold 		= 1500;
+			userGold 		= (int)TableEnum.PvPRewardGold.Lose;
 			AddPoint.text 	= "5";
 			rankPoint       -= 5;
 			TotalPoint.text = rankPoint.ToString();
@@ -88,7 +88,7 @@ public class Gameover_MultyWin_HudUI : UISingleBase
 			arrowDown.gameObject.SetActive (true);
 
 		} else {
-			userGold 		= 2000;
+			userGold 		= (int)TableEnum.PvPRewardGold.Win;
 			AddPoint.text 	= "10";
 			rankPoint       += 10;
 			TotalPoint.text = rankPoint.ToString();
@@ -141,7 +141,7 @@ public class Gameover_MultyWin_HudUI : UISingleBase
 
 	IEnumerator SetAverage ()
 	{
-		int temp = 0;
+		int aniIndex = 0;
 		float time = 0f;
 		bool showRank = false;
 
@@ -173,19 +173,19 @@ public class Gameover_MultyWin_HudUI : UISingleBase
 					+ (float)GameFrame.Instance.battleTimingClass [2]
 					+ (float)GameFrame.Instance.battleTimingClass [1]
 					+ (float)GameFrame.Instance.battleTimingClass [0];
-				float sum = total / count;
+				float mean = total / count;
 
 				string rank = string.Empty;
 
-				if (sum > 3.6f)
+				if (mean > 3.6f)
 					rank = "SSS";
-				else if (sum > 3.3f)
+				else if (mean > 3.3f)
 					rank = "SS";
-				else if (sum >= 3f)
+				else if (mean >= 3f)
 					rank = "S";
-				else if (sum >= 2f)
+				else if (mean >= 2f)
 					rank = "A";
-				else if (sum >= 1f)
+				else if (mean >= 1f)
 					rank = "B";
 				else rank = "D";
 				
@@ -197,16 +197,16 @@ public class Gameover_MultyWin_HudUI : UISingleBase
 
 				for (int l=0; l<4; l++) {
 
-					if (temp == l) {
+					if (aniIndex == l) {
 						resultAni [l].SetActive (true);
 					} else {
 						resultAni [l].SetActive (false);
 					}
 				}
 
-				temp++;
-				if (temp == 4)
-					temp = 0;
+				aniIndex++;
+				if (aniIndex == 4)
+					aniIndex = 0;
 
 				time += 0.1f;
 				yield return new WaitForSeconds (0.05f);
