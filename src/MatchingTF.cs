@@ -106,7 +106,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
         {
             userName = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.name,
             team = Team.Ally,
-            posIndex = (int)0,
+            posIndex = 0,
             sizeType = Singleton<GTableMng>.Instance.Key2Item<int, THActorTable>(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID).sizeType,
             actorTableID = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID,
             nID = NetworkFrame.Instance.nId,
@@ -120,7 +120,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
         {
             userName = InUserInfo.userName,
             team = Team.Enemy,
-            posIndex = (int)0,
+            posIndex = 0,
             sizeType = Singleton<GTableMng>.Instance.Key2Item<int, THActorTable>(InUserInfo.actorTableID).sizeType,
             actorTableID = InUserInfo.actorTableID,
             nID = long.Parse(InUserInfo.nId),
@@ -151,7 +151,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
         {
             userName = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.name,
             team = Team.Ally,
-            posIndex = (int)0,
+            posIndex = 0,
             sizeType = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID == 0 ? Singleton<GTableMng>.Instance.Key2Item<int, THActorTable>((int)GameFrame.Instance.allyCharacter).sizeType
             : Singleton<GTableMng>.Instance.Key2Item<int, THActorTable>(Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID).sizeType,
             actorTableID = Singleton<TFMng>.Instance.GetTF<UserInfoTF>().userInfo.actorTableID == 0 ? (int)GameFrame.Instance.allyCharacter
@@ -169,7 +169,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
                 {
                     userName = "Enemy 1",
                     team = Team.Enemy,
-                    posIndex = (int)0,
+                    posIndex = 0,
                     sizeType = Singleton<GTableMng>.Instance.Key2Item<int, THActorTable>(actorTableID).sizeType,
                     actorTableID = actorTableID,
                     nID = 1000
@@ -181,7 +181,7 @@ public class MatchingTF : MonoBehaviour, ITFBase<MatchingTF>, IMessageListener
                 {
                     userName = "Enemy 1",
                     team = Team.Enemy,
-                    posIndex = (int)0,
+                    posIndex = 0,
                     actorTableID = (int)GameFrame.Instance.enamyCharacter,
                     sizeType = Singleton<GTableMng>.Instance.Key2Item<int, THActorTable>((int)GameFrame.Instance.enamyCharacter).sizeType,
                     nID = 1000
