@@ -28,7 +28,7 @@ public class MainMenu_VersusPhase_ReadyUI : UISingleBase, NetworkCommon.IMessage
     private IStoneInfo rightIstoneInfo;
 
     private float[] stoneValue = new float[MAX_STONE_INFO_LIST];
-    private int[] equipStoneID = new int[5];
+    private int[] equipStoneID = new int[MAX_STONE_INFO_LIST];
     public int[] stonePriority = new int[] { 0, 3, 6, 9, 1, 4, 7, 2, 5, 8 };
 
     private class IStoneInfo
@@ -255,8 +255,8 @@ public class MainMenu_VersusPhase_ReadyUI : UISingleBase, NetworkCommon.IMessage
         
         userScore.text = rankingInfo.myPoint.ToString();
         userRank.text = rankingInfo.myRank.ToString();
-        float myPertcent = (rankingInfo.myWin + rankingInfo.myLose != 0) ? (((float)rankingInfo.myWin / ((float)rankingInfo.myWin + (float)rankingInfo.myLose)) * 100.0f) : (0);
-        userPercent.text = ((int)myPertcent).ToString();
+        float myPercent = (rankingInfo.myWin + rankingInfo.myLose != 0) ? (((float)rankingInfo.myWin / ((float)rankingInfo.myWin + (float)rankingInfo.myLose)) * 100.0f) : (0);
+        userPercent.text = ((int)myPercent).ToString();
         this.OpenUI();
     }
     public void SetRankingInfo(NetworkCommon.RankingInfo[] rankingInfo)
@@ -278,8 +278,8 @@ public class MainMenu_VersusPhase_ReadyUI : UISingleBase, NetworkCommon.IMessage
                 this.rankingInfo[rankingInfo[loop].rn - 1].score.text = rankingInfo[loop].point.ToString();
                 this.rankingInfo[rankingInfo[loop].rn - 1].userName.text = rankingInfo[loop].name;
                 this.rankingInfo[rankingInfo[loop].rn - 1].rank.text = rankingInfo[loop].rank.ToString();
-                float perenct = (rankingInfo[loop].win + rankingInfo[loop].lose != 0) ? ((rankingInfo[loop].win) / (float)(rankingInfo[loop].win + rankingInfo[loop].lose) * 100.0f) : (0);
-                this.rankingInfo[rankingInfo[loop].rn - 1].userPecent.text = ((int)perenct).ToString();
+                float percent = (rankingInfo[loop].win + rankingInfo[loop].lose != 0) ? ((rankingInfo[loop].win) / (float)(rankingInfo[loop].win + rankingInfo[loop].lose) * 100.0f) : (0);
+                this.rankingInfo[rankingInfo[loop].rn - 1].userPecent.text = ((int)percent).ToString();
 				string iconName = string.Format("chr_thum_{0:D2}", rankingInfo[loop].actorTableID);
 				foreach ( Sprite sp in icons )
 				{
