@@ -129,14 +129,14 @@ public class MainMenu_VersusPhase_WaitUI : UISingleBase
         }
 
         int stoneID = userInfo.battleGauntletInfo.leftIstone;
-        pi.leftIstoneInfo.enabled = false;;
+        pi.leftIstoneInfo.enabled = false;
         if(stoneID > 0)
         {
-            THStoneListTable table2 = GTableMng.Instance.Key2Item<int, THStoneListTable>(stoneID);
-            if (table2 != null)
+            THStoneListTable stoneTable = GTableMng.Instance.Key2Item<int, THStoneListTable>(stoneID);
+            if (stoneTable != null)
             {
                 pi.leftIstoneInfo.enabled = true;
-                pi.leftIstoneInfo.texture = SundriesFunc.LoadResource<Texture>(table2.backImageName);
+                pi.leftIstoneInfo.texture = SundriesFunc.LoadResource<Texture>(stoneTable.backImageName);
             }
         }
 
@@ -144,20 +144,20 @@ public class MainMenu_VersusPhase_WaitUI : UISingleBase
         pi.rightIstoneInfo.enabled = false;
         if (stoneID > 0)
         {
-            THStoneListTable table2 = GTableMng.Instance.Key2Item<int, THStoneListTable>(stoneID);
-            if (table2 != null)
+            THStoneListTable stoneTable = GTableMng.Instance.Key2Item<int, THStoneListTable>(stoneID);
+            if (stoneTable != null)
             {
                 pi.rightIstoneInfo.enabled = true;
-                pi.rightIstoneInfo.texture = SundriesFunc.LoadResource<Texture>(table2.backImageName);
+                pi.rightIstoneInfo.texture = SundriesFunc.LoadResource<Texture>(stoneTable.backImageName);
             }
         }
 
-        for (int index2 = 0; index2 < MAX_STONE_INFO_LIST; ++index2)
+        for (int stoneIndex = 0; stoneIndex < MAX_STONE_INFO_LIST; ++stoneIndex)
         {
-            pi.equipStoneID[index2] = -1;
-            pi.stoneImage[index2].enabled = false;
-            pi.stoneName[index2].text = string.Empty;
-            pi.stoneCount[index2].text = string.Empty;
+            pi.equipStoneID[stoneIndex] = -1;
+            pi.stoneImage[stoneIndex].enabled = false;
+            pi.stoneName[stoneIndex].text = string.Empty;
+            pi.stoneCount[stoneIndex].text = string.Empty;
         }
 
         for (int loop = 0; loop < MAX_EQUIP_NSTONE_SLOT; ++loop)
@@ -172,38 +172,38 @@ public class MainMenu_VersusPhase_WaitUI : UISingleBase
                 }
 
                 int count = 0;
-                for (int index2 = 0; index2 < MAX_STONE_INFO_LIST; ++index2)
+                for (int stoneIndex = 0; stoneIndex < MAX_STONE_INFO_LIST; ++stoneIndex)
                 {
-                    if (pi.equipStoneID[index2] == -1)
+                    if (pi.equipStoneID[stoneIndex] == -1)
                     {
-                        pi.stoneImage[index2].enabled = true;
-                        pi.stoneImage[index2].texture = SundriesFunc.LoadResource<Texture>(stoneInfo.backImageName);
-                        pi.equipStoneID[index2] = userInfo.battleGauntletInfo.stoneIDs[slot];
-                        pi.stoneName[index2].text = StringMng.Instance.GetString(stoneInfo.name);
-                        if(pi.stoneCount[index2].text != string.Empty)
+                        pi.stoneImage[stoneIndex].enabled = true;
+                        pi.stoneImage[stoneIndex].texture = SundriesFunc.LoadResource<Texture>(stoneInfo.backImageName);
+                        pi.equipStoneID[stoneIndex] = userInfo.battleGauntletInfo.stoneIDs[slot];
+                        pi.stoneName[stoneIndex].text = StringMng.Instance.GetString(stoneInfo.name);
+                        if(pi.stoneCount[stoneIndex].text != string.Empty)
                         {
                             //최대 99개에 대해서 가정
-                            count = int.Parse(pi.stoneCount[index2].text.Substring(1,2));
+                            count = int.Parse(pi.stoneCount[stoneIndex].text.Substring(1,2));
                         }
                         else
                         {
                             count = 0;
                         }
-                        pi.stoneCount[index2].text = "(" + string.Format("{0:00}", (count + 1)) + ")";
+                        pi.stoneCount[stoneIndex].text = "(" + string.Format("{0:00}", (count + 1)) + ")";
                         break;
                     }
-                    else if (pi.equipStoneID[index2] == userInfo.battleGauntletInfo.stoneIDs[slot])
+                    else if (pi.equipStoneID[stoneIndex] == userInfo.battleGauntletInfo.stoneIDs[slot])
                     {
-                        if (pi.stoneCount[index2].text != string.Empty)
+                        if (pi.stoneCount[stoneIndex].text != string.Empty)
                         {
                             //최대 99개에 대해서 가정
-                            count = int.Parse(pi.stoneCount[index2].text.Substring(1, 2));
+                            count = int.Parse(pi.stoneCount[stoneIndex].text.Substring(1, 2));
                         }
                         else
                         {
                             count = 0;
                         }
-                        pi.stoneCount[index2].text = "(" + string.Format("{0:00}", (count + 1)) + ")";
+                        pi.stoneCount[stoneIndex].text = "(" + string.Format("{0:00}", (count + 1)) + ")";
                         break;
                     }
                 }
