@@ -125,11 +125,11 @@ public class MainMenu_VersusPhase_DetailUI : UISingleBase, NetworkCommon.IMessag
 			stoneValue[index] = 0f;
 		}
 		
-        for (int index1 = 0; index1 < MAX_EQUIP_NSTONE_SLOT; index1++)
+        for (int priorityIndex = 0; priorityIndex < MAX_EQUIP_NSTONE_SLOT; priorityIndex++)
         {
 			foreach (var item in stones)
 			{
-                if (stonePriority[index1] + 1 == item.slot)
+                if (stonePriority[priorityIndex] + 1 == item.slot)
 				{
 					SetStoneInfo(item.tableID, item.slot);
 					break;
