@@ -66,7 +66,7 @@ public class LoginUI : UISingleBase
 
     private Button loginButton;
 
-    private new Text statusLabel;
+    private Text statusLabel;
 
     private commonLog LogType;
     private int firstInstall;
@@ -279,14 +279,7 @@ public class LoginUI : UISingleBase
     {
         base.Update();
 
-        string str = "Disconnect";
-
-
-
-
-        str = SessionManager.Instance.sessionStatue.ToString();
-
-        statusLabel.text = str;
+        statusLabel.text = SessionManager.Instance.sessionStatue.ToString();
     }
 
     public void OnValueChangeEditUserName()
@@ -392,11 +385,11 @@ public class LoginUI : UISingleBase
 
     private void RefreshLoginButton()
     {
-        bool flag = true;
+        bool hasUserName = true;
         if (userNameInput.text == string.Empty)
         {
-            flag = false;
+            hasUserName = false;
         }
-        loginButton.interactable = flag;
+        loginButton.interactable = hasUserName;
     }
 }
