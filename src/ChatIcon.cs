@@ -57,21 +57,21 @@ public class ChatIcon : UISingleBase, IMessageListener
 		}
 	}
 
-	public void SendBubble(int num)
+	public void SendBubble(int iconNumber)
 	{
 		this.showList = false;
 		this.ChatListAnimator.SetTrigger("SendBubble");
-		this.BubbleIcon.sprite = this.icon[num - 1];
+		this.BubbleIcon.sprite = this.icon[iconNumber - 1];
 		Singleton<SessionManager>.Instance.SendPacket(eCommand.RelayPacketChatIcon, false, new object[]
 		{
-			num
+			iconNumber
 		});
 	}
 
 	[ProtocolMethod(eCommand.RelayPacketChatIcon, eMethodSequence.First)]
-	public void OnRecvRelayPacketChatIcon(int num)
+	public void OnRecvRelayPacketChatIcon(int iconNumber)
 	{
 		this.ReceiveBubbleAnimator.SetTrigger("SendBubbleEnamy");
-		this.BubbleIcon2.sprite = this.icon[num - 1];
+		this.BubbleIcon2.sprite = this.icon[iconNumber - 1];
 	}
 }
