@@ -23,7 +23,7 @@ public class OrderDecisionUI : UISingleBase
     int enemyBeginPoint = 0;
 
     Text userName;
-    Image chrTunm;
+    Image chrThum;
 
     class ScrollbarInfo
     {
@@ -31,7 +31,7 @@ public class OrderDecisionUI : UISingleBase
         public Scrollbar scrollBar;
         public float valueDelta;
         public int point;
-        public Image chrTunm;
+        public Image chrThum;
         public MatchingTF.UserInfo  userInfo;
     }
 
@@ -52,7 +52,7 @@ public class OrderDecisionUI : UISingleBase
         MatchingUIComponent<Text>("enemyPoint");
         MatchingUIComponent<Text>("enemyAddPoint");
 
-        chrTunm = GetUIComponent<Image>("chr_thum/chr_icon");
+        chrThum = GetUIComponent<Image>("chr_thum/chr_icon");
 
         listScrollbar.Clear();
 
@@ -62,7 +62,7 @@ public class OrderDecisionUI : UISingleBase
             scrollBarAlly[i] = new ScrollbarInfo();
             scrollBarAlly[i].scrollBar = GetUIComponent<Scrollbar>(strName);
             scrollBarAlly[i].userName = GetUIComponent<Text>(strName + "/userName");
-            scrollBarAlly[i].chrTunm = GetUIComponent<Image>(strName + "/chr_thum/chr_icon");
+            scrollBarAlly[i].chrThum = GetUIComponent<Image>(strName + "/chr_thum/chr_icon");
 
             listScrollbar.Add(scrollBarAlly[i]);
         }
@@ -73,7 +73,7 @@ public class OrderDecisionUI : UISingleBase
             scrollBarEnemy[i] = new ScrollbarInfo();
             scrollBarEnemy[i].scrollBar = GetUIComponent<Scrollbar>(strName);
             scrollBarEnemy[i].userName = GetUIComponent<Text>(strName + "/userName");
-            scrollBarEnemy[i].chrTunm = GetUIComponent<Image>(strName + "/chr_thum/chr_icon");
+            scrollBarEnemy[i].chrThum = GetUIComponent<Image>(strName + "/chr_thum/chr_icon");
 
             listScrollbar.Add(scrollBarEnemy[i]);
         }
@@ -95,7 +95,7 @@ public class OrderDecisionUI : UISingleBase
 
         valueDelta = tf.GetUserInfo(NetworkFrame.Instance.nId).beginOrderValue;
 
-        int postIndex = tf.GetUserInfo(NetworkFrame.Instance.nId).posIndex;
+        int myPosIndex = tf.GetUserInfo(NetworkFrame.Instance.nId).posIndex;
         Sprite[]    spritelist = Resources.LoadAll<Sprite>("-UITexture/starfall_ui_atlas");
 
         userName.text = tf.GetUserInfo(NetworkFrame.Instance.nId).userName;
@@ -104,7 +104,7 @@ public class OrderDecisionUI : UISingleBase
         {
             if (s.name.Contains("thum") && s.name.Contains(tf.GetUserInfo(NetworkFrame.Instance.nId).actorTableID.ToString()) == true)
             {
-                chrTunm.sprite = s;
+                chrThum.sprite = s;
 
                 break;
             }
@@ -126,7 +126,7 @@ public class OrderDecisionUI : UISingleBase
 
             if (n.team == MatchingTF.Team.Ally)
             {
-                if (n.posIndex > postIndex)
+                if (n.posIndex > myPosIndex)
                 {
                     info = scrollBarAlly[n.posIndex-1];
                 }
@@ -150,7 +150,7 @@ public class OrderDecisionUI : UISingleBase
             {
                 if (s.name.Contains("thum") && s.name.Contains(n.actorTableID.ToString()) == true)
                 {
-                    info.chrTunm.sprite = s;
+                    info.chrThum.sprite = s;
 
                     break;
                 }
