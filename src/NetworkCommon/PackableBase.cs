@@ -94,7 +94,7 @@ namespace NetworkCommon
             Type type = this.GetType();
             PackableReflection reflection;
 
-            bool innerBool;
+            bool isLayeredField;
             int readCount = 0;
             int readSize = 0;
 
@@ -103,7 +103,7 @@ namespace NetworkCommon
                 FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 foreach (FieldInfo field in fields)
                 {
-                    innerBool = false;
+                    isLayeredField = false;
                     foreach (Attribute attr in field.GetCustomAttributes(typeof(IPackableLayer), true))
                     {
                         IPackableLayer packableLayer = attr as IPackableLayer;
@@ -113,9 +113,9 @@ namespace NetworkCommon
                         if (packableLayer.Layer.Equals(packableLayer.Layer & layer) == false)
                             continue;
 
-                        innerBool = true;
+                        isLayeredField = true;
                     }
-                    if (innerBool)
+                    if (isLayeredField)
                     {
                         field.SetValue(this, PacketHelper.ToPacket(field.FieldType, buffer, (current + readCount), out readSize));
                         readCount += readSize;

@@ -332,10 +332,10 @@ namespace NetworkCommon
                 }
             }
             
-            bool innerBool = false;
+            bool isNoEncode = false;
             foreach (FieldInfo field in fields)
             {
-                innerBool = false;
+                isNoEncode = false;
 
                 foreach (Attribute attr in field.GetCustomAttributes(typeof(NoEncodePacket), true))
                 {
@@ -343,10 +343,10 @@ namespace NetworkCommon
                     if (encodeFunc == null)
                         continue;
 
-                    innerBool = true;
+                    isNoEncode = true;
                     break;
                 }
-                if (false == innerBool)
+                if (false == isNoEncode)
                 {
                     innerObject = field.GetValue(obj);
                     ToBytes(innerObject, bytes, field.FieldType);
@@ -507,21 +507,21 @@ namespace NetworkCommon
                 fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 FieldReflectionContainer.AddFieldReflection(type, fields);
             }
-            bool innerBool = false;
+            bool isNoEncode = false;
 
             foreach (FieldInfo field in fields)
             {
-                innerBool = false;
+                isNoEncode = false;
                 foreach (Attribute attr in field.GetCustomAttributes(typeof(NoEncodePacket), true))
                 {
                     NoEncodePacket encodeFunc = attr as NoEncodePacket;
                     if (encodeFunc == null)
                         continue;
 
-                    innerBool = true;
+                    isNoEncode = true;
                     break;
                 }
-                if (innerBool)
+                if (isNoEncode)
                     continue;
 
                 InternalType = field.FieldType;

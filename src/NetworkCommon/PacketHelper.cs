@@ -11,7 +11,7 @@ namespace NetworkCommon
         public static long DefaultLayerFromBytes(Type type, byte[] buffer)
         {
             int current = 0;
-            int innerInt = 0;
+            int readCount = 0;
             int readSize = 0;
             object result = 0;
 
@@ -24,8 +24,8 @@ namespace NetworkCommon
                     if (packableLayer == null)
                         continue;
 
-                    result = ToPacket(field.FieldType, buffer, (current + innerInt), out readSize);
-                    innerInt += readSize;
+                    result = ToPacket(field.FieldType, buffer, (current + readCount), out readSize);
+                    readCount += readSize;
                     readSize = 0;
 
                     if (packableLayer.Layer.Equals(ePackableLayer.Default))
@@ -70,10 +70,10 @@ namespace NetworkCommon
                 }
             }
 
-            bool innerBool = false;
+            bool isNoEncode = false;
             foreach (FieldInfo field in fields)
             {
-                innerBool = false;
+                isNoEncode = false;
                 
                 foreach (Attribute attr in field.GetCustomAttributes(typeof(NoEncodePacket), true))
                 {
@@ -81,10 +81,10 @@ namespace NetworkCommon
                     if (encodeFunc == null)
                         continue;
 
-                    innerBool = true;
+                    isNoEncode = true;
                     break;
                 }
-                if (innerBool)
+                if (isNoEncode)
                     continue;
 
                 innerObject = field.GetValue(val);
