@@ -81,7 +81,7 @@ public class UserInfoTF : MonoBehaviour, ITFBase<UserInfoTF>, IMessageListener
     /// <summary>
     /// Server 과의 초기화에 호출.
     /// </summary>
-    public void CelarAllData()
+    public void ClearAllData()
     {
         userInfo.gold = 0;
         itemStoneList.Clear();
@@ -140,11 +140,11 @@ public class UserInfoTF : MonoBehaviour, ITFBase<UserInfoTF>, IMessageListener
 
     public Stone GetStoneByTableID(int tableID)
     {
-        foreach (var temp in itemStoneList)
+        foreach (var pair in itemStoneList)
         {
-            if (temp.Value.tableID == tableID && temp.Value.equipGauntletID == 0)
+            if (pair.Value.tableID == tableID && pair.Value.equipGauntletID == 0)
             {
-                return temp.Value;
+                return pair.Value;
             }
         }
 
@@ -353,12 +353,12 @@ public class UserInfoTF : MonoBehaviour, ITFBase<UserInfoTF>, IMessageListener
             }
         }
 
-        for (int jj = 0; jj < equipGauntlet.equipStoneUniqueID.Length; jj++)
+        for (int i = 0; i < equipGauntlet.equipStoneUniqueID.Length; i++)
         {
-            Stone stoneInfo = GetEquipStoneInfo(jj + 1);
+            Stone stoneInfo = GetEquipStoneInfo(i + 1);
             if (stoneInfo != null)
             {
-                gauntletInfo.stoneIDs[jj] = stoneInfo.tableID;
+                gauntletInfo.stoneIDs[i] = stoneInfo.tableID;
             }
         }
 
@@ -368,7 +368,7 @@ public class UserInfoTF : MonoBehaviour, ITFBase<UserInfoTF>, IMessageListener
     [ProtocolMethod(eCommand.AckLogin, eMethodSequence.First)]
     private void OnRecvLogin(Pack_Login login)
     {
-        CelarAllData();
+        ClearAllData();
         userInfo = login.userinfo;
     }
 
