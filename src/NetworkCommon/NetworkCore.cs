@@ -216,16 +216,16 @@ namespace NetworkCommon
 
 					// 메소드 어트리뷰트 정보 받아오기
 					var attribs = value.Value.Method.GetCustomAttributes(typeof(ICheekyAttribute), true);
-					foreach (var temp in attribs)
+					foreach (var attrib in attribs)
 					{
 						if (_MethodParam == null)
 						{
-							_MethodParam = temp as MethodParameterAttribute;
+							_MethodParam = attrib as MethodParameterAttribute;
 						}
 
 						if (_ProtocolMethod == null)
 						{
-							_ProtocolMethod = temp as ProtocolMethodAttribute;
+							_ProtocolMethod = attrib as ProtocolMethodAttribute;
 						}
 					}
 
@@ -284,13 +284,13 @@ namespace NetworkCommon
 
 			SortedDictionary<eMethodSequence, MethodForm> __SpecifyKind;
 
-			foreach (var temp in __Type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+			foreach (var methodInfo in __Type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
 			{
 				ProtocolMethodAttribute _ProtocolMethod = null;
 				MethodParameterAttribute _MethodParam = null;
 
 				// 메소드 어트리뷰트 정보 받아오기
-				var attribs = temp.GetCustomAttributes(typeof(ICheekyAttribute), true);
+				var attribs = methodInfo.GetCustomAttributes(typeof(ICheekyAttribute), true);
 				foreach (var value in attribs)
 				{
 					if (_ProtocolMethod == null)
@@ -314,7 +314,7 @@ namespace NetworkCommon
 					list = new List<Type>();
 
 					// 메소드 파라미터 정보 받아오기
-					foreach (var value in temp.GetParameters())
+					foreach (var value in methodInfo.GetParameters())
 					{
 						list.Add(value.ParameterType);
 					}
@@ -327,12 +327,12 @@ namespace NetworkCommon
 						throw new NotSupportedException("Duplicated Method Sequence : " + _ProtocolMethod.Command + ", " + _ProtocolMethod.Sequence.ToString());
 					}
 
-					__SpecifyKind.Add(_ProtocolMethod.Sequence, new MethodForm(_ProtocolMethod.Command, temp, (list != null ? list.ToArray() : null)));
+					__SpecifyKind.Add(_ProtocolMethod.Sequence, new MethodForm(_ProtocolMethod.Command, methodInfo, (list != null ? list.ToArray() : null)));
 				}
 				else
 				{
 					__SpecifyKind = new SortedDictionary<eMethodSequence, MethodForm>();
-					__SpecifyKind.Add(_ProtocolMethod.Sequence, new MethodForm(_ProtocolMethod.Command, temp, (list != null ? list.ToArray() : null)));
+					__SpecifyKind.Add(_ProtocolMethod.Sequence, new MethodForm(_ProtocolMethod.Command, methodInfo, (list != null ? list.ToArray() : null)));
 					this._Methods.Add(_ProtocolMethod.Command, __SpecifyKind);
 				}
 			}

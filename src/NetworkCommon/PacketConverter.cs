@@ -289,9 +289,9 @@ namespace NetworkCommon
                     }
                 case eType.String:
                     {
-                        byte[] tempswap = Encoding.UTF8.GetBytes(obj as string);
-                        ValueToBytes(Convert.ToUInt16(tempswap.Length), bytes);
-                        bytes.AddRange(tempswap);
+                        byte[] stringBytes = Encoding.UTF8.GetBytes(obj as string);
+                        ValueToBytes(Convert.ToUInt16(stringBytes.Length), bytes);
+                        bytes.AddRange(stringBytes);
                         break;
                     }
             }
