@@ -479,9 +479,7 @@ namespace NetworkCommon
                     }
                 case eType.Value:
                     {
-                        int value_readsize = 0;
-                        retValue = ConvertToPacket(type, data, index, ref value_readsize);
-                        readsize = value_readsize;
+                        retValue = ConvertToPacket(type, data, index, ref readsize);
                         break;
                     }
             }
