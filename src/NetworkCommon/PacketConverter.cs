@@ -289,9 +289,9 @@ namespace NetworkCommon
                     }
                 case eType.String:
                     {
-                        byte[] tempswap = Encoding.UTF8.GetBytes(obj as string);
-                        ValueToBytes(Convert.ToUInt16(tempswap.Length), bytes);
-                        bytes.AddRange(tempswap);
+                        byte[] stringBytes = Encoding.UTF8.GetBytes(obj as string);
+                        ValueToBytes(Convert.ToUInt16(stringBytes.Length), bytes);
+                        bytes.AddRange(stringBytes);
                         break;
                     }
             }
@@ -332,10 +332,10 @@ namespace NetworkCommon
                 }
             }
             
-            bool innerBool = false;
+            bool isNoEncode = false;
             foreach (FieldInfo field in fields)
             {
-                innerBool = false;
+                isNoEncode = false;
 
                 foreach (Attribute attr in field.GetCustomAttributes(typeof(NoEncodePacket), true))
                 {
@@ -343,10 +343,10 @@ namespace NetworkCommon
                     if (encodeFunc == null)
                         continue;
 
-                    innerBool = true;
+                    isNoEncode = true;
                     break;
                 }
-                if (false == innerBool)
+                if (false == isNoEncode)
                 {
                     innerObject = field.GetValue(obj);
                     ToBytes(innerObject, bytes, field.FieldType);
@@ -479,9 +479,7 @@ namespace NetworkCommon
                     }
                 case eType.Value:
                     {
-                        int value_readsize = 0;
-                        retValue = ConvertToPacket(type, data, index, ref value_readsize);
-                        readsize = value_readsize;
+                        retValue = ConvertToPacket(type, data, index, ref readsize);
                         break;
                     }
             }
@@ -507,21 +505,21 @@ namespace NetworkCommon
                 fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 FieldReflectionContainer.AddFieldReflection(type, fields);
             }
-            bool innerBool = false;
+            bool isNoEncode = false;
 
             foreach (FieldInfo field in fields)
             {
-                innerBool = false;
+                isNoEncode = false;
                 foreach (Attribute attr in field.GetCustomAttributes(typeof(NoEncodePacket), true))
                 {
                     NoEncodePacket encodeFunc = attr as NoEncodePacket;
                     if (encodeFunc == null)
                         continue;
 
-                    innerBool = true;
+                    isNoEncode = true;
                     break;
                 }
-                if (innerBool)
+                if (isNoEncode)
                     continue;
 
                 InternalType = field.FieldType;
