@@ -337,6 +337,7 @@ public class GameFrame : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
+        battleState = state;
         ApplyBattleState(state, showAlarm);
     }
 

@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSkillStepsPassByTheSkillsAndTheLastStepClearsTheTutorialInTheSaveAndTheNextBattleHasNone()
+        public void TheSkillStepsPassByTheSkillsAndTheLastStepClearsTheTutorialInTheSaveTheClosingFightChangesTurnsAndTheNextBattleHasNone()
         {
             string dataDir = GameHost.NewDataDir();
             using (GameHost game = EnterFirstBattle(dataDir))
@@ -176,6 +176,16 @@ namespace Game.Tests
                 Assert.Contains("SkillDetailInfo \"방어력 회복!\"", screen);
                 game.Until(Guide + "stap/title \"튜토리얼 완료\"");
                 Assert.Contains("\"tutorialClear\":true", SinglePlay.Load(dataDir, "userData.txt"));
+
+                // The closing fight then changes turns as a stage battle does: the player's taps hit the enemy, whose rage stops time with a guide to touch, and knock it out before the time limit.
+                string log = "";
+                for (int i = 0; i < 300 && !log.Contains("GameScene: "); i++)
+                {
+                    log = SinglePlay.Tap(game);
+                    if (game.Show().Contains(Guide + "guide7/tapLeft"))
+                        TapGuide(game, "guide7/tapLeft");
+                }
+                Assert.Matches("GameScene: WinResult, hp \\d+ / 0", log);
             }
             using (GameHost game = EnterFirstBattle(dataDir))
             {
