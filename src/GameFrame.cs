@@ -337,6 +337,7 @@ public class GameFrame : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
+        // 기다리는 동안 Update에서 공수가 바뀌었어도 두 캐릭터의 상태와 맞춘다
         battleState = state;
         ApplyBattleState(state, showAlarm);
     }
